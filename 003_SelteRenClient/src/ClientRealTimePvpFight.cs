@@ -1,0 +1,343 @@
+using System.Collections.Generic;
+using mmo;
+using mmo.Client;
+using FenvaLia;
+using System.Linq;
+
+namespace SelteRenClient
+{
+    // 客户端与战斗相关的管理组件
+    public class ClientRealTimePvpFight : ClientComponent
+    {
+        public GameData gameData;
+
+        public FightData curFightData;
+
+        public UserShortData atkData = null;
+        public UserShortData defData = null;
+        public List<int> freeHeroId = null;
+        public List<HeroData> atkHeroes = null;
+        public List<HeroData> defHeroes = null;
+
+        public bool clientReady = false; // 客户端播放状况
+        public bool bIsReplay = false; // 是否回放
+        public bool bIsAttacker = false;
+        private int matchLimitTime = 0;
+
+        // 反馈情况
+        public int result;
+        public int winReason = 0;
+
+        public override void OnAttach()
+        {
+            gameData = owner.dataComponent as GameData;
+
+            owner.eventMgr.AddEventHandler((int)MMOEventType.MMO_Network_ConnectionLose, OnDisconnect);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_START_RESPONSE, OnPkgRTPVPFightStart);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_NODE_RESPONSE, OnPkgRTPVPFightNode);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_ABORT_RESPONSE, OnPkgRTPVPFightAbort);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_RESULT_RESPONSE, OnPkgRTPVPFightResult);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_MATCH_TARGET_RESPONSE, OnPkgRTPVPMatchTarget);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_SIGNUP_RESPONSE, OnPkgSignUpResponse);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FREE_HERO_RESPONSE, OnPkgFreeHeroes);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_MATCH_HEROES_RESPONSE, OnPkgMatchHeroes);
+            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_RECORD, OnPkgRTPvPFightRecordList);
+            owner.timerMgr.AddTimer(100, OnHeartBeat);
+        }
+
+        private void OnDisconnect(int eventId)
+        {
+        }
+
+        public void OnLeave()
+        {
+            bIsReplay = false;
+            clientReady = false;
+        }
+
+        /// <summary>
+        /// Runs every 100 ms, but only advances a replay once the view has set clientReady; live
+        /// fights are advanced by server nodes instead.
+        /// </summary>
+        private void OnHeartBeat(int timerId)
+        {
+            if (clientReady && bIsReplay)
+            {
+                curFightData.DynamicHeartBeatPVP();
+            }
+        }
+
+        private int OnPkgSignUpResponse(Packet pk)
+        {
+            PacketSimple aor = (PacketSimple)pk;
+            // Only a zero status is reported to the view; any other value is silently dropped.
+            if (aor.num == 0)
+            {
+                owner.NotifyView("RTPVPSignUpOK", null);
+            }
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgFreeHeroes(Packet pk)
+        {
+            PacketRTPvPFreeHero fer = (PacketRTPvPFreeHero)pk;
+            freeHeroId = fer.heroid;
+            owner.NotifyView("ShowRTPvPPanel", null);
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgMatchHeroes(Packet pk)
+        {
+            PacketRTPvPHeroes fer = (PacketRTPvPHeroes)pk;
+            atkData = fer.atk;
+            defData = fer.def;
+
+            atkHeroes = fer.atkHeroes;
+            defHeroes = fer.defHeroes;
+
+            owner.NotifyView("ShowMatchHeroes", null);
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgRTPVPFightStart(Packet pk)
+        {
+            PacketRTPVPFightStart prf = (PacketRTPVPFightStart)pk;
+
+            // A new FightData replaces any previous fight; it is built and run to its start before
+            // the view is told the fight began.
+            curFightData = new FightData();
+            curFightData.InitRTPVPFight(prf.atkUser, prf.defUser);
+            curFightData.CreateAtkAndDef();
+            curFightData.CalcFightProgress(0, false);
+
+            // The local player is the attacker when the attacker's unique id matches the logged-in
+            // user's.
+            if (prf.atkUser.GenerateUniqueID() == UserData.instance.GenerateUniqueID())
+            {
+                bIsAttacker = true;
+            }
+            else
+            {
+                bIsAttacker = false;
+            }
+
+            owner.NotifyView("RTPVPFightStart", null);
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        /// <summary>
+        /// 客户端自主战斗，推动节点到另一个节点
+        /// </summary>
+        /// <returns></returns>
+        private int OnPkgRTPVPFightNode(Packet pk)
+        {
+            PacketRTPVPFightNode fn = (PacketRTPVPFightNode)pk;
+
+            // Node 1 is the preparation node, which FightData sets up itself, so adding it here
+            // would duplicate it.
+            if (fn.node.nodeId != 1) // 战斗准备节点单独添加，不处理这里，这里尤其排斥战斗准备节点，因为FightData的构造函数处理这个节点
+            {
+                curFightData.AddNode(fn.node);
+            }
+
+            // 节点10刷新角色血蓝
+            if (fn.node.nodeId == 10)
+            {
+                FightNodeRefresh nd = fn.node as FightNodeRefresh;
+
+                // The defender lookup runs after the attacker lookup, so if both sides hold the
+                // same runtimeId the defender wins.
+                FightEntity fe = null;
+                if (curFightData.fc.attackers.ContainsKey(nd.runtimeId))
+                {
+                    fe = curFightData.fc.attackers[nd.runtimeId];
+                }
+                if (curFightData.fc.defenders.ContainsKey(nd.runtimeId))
+                {
+                    fe = curFightData.fc.defenders[nd.runtimeId];
+                }
+
+                // Nodes for unknown runtime ids are ignored rather than throwing.
+                if (fe != null)
+                {
+                    fe.hp = nd.hp;
+                    fe.mp = nd.mp;
+                    fe.actInterval = nd.tick;
+                }
+            }
+
+            // 节点8给角色添加BUFF
+            if (fn.node.nodeId == 8)
+            {
+                FightNodeAddBuff nd = fn.node as FightNodeAddBuff;
+
+                FightEntity fe = null;
+                if (curFightData.fc.attackers.ContainsKey(nd.runtimeId))
+                {
+                    fe = curFightData.fc.attackers[nd.runtimeId];
+                }
+                if (curFightData.fc.defenders.ContainsKey(nd.runtimeId))
+                {
+                    fe = curFightData.fc.defenders[nd.runtimeId];
+                }
+
+                if (fe != null)
+                {
+                    fe.AddBuff(nd.buffId, nd.buffType, fe, false, 0);
+                }
+            }
+
+            // 节点9给角色移除BUFF
+            if (fn.node.nodeId == 9)
+            {
+                FightNodeDelBuff nd = fn.node as FightNodeDelBuff;
+
+                FightEntity fe = null;
+                if (curFightData.fc.attackers.ContainsKey(nd.runtimeId))
+                {
+                    fe = curFightData.fc.attackers[nd.runtimeId];
+                }
+                if (curFightData.fc.defenders.ContainsKey(nd.runtimeId))
+                {
+                    fe = curFightData.fc.defenders[nd.runtimeId];
+                }
+
+                if (fe != null)
+                {
+                    fe.DeleteBuff(nd.buffId);
+                }
+            }
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgRTPVPFightAbort(Packet pk)
+        {
+            PrintLog("OnPkgRTPVPFightAbort");
+            PacketSimple fr = (PacketSimple)pk;
+            owner.NotifyView("RTPVPFightAbort", null);
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgRTPVPFightResult(Packet pk)
+        {
+            Packet2Int fr = (Packet2Int)pk;
+            owner.NotifyView("RTPVPFightResult", fr);
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgRTPVPMatchTarget(Packet pk)
+        {
+            PacketUserShortData fr = (PacketUserShortData)pk;
+            // The match time limit is carried in valueOfList of the short user data.
+            matchLimitTime = fr.shortdata.valueOfList;
+            owner.NotifyView("OnPkgRTPVPMatchTarget", fr.shortdata);
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        private int OnPkgRTPvPFightRecordList(Packet pk)
+        {
+            PacketRobFightList pr = (PacketRobFightList)pk;
+            // Add throws if a record with the same serial already exists.
+            gameData.playerData.rtpvpFightRecords.Add(pr.record.frSerial, pr.record);
+
+            // Oldest entries by the dictionary's First() order are removed until the count is at
+            // most rtpvpFightRecordMaxCount; with a max of 20 and 21 records, one is removed.
+            while (gameData.playerData.rtpvpFightRecords.Count > StaticData.rtpvpFightRecordMaxCount)
+            {
+                long serial = gameData.playerData.rtpvpFightRecords.First().Key;
+                gameData.playerData.rtpvpFightRecords.Remove(serial);
+            }
+
+            owner.NotifyView("OnRevFightRecord", null);
+
+            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+        }
+
+        // 请求获取空闲武将信息
+        public void GetFreeHero()
+        {
+            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_FREE_HERO_REQUEST) as PacketSimple;
+            GameClient.instance.netConn.SendPacket(fr);
+        }
+
+        // 请求释放技能
+        public void CastHeroSkill(int runtimeId)
+        {
+            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_SELECT_SKILL_REQUEST) as PacketSimple;
+            fr.num = runtimeId;
+            GameClient.instance.netConn.SendPacket(fr);
+        }
+
+        // 报名
+        public void SignUp()
+        {
+            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_SIGNUP_REQUEST) as PacketSimple;
+            GameClient.instance.netConn.SendPacket(fr);
+        }
+
+        // 取消报名
+        public void Cancel()
+        {
+            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_SIGNUPCANCEL_REQUEST) as PacketSimple;
+            GameClient.instance.netConn.SendPacket(fr);
+        }
+
+        // 准备
+        public void Ready()
+        {
+            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_READY_REQUEST) as PacketSimple;
+            GameClient.instance.netConn.SendPacket(fr);
+        }
+
+        // 回放战报
+        public void SimulateFight(long replayeFrSerial)
+        {
+            // Unknown serials are ignored, leaving the current fight state untouched.
+            if (!gameData.playerData.rtpvpFightRecords.ContainsKey(replayeFrSerial))
+            {
+                return;
+            }
+
+            FightRecord reporter = gameData.playerData.rtpvpFightRecords[replayeFrSerial];
+            // The replay is rebuilt from the stored seed and guild skills, which must be set
+            // before InitRTPVPFight so the replay reproduces the recorded fight.
+            reporter.fd = new FightData();
+
+            reporter.fd.randomSeed = reporter.randSeed;
+            reporter.fd.atkGuildSkillId = reporter.atkGuildSkill;
+            reporter.fd.defGuildSkillId = reporter.defGuildSkill;
+
+            reporter.fd.InitRTPVPFight(reporter.atkUD, reporter.defUD);
+            reporter.fd.CreateAtkAndDef();
+            reporter.fd.CalcFightProgress(0, false);
+            // Queued hero skill casts are assigned after the fight is set up.
+            reporter.fd.queueHeroSkill = reporter.heroskill;
+
+            // The stored result is inverted for the view; a stored 0 becomes 1 and a stored 1
+            // becomes 0.
+            result = 1 - reporter.result;
+            winReason = reporter.rankchange;
+
+            if (UserData.instance.GenerateUniqueID() == reporter.atkUD.GenerateUniqueID())
+            {
+                bIsAttacker = true;
+            }
+            else
+            {
+                bIsAttacker = false;
+            }
+
+            atkData = new UserShortData();
+            atkData.Copy(reporter.atkUD);
+            defData = new UserShortData();
+            defData.Copy(reporter.defUD);
+
+            atkHeroes = reporter.atkUD.GetTeam(0);
+            defHeroes = reporter.defUD.GetTeam(0);
+
+            // Setting bIsReplay lets OnHeartBeat drive this fight once clientReady is set.
+            bIsReplay = true;
+            curFightData = reporter.fd;
+        }
+    }
+}

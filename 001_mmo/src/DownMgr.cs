@@ -3,6 +3,7 @@ using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using LitJson;
 using IniParser;
+using IniParser.Model;
 
 
 using System.Collections.Generic;

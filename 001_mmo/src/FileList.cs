@@ -62,7 +62,7 @@ namespace mmo
     public class FileListBuilder
     {
 		int idx = 0;
-		IniParser.IniData iniList = new IniParser.IniData();
+		IniParser.Model.IniData iniList = new IniParser.Model.IniData();
 		JsonFileList fileList = new JsonFileList();
 		string baseDir;
 		string outDir;

@@ -3,7 +3,7 @@ namespace mmo
 {
     public class MyIni
     {
-        IniParser.IniData data;
+        IniParser.Model.IniData data;
         string fileStore;
         public bool Load(string filePath)
         {
@@ -85,7 +85,7 @@ namespace mmo
             }
         }
 
-        public IniParser.KeyDataCollection this[string sectionName]
+        public IniParser.Model.KeyDataCollection this[string sectionName]
         {
             get
             {

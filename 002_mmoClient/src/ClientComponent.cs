@@ -44,7 +44,7 @@ namespace mmo.Client
 		public void SimpleRequest(int requestId, int requestParam, int module)
 		{
 			// The module argument travels in requestParamEx.
-			PacketSimpleRequest packet = Packet.CreateById((int)PacketID.SimpleRequest) as PacketSimpleRequest;
+			PacketSimpleRequest packet = Packet.CreateById((int)ProtocolId.SimpleRequest) as PacketSimpleRequest;
 			packet.sr.requestId = requestId;
 			packet.sr.requestParam = requestParam;
 			packet.sr.requestParamEx = module;

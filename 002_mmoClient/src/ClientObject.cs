@@ -70,8 +70,8 @@ namespace mmo.Client
 			netConn_ = new NetConnection(this);
 			// Registered in the constructor, before any component attaches, so responses always
 			// reach every component.
-			netConn_.AddPacketHandler((int)PacketID.Response, OnPkgResp);
-			netConn_.AddPacketHandler((int)PacketID.SimpleResponse, OnPkgSimpleResponse);
+			netConn_.AddPacketHandler((int)ProtocolId.PkgResp, OnPkgResp);
+			netConn_.AddPacketHandler((int)ProtocolId.SimpleResponse, OnPkgSimpleResponse);
 
 			// Packet types must be registered before any packet is created or received.
 			ProtocolBase.RegisterPackets();

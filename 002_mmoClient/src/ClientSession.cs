@@ -17,10 +17,10 @@ namespace mmo.Client
 		public ClientSession()
 		{
 			netConn = new NetConnection(this);
-			netConn.AddPacketHandler((int)PacketID.Ping, OnPkgPing);
-			netConn.AddPacketHandler((int)PacketID.Echo, OnPkgEcho);
-			netConn.AddPacketHandler((int)PacketID.VersionResult, OnPkgVersionResult);
-			netConn.AddPacketHandler((int)PacketID.RandomSeed, OnPkgRandomSeed);
+			netConn.AddPacketHandler((int)ProtocolId.Ping, OnPkgPing);
+			netConn.AddPacketHandler((int)ProtocolId.Echo, OnPkgEcho);
+			netConn.AddPacketHandler((int)ProtocolId.Version, OnPkgVersionResult);
+			netConn.AddPacketHandler((int)ProtocolId.RandomSeed, OnPkgRandomSeed);
 		}
 
 		int OnPkgRandomSeed(Packet pk)
@@ -29,7 +29,7 @@ namespace mmo.Client
 			System.Console.WriteLine("OnPkgRandomSeed");
 			PacketResult pr = (PacketResult)pk;
 			versionSignBase = pr.resCode % 10000;
-			PacketResult prSend = (PacketResult)Packet.CreateById((int)PacketID.VersionResult);
+			PacketResult prSend = (PacketResult)Packet.CreateById((int)ProtocolId.Version);
 			prSend.resMsg = Comm.verGame;
 			prSend.resCode = Cryption.GenVersionSign(versionSignBase);
 
@@ -89,7 +89,7 @@ namespace mmo.Client
 
 		void PingServer()
 		{
-			PacketInt64 ping = (PacketInt64)Packet.CreateById((int)PacketID.Ping);
+			PacketInt64 ping = (PacketInt64)Packet.CreateById((int)ProtocolId.Ping);
 			ping.num = System.DateTime.Now.Ticks;
 			netConn.SendPacket(ping);
 		}
@@ -108,7 +108,7 @@ namespace mmo.Client
 		public void EchoServer()
 		{
 			echoValue++;
-			PacketSimple ping = (PacketSimple)Packet.CreateById((int)PacketID.Echo);
+			PacketSimple ping = (PacketSimple)Packet.CreateById((int)ProtocolId.Echo);
 			ping.num = echoValue;
 			netConn.SendPacket(ping);
 		}

@@ -16,12 +16,12 @@ namespace mmo.Client
 		public override void OnAttach()
 		{
 			owner.dataComponent = this;
-			owner.netConn.AddPacketHandler((int)PacketID.PropChanged, OnPkgPropChanged);
-			owner.netConn.AddPacketHandler((int)PacketID.PropDelta, OnPkgPropDelta);
-			owner.netConn.AddPacketHandler((int)PacketID.PropTableMgr, OnPkgPropMgr);
-			owner.netConn.AddPacketHandler((int)PacketID.ShowMessage, OnPkgShowMsg);
-			owner.netConn.AddPacketHandler((int)PacketID.ErrorResult, OnPkgErrResult);
-			owner.netConn.AddPacketHandler((int)PacketID.SvrId, OnPkgSvrId);
+			owner.netConn.AddPacketHandler((int)ProtocolId.PropertyChanged, OnPkgPropChanged);
+			owner.netConn.AddPacketHandler((int)ProtocolId.PropertyDelta, OnPkgPropDelta);
+			owner.netConn.AddPacketHandler((int)ProtocolId.PropertiesMgr, OnPkgPropMgr);
+			owner.netConn.AddPacketHandler((int)ProtocolId.ShowMsg, OnPkgShowMsg);
+			owner.netConn.AddPacketHandler((int)ProtocolId.ErrorResult, OnPkgErrResult);
+			owner.netConn.AddPacketHandler((int)ProtocolId.SvrId, OnPkgSvrId);
 
 			// Seeded before the timer starts, so the first tick compares against attach time
 			// rather than a default DateTime.

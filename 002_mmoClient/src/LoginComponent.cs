@@ -13,14 +13,14 @@ namespace mmo.Client
 			owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
 			owner.eventMgr.AddEventHandler((int)ClientEventId.UnregisterPacket, OnUnregisterPacket);
 
-			owner.netConn.AddPacketHandler((int)PacketID.Ping, OnPkgPing);
-			owner.netConn.AddPacketHandler((int)PacketID.Echo, OnPkgEcho);
-			owner.netConn.AddPacketHandler((int)PacketID.TokenLoginRes, OnPkgTokenLoginRes);
-			owner.netConn.AddPacketHandler((int)PacketID.RegisterRes, OnPkgRegisterRes);
-			owner.netConn.AddPacketHandler((int)PacketID.LoginRes, OnPkgLoginRes);
-			owner.netConn.AddPacketHandler((int)PacketID.UpdateAccountRes, OnPkgUpdateAccountRes);
-			owner.netConn.AddPacketHandler((int)PacketID.VersionResult, OnPkgVersionResult);
-			owner.netConn.AddPacketHandler((int)PacketID.RandomSeed, OnPkgRandomSeed);
+			owner.netConn.AddPacketHandler((int)ProtocolId.Ping, OnPkgPing);
+			owner.netConn.AddPacketHandler((int)ProtocolId.Echo, OnPkgEcho);
+			owner.netConn.AddPacketHandler((int)ProtocolId.TokenLoginResult, OnPkgTokenLoginRes);
+			owner.netConn.AddPacketHandler((int)ProtocolId.RegisterResult, OnPkgRegisterRes);
+			owner.netConn.AddPacketHandler((int)ProtocolId.LoginResult, OnPkgLoginRes);
+			owner.netConn.AddPacketHandler((int)ProtocolId.UpdateAccountResult, OnPkgUpdateAccountRes);
+			owner.netConn.AddPacketHandler((int)ProtocolId.Version, OnPkgVersionResult);
+			owner.netConn.AddPacketHandler((int)ProtocolId.RandomSeed, OnPkgRandomSeed);
 
 			//5秒ping一次
 			owner.timerMgr.AddTimer(1000 * 5, OnTimer);
@@ -42,7 +42,7 @@ namespace mmo.Client
 			// Only the last four decimal digits of the seed feed the version sign; e.g. 1234567
 			// gives 4567.
 			versionSignBase = pr.resCode % 10000;
-			PacketResult prSend = (PacketResult)Packet.CreateById((int)PacketID.VersionResult);
+			PacketResult prSend = (PacketResult)Packet.CreateById((int)ProtocolId.Version);
 			prSend.resMsg = Comm.verGame;
 			prSend.resCode = Cryption.GenVersionSign(versionSignBase);
 
@@ -99,7 +99,7 @@ namespace mmo.Client
 			// in OnPkgLoginRes.
 			if (owner.NetAvailable)
 			{
-				PacketLogin plogin = (PacketLogin)Packet.CreateById((int)PacketID.LoginByUserNamePass);
+				PacketLogin plogin = (PacketLogin)Packet.CreateById((int)ProtocolId.Login);
 				plogin.info = loginInfo;
 
 				// 发送登录消息
@@ -114,7 +114,7 @@ namespace mmo.Client
 		{
 			if (owner.NetAvailable)
 			{
-				PacketLogin reg = (PacketLogin)Packet.CreateById((int)PacketID.RegisterAccount);
+				PacketLogin reg = (PacketLogin)Packet.CreateById((int)ProtocolId.Register);
 				reg.info = loginInfo;
 
 				// 发送注册消息
@@ -172,7 +172,7 @@ namespace mmo.Client
 		public void UpdateAccount(string newAccount, string newPassword)
 		{
 			// Unlike Login, this sends without checking NetAvailable.
-			PacketLogin up = (PacketLogin)Packet.CreateById((int)PacketID.UpdateAccountRequest);
+			PacketLogin up = (PacketLogin)Packet.CreateById((int)ProtocolId.UpdateAccount);
 			up.info.loginName = newAccount;
 			up.info.password = newPassword;
 			owner.netConn.SendPacket(up);
@@ -190,7 +190,7 @@ namespace mmo.Client
 		/// </summary>
 		public void PingServer()
 		{
-			PacketInt64 ping = (PacketInt64)Packet.CreateById((int)PacketID.Ping);
+			PacketInt64 ping = (PacketInt64)Packet.CreateById((int)ProtocolId.Ping);
 			ping.num = DateTime.Now.Ticks;
 			owner.netConn.SendPacket(ping);
 		}
@@ -211,7 +211,7 @@ namespace mmo.Client
 		public void EchoServer()
 		{
 			echoValue++;
-			PacketSimple ping = (PacketSimple)Packet.CreateById((int)PacketID.Echo);
+			PacketSimple ping = (PacketSimple)Packet.CreateById((int)ProtocolId.Echo);
 			ping.num = echoValue;
 			owner.netConn.SendPacket(ping);
 		}
@@ -238,7 +238,7 @@ namespace mmo.Client
 
 		public void LoginWithToken(string user_id, string user_token, string device_id)
 		{
-			PacketToken ps = Packet.CreateById((int)PacketID.TokenLogin) as PacketToken;
+			PacketToken ps = Packet.CreateById((int)ProtocolId.TokenLogin) as PacketToken;
 			ps.user_id = user_id;
 			ps.user_token = user_token;
 			ps.device_id = device_id;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using mmo;
-using GameFramework;
 
-using ScriptRuntime;
 
 namespace FenvaLia
 {

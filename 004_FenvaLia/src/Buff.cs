@@ -80,7 +80,7 @@ namespace FenvaLia
 		
 		public virtual void OnAdd()
 		{
-			FightNodeAddBuff nAddBuff = FightNode.Create((int) NodeType.NODE_ADDBUFF, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeAddBuff;
+			FightNodeAddBuff nAddBuff = FightNode.Create((int) FightNodeType.AddBuff, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeAddBuff;
 			nAddBuff.runtimeId = owner.runtimeId;
 			nAddBuff.buffId = this.buffBase.buffId;
 			nAddBuff.buffType = this.buffLevel;
@@ -96,7 +96,7 @@ namespace FenvaLia
 		
 		public virtual void OnEnd(bool bSendProperty)
 		{
-			FightNodeDelBuff nDelBuff = FightNode.Create((int) NodeType.NODE_DELBUFF, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDelBuff;
+			FightNodeDelBuff nDelBuff = FightNode.Create((int) FightNodeType.DelBuff, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDelBuff;
 			nDelBuff.runtimeId = owner.runtimeId;
 			nDelBuff.buffId = this.buffBase.buffId;
 			nDelBuff.buffType = this.buffLevel;
@@ -182,7 +182,7 @@ namespace FenvaLia
 		
 		public virtual void DealDamage(List<FightEntity> targetList)
 		{
-			var damageNode = FightNode.Create((int) NodeType.NODE_DAMAGE, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
+			var damageNode = FightNode.Create((int) FightNodeType.Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
 			damageNode.atkruntimeId = caster.runtimeId;
 			damageNode.skillId = 0;
 			damageNode.buffId = this.buffBase.buffId;

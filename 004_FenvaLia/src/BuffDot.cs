@@ -77,7 +77,7 @@ namespace FenvaLia
 			base.Update ();
 			if (IsTriggerTime())
 			{
-				var damageNode = FightNode.Create((int) NodeType.NODE_DAMAGE, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
+				var damageNode = FightNode.Create((int) FightNodeType.Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
 				damageNode.atkruntimeId = caster.runtimeId;
 				damageNode.skillId = 0;
 				damageNode.buffId = this.buffBase.buffId;
@@ -216,7 +216,7 @@ namespace FenvaLia
 			owner.ResetFightData(false, false);
 			owner.InitialInherentBuffs();
 			owner.OnEnterFight();
-			var reliveNode = FightNode.Create((int) NodeType.NODE_Relive, owner.fightData.FetchHeartBeat()) as FightNodeRelive;
+			var reliveNode = FightNode.Create((int) FightNodeType.RoleRelive, owner.fightData.FetchHeartBeat()) as FightNodeRelive;
 			reliveNode.runtimeId = owner.runtimeId;
 			owner.fightData.AddNode(reliveNode);
 			
@@ -399,7 +399,7 @@ namespace FenvaLia
 				// Only enemies with teamindex 1 are hit. Immunity here is checked on the owner
 				// rather than on the target.
 				if (en.teamindex == 1){
-					var damageNode = FightNode.Create((int) NodeType.NODE_DAMAGE, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
+					var damageNode = FightNode.Create((int) FightNodeType.Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
 					damageNode.atkruntimeId = caster.runtimeId;
 					damageNode.skillId = 0;
 					damageNode.buffId = this.buffBase.buffId;

@@ -105,7 +105,7 @@ namespace FenvaLia
 
             // Opening FIGHT state node listing every entity that takes part, recorded before entry
             // effects.
-            FightNodeState node = FightNode.Create((int)NODETYPE.FIGHTSTATE, fightData.FetchHeartBeat()) as FightNodeState;
+            FightNodeState node = FightNode.Create((int)FightNodeType.FightStateChange, fightData.FetchHeartBeat()) as FightNodeState;
             node.state = (int)STATETYPE.FIGHT;
 
             // Dead attackers are skipped, while every defender is reset.
@@ -205,7 +205,7 @@ namespace FenvaLia
 
                 if (bIsRelive)
                 {
-                    FightNodeRelive reliveNode = FightNode.Create((int)NODETYPE.RELIVE, fightData.FetchHeartBeat()) as FightNodeRelive;
+                    FightNodeRelive reliveNode = FightNode.Create((int)FightNodeType.RoleRelive, fightData.FetchHeartBeat()) as FightNodeRelive;
                     reliveNode.runtimeId = attackers[id].runtimeId;
                     fightData.AddNode(reliveNode);
                 }
@@ -224,7 +224,7 @@ namespace FenvaLia
                     //出击牌矿区多走一个格子
                     if (step > 0)
                     {
-                        FightNodeSimple snode = FightNode.Create((int)NODETYPE.MAPADDITIONMOVE, fightData.FetchHeartBeat() + 20) as FightNodeSimple;
+                        FightNodeSimple snode = FightNode.Create((int)FightNodeType.NextWalkGo, fightData.FetchHeartBeat() + 20) as FightNodeSimple;
                         fightData.AddNode(snode);
                     }
 
@@ -431,7 +431,7 @@ namespace FenvaLia
 
                 if (fightData.fightStep >= fightData.totalStep - 1 && !bResult)
                 {
-                    FightNodeResult result = FightNode.Create((int)NODETYPE.FIGHTRESULT, fightData.FetchHeartBeat() + 20) as FightNodeResult;
+                    FightNodeResult result = FightNode.Create((int)FightNodeType.Result, fightData.FetchHeartBeat() + 20) as FightNodeResult;
                     result.nResult = 0;
                     fightData.AddNode(result);
 
@@ -467,7 +467,7 @@ namespace FenvaLia
             }
             else if (attackers.Count <= 0 && !bResult)
             {
-                FightNodeResult result = FightNode.Create((int)NODETYPE.FIGHTRESULT, fightData.FetchHeartBeat() + 20) as FightNodeResult;
+                FightNodeResult result = FightNode.Create((int)FightNodeType.Result, fightData.FetchHeartBeat() + 20) as FightNodeResult;
                 result.nResult = 1;
                 fightData.AddNode(result);
 
@@ -489,10 +489,10 @@ namespace FenvaLia
             {
                 if (fightData.type == FightType.WORLDBOSS)
                 {
-                    FightNodeSimple sn = FightNode.Create((int)NODETYPE.WORLDBOSSRESULT, fightData.FetchHeartBeat()) as FightNodeSimple;
+                    FightNodeSimple sn = FightNode.Create((int)FightNodeType.CRSkill, fightData.FetchHeartBeat()) as FightNodeSimple;
                     fightData.AddNode(sn);
                 }
-                FightNodeResult result = FightNode.Create((int)NODETYPE.FIGHTRESULT, fightData.FetchHeartBeat() + 20) as FightNodeResult;
+                FightNodeResult result = FightNode.Create((int)FightNodeType.Result, fightData.FetchHeartBeat() + 20) as FightNodeResult;
                 result.nResult = 1;
                 fightData.AddNode(result);
 
@@ -506,7 +506,7 @@ namespace FenvaLia
             }
 
             // Closing WAIT node lists living and dead entities so the replay can freeze them all.
-            FightNodeState node = FightNode.Create((int)NODETYPE.FIGHTSTATE, fightData.FetchHeartBeat()) as FightNodeState;
+            FightNodeState node = FightNode.Create((int)FightNodeType.FightStateChange, fightData.FetchHeartBeat()) as FightNodeState;
             node.state = (int)STATETYPE.WAIT;
             foreach (int id in attackers.Keys)
             {

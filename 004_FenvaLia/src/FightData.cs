@@ -294,7 +294,7 @@ namespace FenvaLia
 
             // Heroes created with inQueue moved heartbeatMoveCount on, so this node is stamped
             // after their creation nodes.
-            FightNodeSimple node = FightNode.Create(FightNodeType.NodeTypeAttack, FetchHeartBeat()) as FightNodeSimple;
+            FightNodeSimple node = FightNode.Create((int)FightNodeType.CreateHeroFinish, FetchHeartBeat()) as FightNodeSimple;
             AddNode(node);
         }
 
@@ -434,7 +434,7 @@ namespace FenvaLia
                 return;
             }
 
-            FightNodeAttack node = FightNode.Create(FightNodeType.NodeTypeHeroSkill, FetchHeartBeat()) as FightNodeAttack;
+            FightNodeAttack node = FightNode.Create((int)FightNodeType.LegionSkillPrewarm, FetchHeartBeat()) as FightNodeAttack;
             node.runtimeId = attacker.runtimeId;
             AddNode(node);
 
@@ -461,7 +461,7 @@ namespace FenvaLia
             queueLegionSkill.Add(s);
             listLegionSkill.Add(s);
 
-            FightNodeAttack node = FightNode.Create(FightNodeType.NodeTypeHeroSkill, FetchHeartBeat()) as FightNodeAttack;
+            FightNodeAttack node = FightNode.Create((int)FightNodeType.LegionSkillPrewarm, FetchHeartBeat()) as FightNodeAttack;
             AddNode(node);
 
             return true;
@@ -502,7 +502,7 @@ namespace FenvaLia
             queueLegionSkill.Add(s);
             listLegionSkill.Add(s);
 
-            FightNodeAttack node = FightNode.Create(FightNodeType.NodeTypeHeroSkill, FetchHeartBeat()) as FightNodeAttack;
+            FightNodeAttack node = FightNode.Create((int)FightNodeType.LegionSkillPrewarm, FetchHeartBeat()) as FightNodeAttack;
             AddNode(node);
             return true;
         }
@@ -571,7 +571,7 @@ namespace FenvaLia
         /// </summary>
         public void MakeGemSkillNode(bool cast, int id)
         {
-            FightNodeGemSkill node = FightNode.Create(FightNodeType.NodeTypeGemSkill, FetchHeartBeat()) as FightNodeGemSkill;
+            FightNodeGemSkill node = FightNode.Create((int)FightNodeType.GemSkill, FetchHeartBeat()) as FightNodeGemSkill;
             node.flag = cast ? 1 : 0;
             if (id == 0)
             {
@@ -909,7 +909,7 @@ namespace FenvaLia
         /// </summary>
         public void AddCreateNode(FightEntity hero, bool inQueue)
         {
-            FightNodeCreateRole node = FightNode.Create(mmo.FightNodeType.NodeTypeRole, FetchHeartBeat()) as FightNodeCreateRole;
+            FightNodeCreateRole node = FightNode.Create((int)FightNodeType.CreateRole, FetchHeartBeat()) as FightNodeCreateRole;
             node.initPos[0] = hero.pos[0];
             node.initPos[1] = hero.pos[1];
             node.initPos[2] = hero.pos[2];

@@ -295,7 +295,7 @@ namespace FenvaLia
             }
             foreach (Skill skill in skills)
             {
-                if(skill.skillBase.effectType == (int)SkillEffectType.TYPE_PASSIVE)
+                if(skill.skillBase.effectType == (int)SkillEffectType.Aura)
                 {
 					AddBuff(skill.GetBuffID(), skill.GetBuffLevel(), this, false, 0);
                 }
@@ -752,7 +752,7 @@ namespace FenvaLia
                 
                 if(fightData.dropItemData.ContainsKey(runtimeId))
                 {
-                    FightNodeDrop dropNode = FightNode.Create((int)FightNodeType.DROP, fightCalc.fightData.FetchHeartBeat()) as FightNodeDrop;
+                    FightNodeDrop dropNode = FightNode.Create((int)FightNodeType.DropItem, fightCalc.fightData.FetchHeartBeat()) as FightNodeDrop;
                     dropNode.runtimeId = runtimeId;
                     dropNode.dropItems = fightData.dropItemData[runtimeId];
                     fightData.AddNode(dropNode);
@@ -877,7 +877,7 @@ namespace FenvaLia
         
         public void BuildRefreshPropertyNode()
         {
-            FightNodeRefresh refNode = FightNode.Create((int)FightNodeType.REFRESH, fightCalc.fightData.FetchHeartBeat()) as FightNodeRefresh;
+            FightNodeRefresh refNode = FightNode.Create((int)FightNodeType.RefreshProperty, fightCalc.fightData.FetchHeartBeat()) as FightNodeRefresh;
             refNode.runtimeId = runtimeId;
             refNode.maxHp = GetMaxHp();
             refNode.hp = hp;
@@ -958,7 +958,7 @@ namespace FenvaLia
         
         public void Talk(int msgId, int delay)
         {
-            FightNodeMonsterTalk talkNode = FightNode.Create((int)FightNodeType.MONSTER_TALK, fightData.FetchHeartBeat() + delay) as FightNodeMonsterTalk;
+            FightNodeMonsterTalk talkNode = FightNode.Create((int)FightNodeType.MonsterTalk, fightData.FetchHeartBeat() + delay) as FightNodeMonsterTalk;
             talkNode.runtimeId = runtimeId;
             talkNode.messageId = msgId;
             fightData.AddNode(talkNode);
@@ -966,7 +966,7 @@ namespace FenvaLia
         
         public void CameraFocus(int delay)
         {
-            FightNodeSimpleInt camFocusNode = FightNode.Create((int)FightNodeType.CAMERA_FOCUS, fightData.FetchHeartBeat()+delay) as FightNodeSimpleInt;
+            FightNodeSimpleInt camFocusNode = FightNode.Create((int)FightNodeType.CameraFocus, fightData.FetchHeartBeat()+delay) as FightNodeSimpleInt;
             camFocusNode.value = runtimeId;
             fightData.AddNode(camFocusNode);
         }
@@ -975,7 +975,7 @@ namespace FenvaLia
         {
             fightData.AddCreateNode(this, false);
             
-            FightNodeState refNode = FightNode.Create((int)FightNodeType.OBJECT_STATE, fightData.FetchHeartBeat()) as FightNodeState;
+            FightNodeState refNode = FightNode.Create((int)FightNodeType.EntityFightState, fightData.FetchHeartBeat()) as FightNodeState;
             
             refNode.state = 1;
             ResetFightData(true, true);
@@ -1236,6 +1236,11 @@ namespace FenvaLia
         
         public bool gemPause = false;
         public int actState = 0;
+        // Written to actState when a cast ends; 0 like ENTITY_ACT_STATE.IDLE so EntityState goes on.
+        public static class FightActState
+        {
+            public const int STATE_ANIMATION_END = 0;
+        }
         public bool bManualSkillNow = false;
 		delegateSkillDone skillDoneCallback = null;
         public Skill curSkill = null;
@@ -1435,7 +1440,7 @@ namespace FenvaLia
                 {
                     if (skill.CanCast(true))
                     {
-                        FightNodeMonsterTalk talkNode = FightNode.Create((int)FightNodeType.MONSTER_TALK, fightData.FetchHeartBeat()) as FightNodeMonsterTalk;
+                        FightNodeMonsterTalk talkNode = FightNode.Create((int)FightNodeType.MonsterTalk, fightData.FetchHeartBeat()) as FightNodeMonsterTalk;
                         talkNode.runtimeId = runtimeId;
                         talkNode.messageId = monsterinfo.castTalk;
                         fightData.AddNode(talkNode);

@@ -114,15 +114,15 @@ namespace FenvaLia
 			int teamIndex;
 			// Only these three fight types produce a record string. Any other type logs a message
 			// and returns an empty string, so callers cannot tell it apart from empty data.
-			if (this.type == (int)FightType.ROB_DAOKONG)
+			if (this.type == (int)FightType.ROB)
 			{
 				teamIndex = 1;
 			}
-			else if (this.type == (int)FightType.LADDER_RANKING_LIST)
+			else if (this.type == (int)FightType.LADDER)
 			{
 				teamIndex = 0;
 			}
-			else if (this.type == (int)FightType.GUILD_ROB)
+			else if (this.type == (int)FightType.RTPVP)
 			{
 				teamIndex = 0;
 			}
@@ -160,15 +160,15 @@ namespace FenvaLia
 			this.memStream = new MemoryStream();
 			BinaryWriter bw = new BinaryWriter(this.memStream);
 			int teamIndex;
-			if (this.type == (int)FightType.ROB_DAOKONG)
+			if (this.type == (int)FightType.ROB)
 			{
 				teamIndex = StaticData.robDefTeamIndex;
 			}
-			else if (this.type == (int)FightType.LADDER_RANKING_LIST)
+			else if (this.type == (int)FightType.LADDER)
 			{
 				teamIndex = StaticData.ladderDefTeamIndex;
 			}
-			else if (this.type == (int)FightType.GUILD_ROB)
+			else if (this.type == (int)FightType.RTPVP)
 			{
 				teamIndex = 0;
 			}

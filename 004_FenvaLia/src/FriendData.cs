@@ -59,7 +59,7 @@ namespace FenvaLia
 		public void CopyHeroData(UserData ud)
 		{
 			// The fallback list may be the one returned by GetTeam, and is appended to in place.
-			List<HeroData> list = ud.GetTeam((int)FormationType.ThisStage);
+			List<HeroData> list = ud.GetTeam((int)TeamIdx.Attack);
 			if(list.Count <= 0)
 			{
 				int first = StaticData.GetConstVal("first_summon_hero");

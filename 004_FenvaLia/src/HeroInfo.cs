@@ -273,8 +273,8 @@ namespace FenvaLia
             //计算阵容中英雄的战力------------------------------------
             double score = 0;
             // Each attribute is weighted by a per-main-stat factor; the loop covers every ID from
-            // Start up to but not including Num.
-            for (PropertyID ind = PropertyID.Start; ind < PropertyID.Num; ind++)
+            // Start up to but not including Max.
+            for (PropertyID ind = PropertyID.Start; ind < PropertyID.Max; ind++)
             {
                 score += hd.prop.GetPropValueByID(ind) * PropertyToFightScore.GetPropScoreByID(HeroInfo.table[hd.heroId].mainPropType, ind);
             }

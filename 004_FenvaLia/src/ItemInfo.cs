@@ -56,7 +56,7 @@ namespace FenvaLia
 
             // Only box items parse spec as drop rates. If that fails, boxRate stays null and the
             // row is still kept.
-            if(si.itemType == (int)ItemType.ITEM_TYPE_BOX)
+            if(si.itemType == (int)ItemType.ItemBox)
             {
                 si.boxRate = BoxRateInfo.Parse(si.spec);
                 if(si.boxRate == null)

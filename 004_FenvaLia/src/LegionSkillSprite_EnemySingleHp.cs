@@ -86,7 +86,7 @@ namespace FenvaLia
 			
 			// The drop node is recorded after the cast nodes and with its own heartbeat, so
 			// replays show the cast first and the drop next.
-			var dn = FightNode.Create((int) NodeType.NODE_DROP, fightData.FetchHeartBeat()) as FightNodeDrop;
+			var dn = FightNode.Create((int) FightNodeType.DropItem, fightData.FetchHeartBeat()) as FightNodeDrop;
 			dn.runtimeId = 0;
 			dn.dropItems = new List<PVEDropUnit>();
 			PVEDropUnit itemDrop = new PVEDropUnit();

@@ -104,7 +104,7 @@ namespace FenvaLia
 			// Both the ASCII and the full-width comma separate ids. The ids are converted only for
 			// guild maps, so for other types this column may hold anything.
 			string[] gdarr = fields[i++].Split(',', '，');
-			if (info.mapType == (int)MAP_TYPE.MAP_GUILD) {
+			if (info.mapType == (int)MapType.Guild) {
 				foreach (string gd in gdarr) {
 					info.guildDrop.Add(Convert.ToInt32(gd));
 				}
@@ -160,7 +160,7 @@ namespace FenvaLia
 			// This also resets the shared road cache. Stage rows append to MapInfo.stages, so this
 			// must run before StageInfo.Load.
 			table = new Dictionary<int, MapInfo>();
-			tableInType = new List<MapInfo>[(int)MAP_TYPE.MAP_MAX];
+			tableInType = new List<MapInfo>[(int)MapType.Max];
 			MapRoad.table = new Dictionary<string,MapRoad>();
             string content = StaticData.LoadContent(res);
             if (null == content)
@@ -177,25 +177,25 @@ namespace FenvaLia
 		{
 			if (!table.ContainsKey(mapId))
 				return 0;
-			if ((int)MAP_TYPE.MAP_DAILYACT == table[mapId].mapType)
+			if ((int)MapType.Activity == table[mapId].mapType)
 			{
-				return (int)TEAM_KIND.TEAM_DAILYACT;
+				return (int)TeamIdx.Attack2;
 			}
-			else if ((int)MAP_TYPE.MAP_ARENA == table[mapId].mapType)
+			else if ((int)MapType.Far == table[mapId].mapType)
 			{
-				return (int)TEAM_KIND.TEAM_ARENA;
+				return (int)TeamIdx.AttackFar;
 			}
 			else
 			{
-				// A hero limit of exactly 5 uses the player's own team. Any other limit uses the
-				// test team.
+				// Any hero limit uses the player's own team; a limit other than 5 only changes how
+				// many of its heroes are created.
 				if (table[mapId].heroLimit == 5)
 				{
-					return (int)TEAM_KIND.TEAM_SELF;
+					return (int)TeamIdx.Attack;
 				}
 				else
 				{
-					return (int)TEAM_KIND.TEAM_TEST;
+					return (int)TeamIdx.Attack;
 				}
 			}
 		}
@@ -208,7 +208,7 @@ namespace FenvaLia
 			if (IsMapClosed(mapId))
 				return false;
 			MapInfo ci = table[mapId];
-			if (ci.mapType == (int)MAP_TYPE.MAP_NORMAL)
+			if (ci.mapType == (int)MapType.Normal)
 			{
 				if (ci.mapChapter == 1)
 					return true;
@@ -218,10 +218,10 @@ namespace FenvaLia
 					return true;
 				return false;
 			}
-			else if (ci.mapType == (int)MAP_TYPE.MAP_DIFFICULTY)
+			else if (ci.mapType == (int)MapType.Elite)
 			{
 				// previous normal map clear needed
-				int NormalMapId = GetMapID((int)MAP_TYPE.MAP_NORMAL, ci.mapChapter);
+				int NormalMapId = GetMapID((int)MapType.Normal, ci.mapChapter);
 				// A difficulty chapter requires a normal map with the same chapter number, or the
 				// table lookup throws.
 				if (ud.GetStageStars(table[NormalMapId].lastStageId) <= 0)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using GameFramework;
 using mmo;
 
 namespace FenvaLia

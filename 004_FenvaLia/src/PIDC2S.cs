@@ -125,6 +125,8 @@ namespace FenvaLia
 
         GetActivityContinusLoginReward, //1081 领取活动 - 连续登录奖励
         GetActivitySpecChargeReward, //1082 领取活动 - 特定充值奖励
-        GetActivitySpecConsumeReward //1083 领取活动 - 特定消费奖励
+        GetActivitySpecConsumeReward, //1083 领取活动 - 特定消费奖励
+        GetSettingProp, //1084 获取设置数据
+        GetMissionData //1085 获取任务数据
     }
 }

@@ -11,77 +11,77 @@ namespace FenvaLia
         public static void InitProtocol()
         {
             // guild
-            Packet.RegisterPacket((int)Protocol.CMSG_CREATE_GUILD, new TemplatePacketCreator<PacketSimple>());
-            // Listing, then creation. The _C request carries icon and name, and the plain create
-            // messages carry PacketSimple.
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_LIST, new TemplatePacketCreator<PacketGuildList>());
-            Packet.RegisterPacket((int)Protocol.CMSG_CREATE_GUILD_C, new TemplatePacketCreator<PacketCreateGuild>());
-            Packet.RegisterPacket((int)Protocol.SMSG_CREATE_GUILD_S, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sGuildList, new TemplatePacketCreator<PacketSimple>());
+            // Listing, then creation. c2sCreate carries icon and name, and the plain list and data
+            // requests carry PacketSimple.
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildList, new TemplatePacketCreator<PacketGuildList>());
+            Packet.RegisterPacket((int)PIDGuild.c2sCreate, new TemplatePacketCreator<PacketCreateGuild>());
+            Packet.RegisterPacket((int)PIDGuild.c2sGuildData, new TemplatePacketCreator<PacketSimple>());
 
             // The guild data reply includes the receiver's rank. The join request carries
             // PacketSimple.
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_DATA, new TemplatePacketCreator<PacketGuildData>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_REQUEST_JOIN, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildData, new TemplatePacketCreator<PacketGuildData>());
+            Packet.RegisterPacket((int)PIDGuild.c2sRequest, new TemplatePacketCreator<PacketSimple>());
 
             // The request list reply carries full user short data keyed by serial.
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_CALLER, new TemplatePacketCreator<PacketIntList>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_REQUEST_LIST, new TemplatePacketCreator<PacketRequestList>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_NEW_LOG, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_NEW_MEMBER_INFO, new TemplatePacketCreator<PacketGuildMember>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_ACCEPT_REQUEST, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_REFUSE_REQUEST, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_REFUSE_AUTO_REQUEST, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildInRequest, new TemplatePacketCreator<PacketIntList>());
+            Packet.RegisterPacket((int)PIDGuild.s2cRequestList, new TemplatePacketCreator<PacketRequestList>());
+            Packet.RegisterPacket((int)PIDGuild.c2sRequestList, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cNewMember, new TemplatePacketCreator<PacketGuildMember>());
+            Packet.RegisterPacket((int)PIDGuild.c2sAccept, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sRefuse, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sRank, new TemplatePacketCreator<PacketSimple>());
 
             // Rank changes carry two ints. Kick, quit and disband messages use PacketSimple.
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_CHANGE_RANK, new TemplatePacketCreator<Packet2Int>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_KICK_MEMBER, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_KICK_NOTIFY, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_QUIT, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_QUIT, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_DISBAND, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_DISBAND, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_SET_AUTO_ACCEPT, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cNewRank, new TemplatePacketCreator<Packet2Int>());
+            Packet.RegisterPacket((int)PIDGuild.c2sChangeMaster, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sQuit, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cQuit, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sKick, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sDismiss, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cDismiss, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sBuild, new TemplatePacketCreator<PacketSimple>());
 
-            // Donations and join limits carry two ints. Announcement edits carry a string in both
-            // directions.
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_DONATE, new TemplatePacketCreator<Packet2Int>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_SET_JOIN_LIMIT, new TemplatePacketCreator<Packet2Int>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_OPEN, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_OPEN, new TemplatePacketCreator<PacketGuildLog>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_EDIT_ANNOUNCE, new TemplatePacketCreator<PacketString>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_EDIT_ANNOUNCE, new TemplatePacketCreator<PacketString>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_EDIT_DESC, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_EDIT_ICON, new TemplatePacketCreator<PacketSimple>());
+            // Guild exp and orz messages carry two ints. Notice and description edits carry a
+            // string.
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildExp, new TemplatePacketCreator<Packet2Int>());
+            Packet.RegisterPacket((int)PIDGuild.c2sOrz, new TemplatePacketCreator<Packet2Int>());
+            Packet.RegisterPacket((int)PIDGuild.c2sGetOrzAward, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildLog, new TemplatePacketCreator<PacketGuildLog>());
+            Packet.RegisterPacket((int)PIDGuild.c2sModifyNotice, new TemplatePacketCreator<PacketString>());
+            Packet.RegisterPacket((int)PIDGuild.c2sModifyDesc, new TemplatePacketCreator<PacketString>());
+            Packet.RegisterPacket((int)PIDGuild.c2sModifyOpt, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sModifyLvLimit, new TemplatePacketCreator<PacketSimple>());
 
             // Shop and goblin messages. Buying a privilege carries three ints.
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_REQUEST_SHOP, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_BUY_ITEM, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_SHOP, new TemplatePacketCreator<PacketGuildShop>());
-            Packet.RegisterPacket((int)Protocol.CS_BUY_PRIV, new TemplatePacketCreator<Packet3Int>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GOBLIN_UPGRADE, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GOBLIN_DEGRADE, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sModifyIcon, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sGuildShop, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildShop, new TemplatePacketCreator<PacketGuildShop>());
+            Packet.RegisterPacket((int)PIDGuild.c2sBuy, new TemplatePacketCreator<Packet3Int>());
+            Packet.RegisterPacket((int)PIDGuild.c2sOpenMap, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.c2sPrepareFight, new TemplatePacketCreator<PacketSimple>());
 
             // Map times are sent as int pairs. The damage list is sent as serial and damage pairs.
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_MAP_TIMES, new TemplatePacketCreator<PacketGuilMapTimes>());
-            Packet.RegisterPacket((int)Protocol.CMSG_REQUEST_GUILD_INFO, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_DAMAGE_LIST, new TemplatePacketCreator<PacketGuildDamageList>());
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildMapTimes, new TemplatePacketCreator<PacketGuilMapTimes>());
+            Packet.RegisterPacket((int)PIDGuild.c2sStageDmgList, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cStageDmgList, new TemplatePacketCreator<PacketGuildDamageList>());
 
             // Stage, boss challenge and loot list messages. Taking loot carries two ints.
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_STAGE_LIST, new TemplatePacketCreator<PacketGuildStageList>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_STAGE_DATA, new TemplatePacketCreator<PacketGuildStageData>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_CHALLENGE_BOSS, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_LOOT_LIST, new TemplatePacketCreator<PacketGuildLootList>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_GET_LOOT, new TemplatePacketCreator<Packet2Int>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_OPEN_STAGE, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cStageDataList, new TemplatePacketCreator<PacketGuildStageList>());
+            Packet.RegisterPacket((int)PIDGuild.s2cStageData, new TemplatePacketCreator<PacketGuildStageData>());
+            Packet.RegisterPacket((int)PIDGuild.c2sStageLootList, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cStageLootList, new TemplatePacketCreator<PacketGuildLootList>());
+            Packet.RegisterPacket((int)PIDGuild.c2sWaitItem, new TemplatePacketCreator<Packet2Int>());
+            Packet.RegisterPacket((int)PIDGuild.c2sStageLootLog, new TemplatePacketCreator<PacketSimple>());
 
-            // The loot log, then ask, confirm and cancel messages. The cancel carries one 64-bit
+            // The loot log, then skill messages. The guild gold carries one 64-bit
             // value.
-            Packet.RegisterPacket((int)Protocol.SMSG_GUILD_LOOT_LOG, new TemplatePacketCreator<PacketGuildLootLog>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_ASK_LOOT_LIST, new TemplatePacketCreator<Packet2Int>());
+            Packet.RegisterPacket((int)PIDGuild.s2cStageLootLog, new TemplatePacketCreator<PacketGuildLootLog>());
+            Packet.RegisterPacket((int)PIDGuild.c2sUpgradeSkill, new TemplatePacketCreator<Packet2Int>());
 
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_ASK_LOOT, new TemplatePacketCreator<Packet2Int>());
-            Packet.RegisterPacket((int)Protocol.CMSG_GUILD_CONFIRM_LOOT, new TemplatePacketCreator<PacketSimple>());
-            Packet.RegisterPacket((int)Protocol.SMSG_LOOT_CANCELED, new TemplatePacketCreator<PacketInt64>());
+            Packet.RegisterPacket((int)PIDGuild.s2cSkill, new TemplatePacketCreator<Packet2Int>());
+            Packet.RegisterPacket((int)PIDGuild.c2sSetCurSkill, new TemplatePacketCreator<PacketSimple>());
+            Packet.RegisterPacket((int)PIDGuild.s2cGuildGold, new TemplatePacketCreator<PacketInt64>());
         }
     }
 }

@@ -56,8 +56,9 @@ namespace FenvaLia
 		/// </summary>
 		GetHourGift, //整点礼包
 		/// <summary>
-		/// Last id, 5044; new requests go after it.
+		/// Position makes this 5044.
 		/// </summary>
 		SelectStartHero, //5044 选择开局英雄
+		GetMapAwardState, //5045 地图宝箱奖励状态
 	}
 }

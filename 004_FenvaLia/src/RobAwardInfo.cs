@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using mmo;
-using GameFramework;
-using ScriptRuntime;
 
 namespace FenvaLia
 {

@@ -69,7 +69,7 @@ namespace FenvaLia
 			{
 				return 0;
 			}
-			return skillBase.specailParams[index] + skillBase.specailParamsGrow[index] * skillLevel;
+			return (float)(skillBase.specailParams[index] + skillBase.specailParamsGrow[index] * skillLevel);
 		}
 		
 		public int GetRange()
@@ -92,7 +92,7 @@ namespace FenvaLia
 			{
 				return true;
 			}
-			else if(skillBase.effectType == (int)SkillEffectType.DamageAndHeal 
+			else if(skillBase.effectType == (int)SkillEffectType.HurtOrHeal 
 				&& owner.bIsAttacker != target.bIsAttacker)
 			{
 				return true;
@@ -106,7 +106,7 @@ namespace FenvaLia
 			{
 				return true;
 			}
-			else if(skillBase.effectType == (int)SkillEffectType.DamageAndHeal 
+			else if(skillBase.effectType == (int)SkillEffectType.HurtOrHeal 
 				&& owner.bIsAttacker == target.bIsAttacker)
 			{
 				return true;
@@ -136,7 +136,7 @@ namespace FenvaLia
 			
 			if(send)
 			{
-				FightNodeAttackEnd node = FightNode.Create((int)FightNodeType.T_ATTACK_END,
+				FightNodeAttackEnd node = FightNode.Create((int)FightNodeType.AttackEnd,
 				                                           owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeAttackEnd;
 				node.runtimeId = owner.runtimeId;
 				node.skillId = skillBase.skillId;
@@ -202,7 +202,7 @@ namespace FenvaLia
 			//如果到达了技能伤害计算确认时间
 			if(bTimeToCalDmg)
 			{
-				FightNodeDamage node = FightNode.Create((int)FightNodeType.T_DAMAGE,
+				FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage,
 				                                        owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
 				
 				node.atkruntimeId = owner.runtimeId;
@@ -428,17 +428,17 @@ namespace FenvaLia
 		
 		public bool IsManualSkill()
 		{
-			return skillBase.kind == (int)SkillKind.CATEGORY_MANUAL;
+			return skillBase.kind == (int)SkillKind.Manual;
 		}
 
 		public bool IsCircleSkill()
 		{
-			return skillBase.kind == (int)SkillKind.CATEGORY_CIRCLE;
+			return skillBase.kind == (int)SkillKind.Auto;
 		}
 
 		public bool IsPassiveSkill()
 		{
-			return skillBase.kind == (int)SkillKind.CATEGORY_PASSIVE || skillBase.kind == (int)SkillKind.CATEGORY_FIGHT_PASSIVE;
+			return skillBase.kind == (int)SkillKind.Property || skillBase.kind == (int)SkillKind.Passive;
 		}
 		
 		public virtual bool CanCast(bool preTest)
@@ -516,7 +516,7 @@ namespace FenvaLia
 			SelectTarget();
 			AfterSelectTarget();
 
-			FightNodeAttack node = FightNode.Create((int)FightNodeType.T_ATTACK, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeAttack;
+			FightNodeAttack node = FightNode.Create((int)FightNodeType.Attack, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeAttack;
 			node.runtimeId = owner.runtimeId;
 			node.skillId = skillBase.skillId;
 			
@@ -1235,7 +1235,7 @@ namespace FenvaLia
 				}
 			}
 			//加入复活通知
-			FightNodeRelive node = FightNode.Create((int)FightNodeType.T_RELIVE,
+			FightNodeRelive node = FightNode.Create((int)FightNodeType.RoleRelive,
             	owner.fightData.FetchHeartBeat()) as FightNodeRelive;
 			node.runtimeId = tar.runtimeId;
 			
@@ -1262,7 +1262,7 @@ namespace FenvaLia
                 int healValue = Convert.ToInt32(p.dmgValue * GetSpecialParam(0) / 100f);
 				owner.AddHp(healValue);
 				
-				FightNodeDamage node = FightNode.Create((int)FightNodeType.T_DAMAGE,
+				FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage,
 				                                        owner.fightCalc.fightData.FetchHeartBeat() + 1) as FightNodeDamage;
 				
 				node.atkruntimeId = owner.runtimeId;

@@ -53,7 +53,7 @@ namespace FenvaLia
         {
             base.Effect(tar, p);
 
-            FightNodeDamage node = FightNode.Create(FightNodeType.FNT_Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
+            FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
             node.atkruntimeId = owner.runtimeId;
             node.skillId = skillBase.skillId;
             node.buffId = 0;

@@ -21,7 +21,7 @@ namespace FenvaLia
 
             // The node is built after death handling, so newHp shows the HP after damage, possibly
             // zero or less.
-            FightNodeDamage node = FightNode.Create(FightNodeType.FNT_Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
+            FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
             node.atkruntimeId = owner.runtimeId;
             node.skillId = skillBase.skillId;
             node.buffId = 0;

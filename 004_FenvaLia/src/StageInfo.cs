@@ -170,9 +170,9 @@ namespace FenvaLia
 			{
 				si.showDrop[j] = Convert.ToInt32(fields[i++]);
 				// The item-to-stage back-reference is kept only for map types whose enum value is
-				// at most MAP_DIFFICULTY. This lookup needs the stage's map to be loaded already.
+				// at most MapType.Elite. This lookup needs the stage's map to be loaded already.
 				if (si.showDrop[j] > 0 && ItemInfo.table.ContainsKey(si.showDrop[j])
-				 	&& MapInfo.table[si.mapId].mapType <= (int)MAP_TYPE.MAP_DIFFICULTY)
+				 	&& MapInfo.table[si.mapId].mapType <= (int)MapType.Elite)
 				{
 					if (ItemInfo.table[si.showDrop[j]].stages == null)
 						ItemInfo.table[si.showDrop[j]].stages = new List<int>();

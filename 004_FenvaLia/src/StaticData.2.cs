@@ -311,6 +311,7 @@ namespace FenvaLia
 
         public static void InitData()
         {
+            LoadStaticDataTables();
         }
 
         public static string LoadFromFile(string res)

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GameFramework;
 using mmo;
 
-using ScriptRuntime;
 
 namespace FenvaLia
 {

@@ -2302,9 +2302,9 @@ namespace FenvaLia
                 case QuestTarget.MapClear:
                     int mapIdx = qInfo.targetParam;
                     int mapPos = mapIdx - 1;
-                    if (mapPos >= 0 && mapPos < MapInfo.tableInType[(int)MapType.TaskStage].Count)
+                    if (mapPos >= 0 && mapPos < MapInfo.tableInType[(int)MapType.Normal].Count)
                     {
-                        MapInfo mapInfo = MapInfo.tableInType[(int)MapType.TaskStage][mapPos];
+                        MapInfo mapInfo = MapInfo.tableInType[(int)MapType.Normal][mapPos];
                         if (GetStageStars(mapInfo.lastStageId) > 0)
                             return 1;
                         return 0;

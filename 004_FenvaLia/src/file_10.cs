@@ -7,9 +7,4 @@ namespace FenvaLia
 	{
 		FightNode NewNode ();
 	}
-
-	/// <summary>
-	/// Returns a bool that the caller decides how to use.
-	/// </summary>
-	public delegate bool NodeExecutor (FightNode pk);
 }

@@ -1183,7 +1183,7 @@ namespace FenvaLia
         	senderData = new UserShortData();
         	senderData.Restore(_br);
         	// 发给自己的私聊，带receiver信息，其它情况都带sender信息
-        	if (channel == (int)ChatChannel.FRIEND) {
+        	if (channel == (int)ChatChannel.ChatChannelWisper) {
         		receiverData = new UserShortData();
         		receiverData.Restore(_br);
         	}

@@ -178,7 +178,7 @@ namespace mmo
                 value = value * (UInt64)chars.Length + (UInt64)nums[i];
             }
             Console.WriteLine("value = {0}", value);
-            string res = Convert.ToString((Int64)value, 16);
+            string res = Convert.ToString((Int64)value, 16).PadLeft(12, '0');
             Console.WriteLine("res = {0}", res);
             return res;
 

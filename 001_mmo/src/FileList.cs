@@ -110,7 +110,7 @@ namespace mmo
                     ProcessDirectory(s);
                 }
                 iniList["FileList"].AddKey("Count", idx.ToString());
-                string outFile = outputDir + outputFileName;
+                string outFile = outDir + outputFileName;
                 File.WriteAllText(outFile + ".json", JsonMapper.ToJson(fileList));
                 DownMgr.ZipCompressFile(outFile + ".json.zip", outFile + ".json");
                 Console.WriteLine("Done!");
@@ -158,8 +158,7 @@ namespace mmo
             fileList.files.Add(jfil);
             if (bZipFileOnProcess)
             {
-                string outFile = filePath.Replace(baseDir, outDir) + ".zip";
-                outFile = outFile.ToLower();
+                string outFile = outDir + filev + ".zip";
                 Directory.CreateDirectory(Path.GetDirectoryName(outFile));
                 DownMgr.ZipCompressFile(outFile, filePath);
 

@@ -53,7 +53,7 @@ namespace mmo
 		        sb = new StringBuilder();
 		        for (int i = 0; i< bs.Length; i++)
 		        {
-			        sb.Append(Convert.ToString((byte)bs[i],16));
+			        sb.Append(Convert.ToString((byte)bs[i],16).PadLeft(2, '0'));
 		        }
             }   
             return sb.ToString();

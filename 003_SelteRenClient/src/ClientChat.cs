@@ -22,10 +22,10 @@ namespace SelteRenClient {
 		public override void OnAttach() {
 			instance = this;
 			gameData = owner.dataComponent as GameData;
-			owner.eventMgr.AddEventHandler(EVENT_SYSTEM.DISCONNECT, OnDisconnect);
-			owner.netConn.AddPacketHandler((int)PacketType.PKG_CHAT_BROADCAST, OnPkgChat);
-			owner.netConn.AddPacketHandler((int)PacketType.PKG_CHAT_MSGLIST, OnPkgChatList);
-			owner.netConn.AddPacketHandler((int)PacketType.PKG_CHAT_TARGET_INFO, OnPkgChatTargetInfo);
+			owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
+			owner.netConn.AddPacketHandler((int)PIDS2C.Chat, OnPkgChat);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ChatList, OnPkgChatList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ChatTargetInfo, OnPkgChatTargetInfo);
 		}
 		void OnDisconnect(int eventId)
 		{
@@ -136,7 +136,7 @@ namespace SelteRenClient {
             return -1;
         }
         public void SendChatMsg(int channel,int type,string msg,int targetSerial) {
-            PacketChat o = Packet.CreateById((int)PacketType.PKG_CHAT) as PacketChat;
+            PacketChat o = Packet.CreateById((int)PIDC2S.Chat) as PacketChat;
             o.channel = channel;
             o.type = type;
             o.chatMsg = msg;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FenvaLia;
-using mmo.Common;
+using mmo;
 using mmo.Client;
 
 namespace SelteRenClient
@@ -29,27 +29,27 @@ namespace SelteRenClient
 		{
 			instance = this;
 			gameData = owner.dataComponent as GameData;
-			owner.eventMgr.AddEventHandler((int)EngineFramework.Event_Id.ET_Disconnect, OnDisconnect);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_DATA, OnPkgGuildData);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_OTHER_EXP, OnPkgGuildExp);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_LIST, OnPkgGuildList);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_INREQ, OnPkgGuildInRequest);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_REQUEST_LIST, OnPkgRequestList);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_QUIT, OnPkgGuildQuit);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_DISMISS, OnPkgDismiss);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_NEW_MEMBER, OnPkgNewMember);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_NEW_RANK, OnPkgNewRank);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_LOG, OnPkgGuildLog);	
+			owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildData, OnPkgGuildData);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildExp, OnPkgGuildExp);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildList, OnPkgGuildList);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildInRequest, OnPkgGuildInRequest);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cRequestList, OnPkgRequestList);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cQuit, OnPkgGuildQuit);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cDismiss, OnPkgDismiss);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cNewMember, OnPkgNewMember);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cNewRank, OnPkgNewRank);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildLog, OnPkgGuildLog);	
 
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_SHOP, OnPkgGuildShop);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_COMMITIMES, OnPkgGuildMapTimes);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_COMMITINFO, OnPkgGuildDmgList);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_MAPLIST, OnPkgGuildStageList);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_MAPDATA, OnPkgGuildStageData);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_MAPITEMRESULT, OnPkgGuildLootList);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_MAPITEMLOG, OnPkgGuildLootLog);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_SKILLDATA, OnPkgSkill);
-			owner.netConn.AddPacketHandler((int)PID.S2C_GUILD_REV_GOLD, OnPkgGuildGold);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildShop, OnPkgGuildShop);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildMapTimes, OnPkgGuildMapTimes);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cStageDmgList, OnPkgGuildDmgList);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cStageDataList, OnPkgGuildStageList);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cStageData, OnPkgGuildStageData);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cStageLootList, OnPkgGuildLootList);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cStageLootLog, OnPkgGuildLootLog);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cSkill, OnPkgSkill);
+			owner.netConn.AddPacketHandler((int)PIDGuild.s2cGuildGold, OnPkgGuildGold);
 		}
 		/// <summary>
 		/// Drops pending join-option and level-limit edits so they are not sent after reconnecting.
@@ -63,7 +63,7 @@ namespace SelteRenClient
 		/*************************************************对外接口****************************************************/
 		public void UpgradeGuildSkill(int skillIdx, int skillId)
 		{
-			Packet2Int pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_UPGRADESKILL) as Packet2Int;
+			Packet2Int pkg = Packet.CreateById((int)PIDGuild.c2sUpgradeSkill) as Packet2Int;
 			pkg.num1 = skillIdx;
 			pkg.num2 = skillId;
 			owner.netConn.SendPacket(pkg);
@@ -168,7 +168,7 @@ namespace SelteRenClient
 			myGuild = pkg.guild;
 			Console.WriteLine("guild {0},{1},{2}", myGuild.guildId, myGuild.guildName, myGuild.members.Count);
 			owner.NotifyView("OnGuildData", myGuild);
-			instance.SendSimplePkg((int)PID.C2S_GUILD_REQ_GUILDSHOP, 0);
+			instance.SendSimplePkg((int)PIDGuild.c2sGuildShop, 0);
 			return -1;
 		}
 		/// <summary>
@@ -264,28 +264,28 @@ namespace SelteRenClient
 		}
 		public void RequestCreateGuild(int guildIcon, string guildName)
 		{
-			PacketCreateGuild pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_CREATE) as PacketCreateGuild;
+			PacketCreateGuild pkg = Packet.CreateById((int)PIDGuild.c2sCreate) as PacketCreateGuild;
 			pkg.guildIcon = guildIcon;
 			pkg.guildName = guildName;
 			owner.netConn.SendPacket(pkg);
 		}
 		/// <summary>
 		/// Requests only count for vice masters and above. This relies on the rank order placing
-		/// MASTER at or above VICE_MASTER.
+		/// Master at or above Official.
 		/// </summary>
 		public bool HasRequesterToAccept()
 		{
-			if (myGuild != null && UserData.instance.guild_rank >= (int)GuildRank.VICE_MASTER && myGuild.requester.Count > 0)
+			if (myGuild != null && UserData.instance.guild_rank >= (int)GuildRank.Official && myGuild.requester.Count > 0)
 				return true;
 			return false;
 		}
 		public void RequestBuild(int buildType)
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_UPGRADE, buildType);
+			SendSimplePkg((int)PIDGuild.c2sBuild, buildType);
 		}
 		public void RequestGuildData()
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_DATA, 0);
+			SendSimplePkg((int)PIDGuild.c2sGuildData, 0);
 		}
 		/// <summary>
 		/// A serial of 0 means all requesters. The local list is cleared at once, before the server
@@ -293,7 +293,7 @@ namespace SelteRenClient
 		/// </summary>
 		public void AcceptRequester(int requesterSerial)
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_ACCPET, requesterSerial);
+			SendSimplePkg((int)PIDGuild.c2sAccept, requesterSerial);
 			if (requesterSerial == 0)
 			{
 				myGuild.requester.Clear();
@@ -306,7 +306,7 @@ namespace SelteRenClient
 		}
 		public void RefuseRequester(int requesterSerial)
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_REJECT, requesterSerial);
+			SendSimplePkg((int)PIDGuild.c2sRefuse, requesterSerial);
 			if (requesterSerial == 0)
 				myGuild.requester.Clear();
 			else
@@ -315,27 +315,27 @@ namespace SelteRenClient
 		}
 		public void QuitGuild()
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_QUIT, 0);
+			SendSimplePkg((int)PIDGuild.c2sQuit, 0);
 			myGuild = null;
 			owner.NotifyView("QuitGuild", null);
 		}
 		public void KickMember(int serial)
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_KICK, serial);
+			SendSimplePkg((int)PIDGuild.c2sKick, serial);
 			myGuild.members.Remove(serial);
 			owner.NotifyView("RefreshMembers", serial);
 		}
 		/// <summary>
-		/// Toggles the rank locally: a vice master becomes ELITE, any other non-master becomes
-		/// VICE_MASTER. The master is left unchanged and nothing is sent for them.
+		/// Toggles the rank locally: a vice master (Official) becomes Normal, any other non-master becomes
+		/// Official. The master is left unchanged and nothing is sent for them.
 		/// </summary>
 		public void RankMember(int serial)
 		{
 			GuildRank rank = (GuildRank)myGuild.members[serial].guildRank;
-			if (rank == GuildRank.MASTER)
+			if (rank == GuildRank.Master)
 				return;
-			myGuild.members[serial].guildRank = rank == GuildRank.VICE_MASTER ? (int)GuildRank.ELITE : ((int)GuildRank.VICE_MASTER);
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_PROMOTE, serial);
+			myGuild.members[serial].guildRank = rank == GuildRank.Official ? (int)GuildRank.Normal : ((int)GuildRank.Official);
+			SendSimplePkg((int)PIDGuild.c2sRank, serial);
 		}
 		/// <summary>
 		/// Only the current master can hand over. The local state swaps both ranks and the stored
@@ -344,19 +344,19 @@ namespace SelteRenClient
 		public void ChangeMaster(int serial)
 		{
 			GuildRank rank = (GuildRank)myGuild.members[serial].guildRank;
-			if (rank == GuildRank.MASTER)
+			if (rank == GuildRank.Master)
 				return;
-			if (!UserData.instance.guild_rank.Equals((int)GuildRank.MASTER))
+			if (!UserData.instance.guild_rank.Equals((int)GuildRank.Master))
 				return;
-			UserData.instance.props.SetProp("guild_rank", (int)GuildRank.ELITE, "");
-			myGuild.members[UserData.instance.serial].guildRank = (int)GuildRank.ELITE;
-			myGuild.members[serial].guildRank = (int)GuildRank.MASTER;
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_PROMOTE_MASTER, serial);
+			UserData.instance.props.SetProp("guild_rank", (int)GuildRank.Normal, "");
+			myGuild.members[UserData.instance.serial].guildRank = (int)GuildRank.Normal;
+			myGuild.members[serial].guildRank = (int)GuildRank.Master;
+			SendSimplePkg((int)PIDGuild.c2sChangeMaster, serial);
 			owner.NotifyView("RefreshMembers", null);
 		}
 		public void ModifyDesc(string str)
 		{
-			PacketString pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_MODIFY_DESC) as PacketString;
+			PacketString pkg = Packet.CreateById((int)PIDGuild.c2sModifyDesc) as PacketString;
 			pkg.str = str;
 			owner.netConn.SendPacket(pkg);
 			myGuild.desc = str;
@@ -364,7 +364,7 @@ namespace SelteRenClient
 		}
 		public void ModifyNotice(string str)
 		{
-			PacketString pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_MODIFY_NOTICE) as PacketString;
+			PacketString pkg = Packet.CreateById((int)PIDGuild.c2sModifyNotice) as PacketString;
 			pkg.str = str;
 			owner.netConn.SendPacket(pkg);
 			myGuild.notice = str;
@@ -384,7 +384,7 @@ namespace SelteRenClient
 		public void GuildShopBuy(int shopType, int idx)
 		{
 			GuildShopData gsd = myGuild.shops[shopType];
-			Packet3Int pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_BUYSHOP) as Packet3Int;
+			Packet3Int pkg = Packet.CreateById((int)PIDGuild.c2sBuy) as Packet3Int;
 			pkg.num1 = shopType;
 			pkg.num2 = idx;
 			pkg.num3 = gsd.goodsId[idx];
@@ -397,41 +397,41 @@ namespace SelteRenClient
 		}
 		public void GuildOpenMap(int mapID)
 		{
-			PacketSimple pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_COMMIT) as PacketSimple;
+			PacketSimple pkg = Packet.CreateById((int)PIDGuild.c2sOpenMap) as PacketSimple;
 			pkg.num = mapID;
 			owner.netConn.SendPacket(pkg);
 		}
 		public void PrepareGuildPVE(int mapID)
 		{
-			PacketSimple pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_COMMIT2) as PacketSimple;
+			PacketSimple pkg = Packet.CreateById((int)PIDGuild.c2sPrepareFight) as PacketSimple;
 			pkg.num = mapID;
 			owner.netConn.SendPacket(pkg);
 		}
 		public void RequestDamageList(int mapId)
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_COMMIT_INFO, mapId);
+			SendSimplePkg((int)PIDGuild.c2sStageDmgList, mapId);
 		}
 		public void RequestLootList(int mapId)
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_MAP_ITEM_RESULT, mapId);
+			SendSimplePkg((int)PIDGuild.c2sStageLootList, mapId);
 		}
 		public void RequestWaitLoot(int itemId, int curMapId)
 		{
-			Packet2Int pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_MAP_ITEM_WAIT) as Packet2Int;
+			Packet2Int pkg = Packet.CreateById((int)PIDGuild.c2sWaitItem) as Packet2Int;
 			pkg.num1 = itemId;
 			pkg.num2 = curMapId;
 			owner.netConn.SendPacket(pkg);
 		}
 		public void RequestOrz(int targetUserSerial, int orzMode)
 		{
-			Packet2Int pkg = Packet.CreateById((int)PID.C2S_GUILD_REQ_OTHER_DO) as Packet2Int;
+			Packet2Int pkg = Packet.CreateById((int)PIDGuild.c2sOrz) as Packet2Int;
 			pkg.num1 = targetUserSerial;
 			pkg.num2 = orzMode;
 			owner.netConn.SendPacket(pkg);
 		}
 		public void RequestLootLog()
 		{
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_MAP_ITEM_LOG, 0);
+			SendSimplePkg((int)PIDGuild.c2sStageLootLog, 0);
 		}
 		/// <summary>
 		/// Matches either an exact guild id or any substring of the name. With an empty key every
@@ -470,7 +470,7 @@ namespace SelteRenClient
 		{
 			if (joinOptChanged)
 			{
-				SendSimplePkg((int)PID.C2S_GUILD_REQ_SETSTATE, myGuild.requesterJoinOpt);
+				SendSimplePkg((int)PIDGuild.c2sModifyOpt, myGuild.requesterJoinOpt);
 				joinOptChanged = false;
 			}
 		}
@@ -496,14 +496,14 @@ namespace SelteRenClient
 		{
 			if (lvlimitChanged)
 			{
-				SendSimplePkg((int)PID.C2S_GUILD_REQ_SETLEVEL, myGuild.requesterLevelMin);
+				SendSimplePkg((int)PIDGuild.c2sModifyLvLimit, myGuild.requesterLevelMin);
 				lvlimitChanged = false;
 			}
 		}
 		public void ChangeIcon(int newIcon)
 		{
 			myGuild.guildIcon = newIcon;
-			SendSimplePkg((int)PID.C2S_GUILD_REQ_SET_ICON, newIcon);
+			SendSimplePkg((int)PIDGuild.c2sModifyIcon, newIcon);
 		}
 		private int OnPkgGuildInRequest(Packet pk)
 		{

@@ -276,7 +276,7 @@ namespace SelteRenClient
             }
             catch (Exception e)
             {
-                Client.ClientObject.PrintLog(e.Message);
+                mmo.Client.ClientObject.PrintLog(e.Message);
             }
         }
 

@@ -30,7 +30,7 @@ namespace SelteRenClient
             {
                 mapRoad = StaticData.homeRoad;
                 heroData = hd;
-                curBuilding = StaticData.homeRoad.GetRandomBuildingNot(BuildingId.B_SLEEP);
+                curBuilding = StaticData.homeRoad.GetRandomBuildingNot(BuildingId.Hotel);
                 curPoint = StaticData.homeRoad.buildings[curBuilding];
                 posCur = StaticData.homeRoad.GetBuildingPos(curBuilding);
                 posTarget = posCur;
@@ -40,7 +40,7 @@ namespace SelteRenClient
             }
             catch (Exception e)
             {
-                Client.ClientObject.PrintLog("CreaeHomeHero Exception: "+e.Message);
+                mmo.Client.ClientObject.PrintLog("CreaeHomeHero Exception: "+e.Message);
             }
             spd = Timer.rand.Next(50, 80);
         }

@@ -32,16 +32,16 @@ namespace SelteRenClient
         {
             gameData = owner.dataComponent as GameData;
 
-            owner.eventMgr.AddEventHandler((int)MMOEventType.MMO_Network_ConnectionLose, OnDisconnect);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_START_RESPONSE, OnPkgRTPVPFightStart);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_NODE_RESPONSE, OnPkgRTPVPFightNode);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_ABORT_RESPONSE, OnPkgRTPVPFightAbort);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_RESULT_RESPONSE, OnPkgRTPVPFightResult);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_MATCH_TARGET_RESPONSE, OnPkgRTPVPMatchTarget);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_SIGNUP_RESPONSE, OnPkgSignUpResponse);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FREE_HERO_RESPONSE, OnPkgFreeHeroes);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_MATCH_HEROES_RESPONSE, OnPkgMatchHeroes);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_RTPVP_FIGHT_RECORD, OnPkgRTPvPFightRecordList);
+            owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPFightStart, OnPkgRTPVPFightStart);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPFightNode, OnPkgRTPVPFightNode);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPFightAbort, OnPkgRTPVPFightAbort);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPFightResult, OnPkgRTPVPFightResult);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPMatchTarget, OnPkgRTPVPMatchTarget);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPMatchSignUpResponse, OnPkgSignUpResponse);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPMatchFreeHero, OnPkgFreeHeroes);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPMatchHeroes, OnPkgMatchHeroes);
+            owner.netConn.AddPacketHandler((int)PIDS2C.RTPVPFightList, OnPkgRTPvPFightRecordList);
             owner.timerMgr.AddTimer(100, OnHeartBeat);
         }
 
@@ -75,7 +75,7 @@ namespace SelteRenClient
             {
                 owner.NotifyView("RTPVPSignUpOK", null);
             }
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgFreeHeroes(Packet pk)
@@ -83,7 +83,7 @@ namespace SelteRenClient
             PacketRTPvPFreeHero fer = (PacketRTPvPFreeHero)pk;
             freeHeroId = fer.heroid;
             owner.NotifyView("ShowRTPvPPanel", null);
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgMatchHeroes(Packet pk)
@@ -96,7 +96,7 @@ namespace SelteRenClient
             defHeroes = fer.defHeroes;
 
             owner.NotifyView("ShowMatchHeroes", null);
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgRTPVPFightStart(Packet pk)
@@ -122,7 +122,7 @@ namespace SelteRenClient
             }
 
             owner.NotifyView("RTPVPFightStart", null);
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace SelteRenClient
                     fe.DeleteBuff(nd.buffId);
                 }
             }
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgRTPVPFightAbort(Packet pk)
@@ -215,14 +215,14 @@ namespace SelteRenClient
             PrintLog("OnPkgRTPVPFightAbort");
             PacketSimple fr = (PacketSimple)pk;
             owner.NotifyView("RTPVPFightAbort", null);
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgRTPVPFightResult(Packet pk)
         {
             Packet2Int fr = (Packet2Int)pk;
             owner.NotifyView("RTPVPFightResult", fr);
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgRTPVPMatchTarget(Packet pk)
@@ -231,7 +231,7 @@ namespace SelteRenClient
             // The match time limit is carried in valueOfList of the short user data.
             matchLimitTime = fr.shortdata.valueOfList;
             owner.NotifyView("OnPkgRTPVPMatchTarget", fr.shortdata);
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgRTPvPFightRecordList(Packet pk)
@@ -250,20 +250,20 @@ namespace SelteRenClient
 
             owner.NotifyView("OnRevFightRecord", null);
 
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         // 请求获取空闲武将信息
         public void GetFreeHero()
         {
-            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_FREE_HERO_REQUEST) as PacketSimple;
+            PacketSimple fr = Packet.CreateById((int)PIDC2S.RTPvPGetFreeHero) as PacketSimple;
             GameClient.instance.netConn.SendPacket(fr);
         }
 
         // 请求释放技能
         public void CastHeroSkill(int runtimeId)
         {
-            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_SELECT_SKILL_REQUEST) as PacketSimple;
+            PacketSimple fr = Packet.CreateById((int)PIDC2S.CastHeroSkill) as PacketSimple;
             fr.num = runtimeId;
             GameClient.instance.netConn.SendPacket(fr);
         }
@@ -271,21 +271,21 @@ namespace SelteRenClient
         // 报名
         public void SignUp()
         {
-            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_SIGNUP_REQUEST) as PacketSimple;
+            PacketSimple fr = Packet.CreateById((int)PIDC2S.RTPvPSignUp) as PacketSimple;
             GameClient.instance.netConn.SendPacket(fr);
         }
 
         // 取消报名
         public void Cancel()
         {
-            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_SIGNUPCANCEL_REQUEST) as PacketSimple;
+            PacketSimple fr = Packet.CreateById((int)PIDC2S.RTPvPCancel) as PacketSimple;
             GameClient.instance.netConn.SendPacket(fr);
         }
 
         // 准备
         public void Ready()
         {
-            PacketSimple fr = Packet.CreateById((int)ProtocolBasic.CM_RTPVP_READY_REQUEST) as PacketSimple;
+            PacketSimple fr = Packet.CreateById((int)PIDC2S.RTPvPReady) as PacketSimple;
             GameClient.instance.netConn.SendPacket(fr);
         }
 

@@ -15,9 +15,9 @@ namespace SelteRenClient
         {
             instance = this;
             gameData = owner.dataComponent as GameData;
-            owner.eventMgr.AddEventHandler((int)MMOEventType.MMO_Network_ConnectionLose, OnDisconnect);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_TOP_LIST_GROUP_DATA, OnPkgTopListGroup);
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_TOP_LIST_DATA_DATA, OnPkgTopListData);
+            owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
+            owner.netConn.AddPacketHandler((int)PIDS2C.TopListGroup, OnPkgTopListGroup);
+            owner.netConn.AddPacketHandler((int)PIDS2C.TopListData, OnPkgTopListData);
         }
 
         private void OnDisconnect(int eventId)
@@ -38,7 +38,7 @@ namespace SelteRenClient
             lstGroup = pg.lst;
             owner.NotifyView("TopListGroup", pg);
 
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private int OnPkgTopListData(Packet pk)
@@ -46,7 +46,7 @@ namespace SelteRenClient
             PacketTopListData ptl = (PacketTopListData)pk;
             owner.NotifyView("TopListData", ptl);
 
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetTopGroup()
         {
-            ((ClientComponent)gameData).SimpleRequest((int)ProtocolBasic.CM_TOP_LIST_GROUP_DATA, 0, 0);
+            ((ClientComponent)gameData).SimpleRequest((int)ReqId.GetTopListGroup, 0, 0);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetTopData(int type)
         {
-            ((ClientComponent)gameData).SimpleRequest((int)ProtocolBasic.CM_TOP_LIST_DATA_DATA, type, 0);
+            ((ClientComponent)gameData).SimpleRequest((int)ReqId.GetTopListData, type, 0);
         }
 
         /// <summary>

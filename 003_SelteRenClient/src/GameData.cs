@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using mmo;
 using mmo.Client;
-using Proto;
 using FenvaLia;
 namespace SelteRenClient
 {
@@ -10,7 +9,7 @@ namespace SelteRenClient
 	/// Client-side store of the player's state. It holds the server's last copy of the player,
 	/// fights, shops, auctions and activities, forwards each change to the interface through
 	/// NotifyView, and sends the player's requests. Most packet handlers do nothing until
-	/// playerData has arrived. They return RC_OK even when they ignore a packet.
+	/// playerData has arrived. They return ErrCode.OK even when they ignore a packet.
 	/// </summary>
 	public class GameData : DataComponent
 	{
@@ -32,78 +31,78 @@ namespace SelteRenClient
 			instance = this;
 			base.OnAttach();
 			owner.netConn.AddPacketPostProcess(OnPostPkgHandler);
-			owner.eventMgr.AddEventHandler((int)RES_EVENT_ID.RE_USER_LOGON_OK, OnConnect);
-			owner.eventMgr.AddEventHandler((int)MY_EVENT_ID.ME_DISCONNECT, OnDisconnect);
+			owner.eventMgr.AddEventHandler((int)ClientEventId.LoginOK, OnConnect);
+			owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
 
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_PLAYERDATA, OnPacketPlayerData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FIGHTBEGIN, OnPacketFightBegin);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FIGHTNODES, OnPacketFightNodes);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ADDHERO, OnPacketAddHero);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SUMMON_RESULT, OnPacketSummonResult);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_STAGEDATALIST, OnPkgDungeonDataList);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_STAGEDATA, OnPkgDungeonData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_STAGECOMPLETE, OnPkgStageComplete);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_GUILDSTAGECOMPLETE, OnPkgGuildStageComplete);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SWEEP_RESULT, OnPkgSweepResult);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_QUEST_DONE, OnPkgQuestDone);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MAINQUEST, OnPkgMainQuest);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_HEROCHANGE, OnPkgHeroChanged);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_REMOVEHERO, OnPkgRemoveHero);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ITEMTABLE, OnPkgItemTable);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ADDITEM, OnPkgAddItem);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ITEMDATA, OnPkgItemData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MAIL, OnPkgMail);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MSGWITHFRIEND, OnPkgMsgWithFriend);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MSG, OnPkgMsgData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_DAYCHANGED, OnPkgDayChanged);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_AUCTIONDATA, OnPkgAuctionData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SHOP_DATA, OnPkgShopData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FRIENDREQUESTLIST, OnPkgFriendRequestList);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FRIENDLIST, OnPkgFriendList);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SEARCHFRIENDRESLIST, OnPkgSearchFriendRes);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FRIENDDATA, OnPkgFriendData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_LEGION_SKILL_LIST, OnPkgLegionSkillList);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_RENAME, OnPkgRename);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FAR_DATA, OnPkgFarData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FAR_AWARD_DATA, OnPkgFarAwardData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ADVENTURE_ITEM, OnPkgAdventure);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_BOX_RESULT, OnPkgBoxResult);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_RAND_NAME, OnPkgRandName);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MAPAWARDSTATE, OnPkgMapAwardState);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MAPAWARD_BOX_RES, OnPkgMapAwardBoxRes);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SOULBOX_RES, OnPkgSoulBoxRes);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SOULBOXINFO, OnPkgSoulBoxInfo);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SETTINGPROP, OnPkgSettingProp);
+			owner.netConn.AddPacketHandler((int)PIDS2C.PlayerData, OnPacketPlayerData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.PveFightBegin, OnPacketFightBegin);
+			owner.netConn.AddPacketHandler((int)PIDS2C.PveFightNodes, OnPacketFightNodes);
+			owner.netConn.AddPacketHandler((int)PIDS2C.AddHero, OnPacketAddHero);
+			owner.netConn.AddPacketHandler((int)PIDS2C.SummonResult, OnPacketSummonResult);
+			owner.netConn.AddPacketHandler((int)PIDS2C.UserStageData, OnPkgDungeonDataList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RefreshDungeonTimes, OnPkgDungeonData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.StageComplete, OnPkgStageComplete);
+			owner.netConn.AddPacketHandler((int)PIDS2C.GuildStageComplete, OnPkgGuildStageComplete);
+			owner.netConn.AddPacketHandler((int)PIDS2C.SweepResult, OnPkgSweepResult);
+			owner.netConn.AddPacketHandler((int)PIDS2C.QuestDone, OnPkgQuestDone);
+			owner.netConn.AddPacketHandler((int)PIDS2C.MainQuestChange, OnPkgMainQuest);
+			owner.netConn.AddPacketHandler((int)PIDS2C.HeroChanged, OnPkgHeroChanged);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RemoveHero, OnPkgRemoveHero);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ItemTable, OnPkgItemTable);
+			owner.netConn.AddPacketHandler((int)PIDS2C.AddItem, OnPkgAddItem);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ItemData, OnPkgItemData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.Mail, OnPkgMail);
+			owner.netConn.AddPacketHandler((int)PIDS2C.MsgWithFriend, OnPkgMsgWithFriend);
+			owner.netConn.AddPacketHandler((int)PIDS2C.NewMsgData, OnPkgMsgData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.DayChanged, OnPkgDayChanged);
+			owner.netConn.AddPacketHandler((int)PIDS2C.AuctionData, OnPkgAuctionData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ShopData, OnPkgShopData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.FriendRequest, OnPkgFriendRequestList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.FriendList, OnPkgFriendList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.SearchFriendRes, OnPkgSearchFriendRes);
+			owner.netConn.AddPacketHandler((int)PIDS2C.NewFriend, OnPkgFriendData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.LegionSkillList, OnPkgLegionSkillList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.Rename, OnPkgRename);
+			owner.netConn.AddPacketHandler((int)PIDS2C.FarData, OnPkgFarData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.FarAwardData, OnPkgFarAwardData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.AdventureItem, OnPkgAdventure);
+			owner.netConn.AddPacketHandler((int)PIDS2C.BoxResult, OnPkgBoxResult);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RandName, OnPkgRandName);
+			owner.netConn.AddPacketHandler((int)PIDS2C.MapAwardState, OnPkgMapAwardState);
+			owner.netConn.AddPacketHandler((int)PIDS2C.MapAwardBoxRes, OnPkgMapAwardBoxRes);
+			owner.netConn.AddPacketHandler((int)PIDS2C.SoulBoxRes, OnPkgSoulBoxRes);
+			owner.netConn.AddPacketHandler((int)PIDS2C.SoulBoxInfo, OnPkgSoulBoxInfo);
+			owner.netConn.AddPacketHandler((int)PIDS2C.SettingProp, OnPkgSettingProp);
 
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_CHARGE_GIFT, OnPkgActivityChargeGift);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_CONSUME_GIFT, OnPkgActivityConsumeGift);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_EXCHANGE, OnPkgActivityExchange);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_FIRSTCHARGE_GIFT, OnPkgActivityFirstChargeGift);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_GROWPLAN, OnPkgActivityGrowPlan);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_VIP_GIFT, OnPkgActivityVipGift);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITYDATA, OnPkgActivityData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACTIVITY_ONLINE_GIFT, OnPkgActivityOnlineGift);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_WORLDBOSS, OnPkgWorldBoss);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_FIGHTRESULT_WORLDBOSS, OnPkgFightResultWorldBoss);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityChargeGift, OnPkgActivityChargeGift);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityConsumeGift, OnPkgActivityConsumeGift);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityExchange, OnPkgActivityExchange);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityFirstChargeGift, OnPkgActivityFirstChargeGift);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityGrowPlan, OnPkgActivityGrowPlan);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityVipGift, OnPkgActivityVipGift);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityData, OnPkgActivityData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActivityOnlineGift, OnPkgActivityOnlineGift);
+			owner.netConn.AddPacketHandler((int)PIDS2C.WorldBoss, OnPkgWorldBoss);
+			owner.netConn.AddPacketHandler((int)PIDS2C.FightResultWorldBoss, OnPkgFightResultWorldBoss);
 
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MISSION_UPDATE, OnPkgMissionUpdate);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_MISSION_RESULT, OnPkgMissionResult);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_NEW_MISSION, OnPkgNewMission);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_COMMON_VALUE, OnPkgCommonValue);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_IOS_CHARGE_DONE, OnPkgIosChargeDone);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_INVITEE_LIST, OnPkgInviteeList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.Mission, OnPkgMissionUpdate);
+			owner.netConn.AddPacketHandler((int)PIDS2C.MissionResult, OnPkgMissionResult);
+			owner.netConn.AddPacketHandler((int)PIDS2C.NewMission, OnPkgNewMission);
+			owner.netConn.AddPacketHandler((int)PIDS2C.CommonValueChange, OnPkgCommonValue);
+			owner.netConn.AddPacketHandler((int)PIDS2C.IosChargeDone, OnPkgIosChargeDone);
+			owner.netConn.AddPacketHandler((int)PIDS2C.InviteeList, OnPkgInviteeList);
 
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_TREASURE_DISCDATA, OnPkgTreasureDiscData);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_TREASURE_RESULT, OnPkgTreasureResult);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_TREASURE_LOGLIST, OnPkgTreasureLogList);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_GET_ONLINE_GIFT, OnPkgGetOnlineGift);
+			owner.netConn.AddPacketHandler((int)PIDS2C.TreasureDiscData, OnPkgTreasureDiscData);
+			owner.netConn.AddPacketHandler((int)PIDS2C.TreasureResult, OnPkgTreasureResult);
+			owner.netConn.AddPacketHandler((int)PIDS2C.TreasureLogList, OnPkgTreasureLogList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.GetOnlineGift, OnPkgGetOnlineGift);
 
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_NOTIFY_ITEMS, OnPkgNotifyItems);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SCROLLTIPS, OnPkgScrollTips);
+			owner.netConn.AddPacketHandler((int)PIDS2C.NotifyItemsPanel, OnPkgNotifyItems);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ScrollTips, OnPkgScrollTips);
 
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACT_CONTINUSLOGIN, OnPkgActContinusLogin);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_ACT_SPECCHARGE, OnPkgActSpecCharge);
-			owner.netConn.AddPacketHandler((int)PID_S2C.SC_SPECCONSUME, OnPkgSpecConsume);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActContinusLogin, OnPkgActContinusLogin);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActSpecCharge, OnPkgActSpecCharge);
+			owner.netConn.AddPacketHandler((int)PIDS2C.ActSpecConsume, OnPkgSpecConsume);
 
 			// Runs OnSecond every 1000 ms for the life of the component.
 			owner.timerMgr.AddTimer(1000, OnSecond);
@@ -112,19 +111,19 @@ namespace SelteRenClient
 		{
 			PacketActivityContinusLogin resp = pk as PacketActivityContinusLogin;
 			ActivityContinusLogin.current = resp.activity;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgActSpecCharge(Packet pk)
 		{
 			PacketActivitySpecCharge resp = pk as PacketActivitySpecCharge;
 			ActivitySpecCharge.current = resp.activity;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgSpecConsume(Packet pk)
 		{
 			PacketActivitySpecConsume resp = pk as PacketActivitySpecConsume;
 			ActivitySpecConsume.current = resp.activity;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 	
 
@@ -132,29 +131,29 @@ namespace SelteRenClient
 		int OnPkgScrollTips(Packet pk)
 		{
 			// Tips that arrive before the player data are dropped, not queued.
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketResult resp = pk as PacketResult;
 			listScrollTips.Add(resp.resMsg);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgInviteeList(Packet pk)
 		{
 			if (playerData == null)
 			{
-				return (int)RET_CODE.RC_OK;
+				return (int)ErrCode.OK;
 			}
 			PacketInviteeList resp = pk as PacketInviteeList;
 			playerData.listInvitee = resp.list;
 			owner.NotifyView("OnInviteeList", resp.list);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgIosChargeDone(Packet pk)
 		{
 			PacketResult resp = pk as PacketResult;
 			owner.NotifyView("OnIosChargeDone", resp.resMsg);
 			PrintLog("OnIosChargeDone " + resp.resMsg);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		void OnConnect(int eventId)
@@ -211,22 +210,22 @@ namespace SelteRenClient
 
 			PrintLog("HeroCount" + playerData.roles.Count);
 
-			this.SendSimplePkg((int)PID_C2S.CS_GETWORLDBOSS, 0);
+			this.SendSimplePkg((int)PIDC2S.LoadWorldBoss, 0);
 
 			// Records the time of this request so RefreshActivity does not ask again within 3
 			// minutes.
 			dtLastRefreshActivity = DateTime.Now;
-			this.SendSimplePkg((int)PID_C2S.CS_GET_ACTIVITYDATA, 0);
-			this.SendSimplePkg((int)PID_C2S.CS_GET_SETTINGPROP, 0);
+			this.SendSimplePkg((int)PIDC2S.LoadActivity, 0);
+			this.SendSimplePkg((int)PIDC2S.GetSettingProp, 0);
 
 			playerData.CalcQuestThreadDone();
 			// Throws if questList has no key 1, because the indexer is used without a check.
 			PrintLog("Type1Quest" + playerData.questList[1].Count);
 
 			OnUserDataOK();
-			this.SimpleRequest((int)PID_C2S.CS_REQ_MAPAWARDSTATE, 0, 0);
-			this.SendSimplePkg((int)PID_C2S.CS_GET_MISSIONDATA, 0);
-			return (int)RET_CODE.RC_OK;
+			this.SimpleRequest((int)ReqId.GetMapAwardState, 0, 0);
+			this.SendSimplePkg((int)PIDC2S.GetMissionData, 0);
+			return (int)ErrCode.OK;
 		}
 
 		int OnPacketFightBegin(Packet pk)
@@ -234,7 +233,7 @@ namespace SelteRenClient
 			PacketFightBegin req = pk as PacketFightBegin;
 			curStageId = req.stageId;
 			owner.NotifyView("OnFightBegin", curStageId);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		void OnFightData(FightData fd)
 		{
@@ -244,18 +243,18 @@ namespace SelteRenClient
 			// Team composition must be current before the attack and defence sides are created
 			// from it.
 			playerData.CalcHeroTeam();
-			if (fd.type == FightType.FT_ALONE)
+			if (fd.type == FightType.PVE)
 			{
 				int fightStageId = curStageId;
 				fd.InitPVEFight(fightStageId, playerData);
 				fd.CreateAtkAndDef();
 			}
-			else if (fd.type == FightType.FT_FAR)
+			else if (fd.type == FightType.FAR)
 			{
 				fd.InitFarFight(curStageId, playerData);
 				fd.CreateAtkAndDef();
 			}
-			else if (fd.type == FightType.FT_GUILD)
+			else if (fd.type == FightType.GUILD)
 			{
 				int mapId = StageInfo.table[curStageId].mapId;
 				if (ClientGuildComponent.instance.myGuild == null)
@@ -268,18 +267,18 @@ namespace SelteRenClient
 				fd.InitGuildPveFight(curStageId, playerData, (byte)staData.fightStep, staData.monsterHP);
 				fd.CreateAtkAndDef();
 			}
-			else if (fd.type == FightType.FT_WORLDBOSS)
+			else if (fd.type == FightType.WORLDBOSS)
 			{
 				// InitPVEFight is shared with normal stages. The type is set back afterwards so
 				// that the fight still counts as a world boss fight.
 				fd.InitPVEFight(curStageId, playerData);
-				fd.type = FightType.FT_WORLDBOSS;
+				fd.type = FightType.WORLDBOSS;
 				fd.CreateAtkAndDef();
 			}
 		}
 		int OnPacketFightNodes(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketFightData resp = pk as PacketFightData;
 			// The fight is stored before it is initialised, so the view receives the same object
 			// that OnFightData filled in.
@@ -287,7 +286,7 @@ namespace SelteRenClient
 
 			this.OnFightData(curFightData);
 			owner.NotifyView("OnFightData", curFightData);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public void RequestPveFight(int mapId)
@@ -296,18 +295,18 @@ namespace SelteRenClient
 			// back. The previous fight is dropped at once.
 			curStageId = mapId;
 			curFightData = null;
-			PacketReqPVEFight req = Packet.CreateById((int)PID_C2S.CS_REQ_PVEFIGHT) as PacketReqPVEFight;
+			PacketReqPVEFight req = Packet.CreateById((int)PIDC2S.RequestPveFight) as PacketReqPVEFight;
 			req.mapId = mapId;
 			GameClient.instance.netConn.SendPacket(req);
 		}
 		public void OpenHomeRandBox()
 		{
-			PacketSimple req = Packet.CreateById((int)PID_C2S.CS_OPEN_HOME_RANDBOX) as PacketSimple;
+			PacketSimple req = Packet.CreateById((int)PIDC2S.OpenHomeRandBox) as PacketSimple;
 			GameClient.instance.netConn.SendPacket(req);
 		}
 		public void RequestSummon(int nMode, int count)
 		{
-			Packet2Int req = Packet.CreateById((int)PID_C2S.CS_SUMMON) as Packet2Int;
+			Packet2Int req = Packet.CreateById((int)PIDC2S.RequestSummon) as Packet2Int;
 			req.num1 = nMode;
 			req.num2 = count;
 			GameClient.instance.netConn.SendPacket(req);
@@ -315,15 +314,15 @@ namespace SelteRenClient
 
 		int OnPacketAddHero(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketHeroData resp = pk as PacketHeroData;
 			playerData.AddHero(resp.heroData);
 			owner.NotifyView("AddHero", resp.heroData);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgHeroChanged(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketHeroData resp = pk as PacketHeroData;
 			if (playerData.roles.ContainsKey(resp.heroData.heroId))
 			{
@@ -341,48 +340,48 @@ namespace SelteRenClient
 			}
 			playerData.HeroChanged(resp.heroData);
 			owner.NotifyView("HeroChanged", resp.heroData);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgRemoveHero(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketSimple resp = pk as PacketSimple;
 			// The indexer throws if the serial is not known locally.
 			HeroData heroData = playerData.roles[resp.num];
 			playerData.roles.Remove(heroData.heroId);
 			owner.NotifyView("RemoveHero", resp.num);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgItemTable(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketItemTable resp = pk as PacketItemTable;
 			playerData.items = resp.items;
 			owner.NotifyView("ItemsReceived", null);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgAddItem(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketItemData req = pk as PacketItemData;
 			playerData.AddItem(req.item.itemId, req.item.count);
 			owner.NotifyView("OnAddItem", req);
 			// notify item change;
 			owner.NotifyView("OnItemChanged", playerData.items[req.item.itemId]);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgItemData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketItemData req = pk as PacketItemData;
 			playerData.ItemChanged(req.item);
 			owner.NotifyView("OnItemChanged", playerData.items[req.item.itemId]);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void GMSendCommand(string command)
 		{
-			PacketResult req = Packet.CreateById((int)PID_C2S.CS_GM) as PacketResult;
+			PacketResult req = Packet.CreateById((int)PIDC2S.GMCommand) as PacketResult;
 			req.resMsg = command;
 			GameClient.instance.netConn.SendPacket(req);
 		}
@@ -413,7 +412,7 @@ namespace SelteRenClient
 		}
 		public void PveDone(int dungeon, FightData fd)
 		{
-			PacketPVEDone req = Packet.CreateById((int)PID_C2S.CS_PVEFIGHT_DONE) as PacketPVEDone;
+			PacketPVEDone req = Packet.CreateById((int)PIDC2S.PveDone) as PacketPVEDone;
 			req.skillList = fd.listLegionSkill;
 			req.gemSkillList = fd.listGemSkill;
 			req.heroSkillList = fd.listHeroSkill;
@@ -424,26 +423,26 @@ namespace SelteRenClient
 		}
 		public void RequestRob()
 		{
-			PacketSimple req = Packet.CreateById((int)PID_C2S.CS_GET_RANDUSER) as PacketSimple;
+			PacketSimple req = Packet.CreateById((int)PIDC2S.RequestRob) as PacketSimple;
 			GameClient.instance.netConn.SendPacket(req);
 		}
 		public void RobDone(int result)
 		{
-			PacketSimple req = Packet.CreateById((int)PID_C2S.CS_UPLOAD_ROBRESULT) as PacketSimple;
+			PacketSimple req = Packet.CreateById((int)PIDC2S.RobDone) as PacketSimple;
 			req.num = result;
 			GameClient.instance.netConn.SendPacket(req);
 		}
 
 		int OnPkgDungeonDataList(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketStageDataList resp = pk as PacketStageDataList;
 			playerData.stages = resp.stages;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgDungeonData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			Console.WriteLine("OnPkgDungeonData");
 			PacketStageData req = pk as PacketStageData;
 			if (playerData.stages.ContainsKey(req.stage.stageId))
@@ -463,31 +462,31 @@ namespace SelteRenClient
 			}
 			owner.NotifyView("OnStageData", req.stage);
 
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgStageComplete(Packet pk)
 		{
 			PacketStageComplete req = pk as PacketStageComplete;
 			owner.NotifyView("OnRevStageComplete", req);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgGuildStageComplete(Packet pk)
 		{
 			PacketGuildStageComplete req = pk as PacketGuildStageComplete;
 			owner.NotifyView("OnRevGuildStageComplete", req);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgSweepResult(Packet pk)
 		{
 			PacketSweepResult req = pk as PacketSweepResult;
 			owner.NotifyView("OnRevSweepResult", req);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public void ExpandHeroLimit()
 		{
-			PacketSimple req = Packet.CreateById((int)PID_C2S.CS_EXPANDHEROLIMIT) as PacketSimple;
+			PacketSimple req = Packet.CreateById((int)PIDC2S.ExpandHeroLimit) as PacketSimple;
 			owner.netConn.SendPacket(req);
 			Console.WriteLine("RequestExpandHeroLimit");
 		}
@@ -545,7 +544,7 @@ namespace SelteRenClient
 		}
 		public void GetQuestReward(int questId)
 		{
-			PacketSimple req = Packet.CreateById((int)PID_C2S.CS_GET_QUEST_REWARD) as PacketSimple;
+			PacketSimple req = Packet.CreateById((int)PIDC2S.GetQuestReward) as PacketSimple;
 			req.num = questId;
 			owner.netConn.SendPacket(req);
 		}
@@ -592,7 +591,7 @@ namespace SelteRenClient
 			playerData.SetHeroPos(heroSerial, teamIdx, posIdx);
 			if (hd.tempHero)
 			{
-				Packet3Int req = (Packet3Int)Packet.CreateById((int)PID_C2S.CS_SETTEMPHEROPOS);
+				Packet3Int req = (Packet3Int)Packet.CreateById((int)PIDC2S.SetTempHeroPos);
 				req.num1 = heroSerial;
 				req.num2 = teamIdx;
 				req.num3 = posIdx;
@@ -600,7 +599,7 @@ namespace SelteRenClient
 			}
 			else
 			{
-				Packet3Int req = (Packet3Int)Packet.CreateById((int)PID_C2S.CS_SETHEROPOS);
+				Packet3Int req = (Packet3Int)Packet.CreateById((int)PIDC2S.SetHeroPos);
 				req.num1 = heroSerial;
 				req.num2 = teamIdx;
 				req.num3 = posIdx;
@@ -610,46 +609,46 @@ namespace SelteRenClient
 		public void SetLeader(int heroSerial, int teamIdx)
 		{
 			// Only the hero serial is filled in. teamIdx is not sent.
-			Packet2Int req = Packet.CreateById((int)PID_C2S.CS_SETLEADER) as Packet2Int;
+			Packet2Int req = Packet.CreateById((int)PIDC2S.SetLeader) as Packet2Int;
 			req.num1 = heroSerial;
 			owner.netConn.SendPacket(req);
 		}
 
 		int OnPkgMainQuest(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketSimple resp = pk as PacketSimple;
 			FenvaLia.UserData.instance.cur_quest = resp.num;
 			owner.NotifyView("OnMainQuest", null);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgQuestDone(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketSimple resp = pk as PacketSimple;
 			// Dictionary.Add throws if the same quest id is reported done twice.
 			playerData.questDone.Add(resp.num, DateTime.Now);
 			playerData.OnQuestDone(resp.num);
 			owner.NotifyView("OnQuestDone", resp.num);
 			owner.NotifyView("OnQuestChanged", null);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgMapAwardBoxRes(Packet pk)
 		{
 			PacketItemList resp = pk as PacketItemList;
 			owner.NotifyView("OnMapAwardBoxRes", resp.items);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void GetMapAward(int mapId, int starLevel)
 		{
-			Packet2Int req = Packet.CreateById((int)PID_C2S.CS_GET_MAPAWARD) as Packet2Int;
+			Packet2Int req = Packet.CreateById((int)PIDC2S.GetMapAward) as Packet2Int;
 			req.num1 = mapId;
 			req.num2 = starLevel;
 			owner.netConn.SendPacket(req);
 		}
 		int OnPkgMapAwardState(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			Packet2Int resp = pk as Packet2Int;
 			MapAwardState state = new MapAwardState();
 			// Starts from the existing state for this map if there is one, so boxes opened earlier
@@ -658,11 +657,11 @@ namespace SelteRenClient
 			state.boxState[resp.num2] = 1;
 			playerData.mapAwardState[resp.num1] = state;
 			owner.NotifyView("OnMapAwardState", resp);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgFarData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketFarData resp = pk as PacketFarData;
 			playerData.farData.noCoin = resp.ufd.noCoin;
 			playerData.farData.energe = resp.ufd.energe;
@@ -680,19 +679,19 @@ namespace SelteRenClient
 				playerData.farData.InitMonsters();
 			}
 			owner.NotifyView("FarDataChanged", playerData.farData);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgFarAwardData(Packet pk)
 		{
 			PacketFarAward resp = pk as PacketFarAward;
 			owner.NotifyView("OnFarAwardData", resp);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void SendMsgTo(int receiverSerial, string content)
 		{
 			FriendData fd = playerData.GetFriend(receiverSerial);
 			if (fd == null) return;
-			PacketMsgData req = Packet.CreateById((int)PID_C2S.CS_MSG) as PacketMsgData;
+			PacketMsgData req = Packet.CreateById((int)PIDC2S.SendMsg) as PacketMsgData;
 			req.md = new MsgData();
 			req.md.sender = playerData.name;
 			req.md.sender_serial = playerData.serial;
@@ -704,7 +703,7 @@ namespace SelteRenClient
 		}
 		int OnPkgMsgWithFriend(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketMsgWithFriend resp = pk as PacketMsgWithFriend;
 			foreach (MsgData m in resp.listMsg)
 			{
@@ -712,29 +711,29 @@ namespace SelteRenClient
 			}
 			owner.NotifyView("OnMsgWithFriend", null);
 
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgMsgData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketMsgData resp = pk as PacketMsgData;
 			playerData.msgs.Add(resp.md);
 			owner.NotifyView("OnMsgData", resp.md);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void SendMail(MailData mail)
 		{
-			PacketMail req = Packet.CreateById((int)PID_C2S.CS_MAIL) as PacketMail;
+			PacketMail req = Packet.CreateById((int)PIDC2S.SendMail) as PacketMail;
 			req.mail = mail;
 			owner.netConn.SendPacket(req);
 		}
 		int OnPkgMail(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketMail resp = pk as PacketMail;
 			playerData.mails.Add(resp.mail);
 			owner.NotifyView("GetAMail", resp.mail);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void GetMailAttachment(MailData mail)
 		{
@@ -744,7 +743,7 @@ namespace SelteRenClient
 			{
 				playerData.mails.Remove(mail);
 				owner.NotifyView("OnMailChanged", null);
-				SendPkg3Int((int)PID_C2S.CS_USEMAIL, mail.sender_serial, mail.send_time, mail.mail_id);
+				SendPkg3Int((int)PIDC2S.GetMailAttachment, mail.sender_serial, mail.send_time, mail.mail_id);
 			}
 			else
 			{
@@ -752,7 +751,7 @@ namespace SelteRenClient
 				{
 					mail.state = 1;
 					owner.NotifyView("OnMailChanged", null);
-					SendPkg3Int((int)PID_C2S.CS_USEMAIL, mail.sender_serial, mail.send_time, mail.mail_id);
+					SendPkg3Int((int)PIDC2S.GetMailAttachment, mail.sender_serial, mail.send_time, mail.mail_id);
 				}
 			}
 		}
@@ -761,15 +760,15 @@ namespace SelteRenClient
 			if (playerData == null) return;
 			playerData.mails.Remove(mail);
 			// Mail is identified to the server by the sender serial together with the send time.
-			Request2Int(PIDC2S.CS_DELMAIL, mail.sender_serial, mail.send_time);
+			Request2Int(PIDC2S.DelMail, mail.sender_serial, mail.send_time);
 		}
 		public void RequestGetLoginReward()
 		{
-			Request1Int(PIDC2S.CS_GETLOGREWARD, 0);
+			Request1Int(PIDC2S.GetTotalLoginReward, 0);
 		}
 		public void RequestCheckIn(int checkInType)
 		{
-			SendSimplePkg((int)PID_C2S.CS_CHECKIN, checkInType);
+			SendSimplePkg((int)PIDC2S.CheckIn, checkInType);
 		}
 		public override void OnMonthChanged()
 		{
@@ -779,7 +778,7 @@ namespace SelteRenClient
 		}
 		int OnPkgDayChanged(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketSimple req = pk as PacketSimple;
 			if (req.num == 1)//新的月份的第一天；
 			{
@@ -798,7 +797,7 @@ namespace SelteRenClient
 				stg.resetTimes = 0;
 			}
 			owner.NotifyView("DayChanged", req.num);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public void RequestAuctionData()
@@ -806,7 +805,7 @@ namespace SelteRenClient
 			// The list is cleared first. Auction entries then arrive one per packet, and each one
 			// is upserted by auctionID in OnPkgAuctionData.
 			auction.Clear();
-			this.SimpleRequest((int)PID_C2S.CS_GETAUCTIONDATA, 0, 0);
+			this.SimpleRequest((int)ReqId.AuctionList, 0, 0);
 		}
 		int OnPkgAuctionData(Packet pk)
 		{
@@ -822,64 +821,64 @@ namespace SelteRenClient
 				auction.Add(aid.auctionID, aid);
 			}
 			owner.NotifyView("AuctionData", aid);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgShopData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketShopData resp = pk as PacketShopData;
 			playerData.shops[resp.shop.shopId] = resp.shop;
 			PrintLog(string.Format("ShopData {0},{1},{2},{3}", resp.shop.shopId, resp.shop.refreshTime, System.DateTime.Now, resp.shop.items.Count));
 			owner.NotifyView("ShopChanged", resp.shop);
 			// The goblin popup shows only if the shop was refreshed within the last 10 seconds. An
 			// older refresh time in a login snapshot shows nothing.
-			if (resp.shop.shopId == (int)ShopType.ST_GOBLIN && resp.shop.refreshTime > mmo.Timer.TimestampNow() - 10)
+			if (resp.shop.shopId == (int)ShopType.Goblin && resp.shop.refreshTime > mmo.Timer.TimestampNow() - 10)
 			{
 				owner.NotifyView("OnGoblinShow", null);		// 防止新玩家有擦边金块；
 			}
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgFriendRequestList(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketFriendDataList req = pk as PacketFriendDataList;
 			playerData.friendRequest = req.friends;
 			PrintLog(string.Format("FriendRequestList {0},{1}", req.friends.Count, System.DateTime.Now));
 			owner.NotifyView("FriendRequest", req.friends);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgSearchFriendRes(Packet pk)
 		{
 			PacketFriendDataList req = pk as PacketFriendDataList;
 			PrintLog(string.Format("SearchFriendResList {0},{1}", req.friends.Count, System.DateTime.Now));
 			owner.NotifyView("OnSearchFriendRes", req.friends);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgFriendData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketFriendData req = pk as PacketFriendData;
 			playerData.friends.Add(req.friend);
 			owner.NotifyView("OnFriendData", req.friend);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgFriendList(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketFriendDataList req = pk as PacketFriendDataList;
 			playerData.friends = req.friends;
 			PrintLog(string.Format("FriendList {0},{1}", req.friends.Count, System.DateTime.Now));
 			playerData.CalcQuestListFinished();
 			owner.NotifyView("FriendList", req.friends);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		void RespAddFriend(int requesterSerial, int respType)
 		{
 			if (playerData == null) return;
-			this.SimpleRequest((int)PID_C2S.CS_RESP_ADDFRIEND, requesterSerial, respType);
+			this.SimpleRequest((int)ReqId.ResponseAddFriend, requesterSerial, respType);
 
 			// The request goes to the server first. Then only the first matching local entry is
 			// removed.
@@ -906,7 +905,7 @@ namespace SelteRenClient
 		public void RemoveFriend(int requesterSerial)
 		{
 			if (playerData == null) return;
-			this.SimpleRequest((int)PID_C2S.CS_REMOVE_FRIEND, requesterSerial, 0);
+			this.SimpleRequest((int)ReqId.RemoveFriend, requesterSerial, 0);
 
 			for (int i = 0; i < playerData.friends.Count; i++)
 			{
@@ -924,7 +923,7 @@ namespace SelteRenClient
 			if (playerData == null) return;
 			FriendData fd = playerData.GetFriend(friendSerial);
 			if (fd == null) return;
-			this.SimpleRequest((int)PID_C2S.CS_SEND_FRIEND_STREGTH, friendSerial, 0);
+			this.SimpleRequest((int)ReqId.SendStr, friendSerial, 0);
 			// Timestamps and counters are updated locally, without waiting for the server to
 			// confirm.
 			fd.send_str_time = mmo.Timer.TimestampNow();
@@ -936,7 +935,7 @@ namespace SelteRenClient
 			if (playerData == null) return;
 			FriendData fd = playerData.GetFriend(friendSerial);
 			if (fd == null) return;
-			this.SimpleRequest((int)PID_C2S.CS_GET_FRIEND_STREGTH, friendSerial, single);
+			this.SimpleRequest((int)ReqId.GetStr, friendSerial, single);
 			fd.get_str_time = mmo.Timer.TimestampNow();
 			playerData.today.recv_str_times++;
 			// Collected strength is set to 0 locally.
@@ -946,7 +945,7 @@ namespace SelteRenClient
 
 		public void GetCodeGift(string strCode, string platform)
 		{
-			PacketGiftCode req = Packet.CreateById((int)PID_C2S.CS_CODEGIFT) as PacketGiftCode;
+			PacketGiftCode req = Packet.CreateById((int)PIDC2S.GetGiftByCode) as PacketGiftCode;
 			req.code = strCode;
 			req.platform = platform;
 			owner.netConn.SendPacket(req);
@@ -954,7 +953,7 @@ namespace SelteRenClient
 
 		public void RequestIosCharge(int chargeId, string transactionId, string receipt)
 		{
-			PacketIosCharge req = Packet.CreateById((int)PID_C2S.CS_IOSCHARGE) as PacketIosCharge;
+			PacketIosCharge req = Packet.CreateById((int)PIDC2S.IosCharge) as PacketIosCharge;
 			req.purchaseInfo = new IapPurchaseInfo();
 			req.purchaseInfo.transactionId = transactionId;
 			req.purchaseInfo.productId = chargeId.ToString();
@@ -963,7 +962,7 @@ namespace SelteRenClient
 		}
 		public void BuyShopItem(ShopData shop, int itemIdx)
 		{
-			PacketBuyShopItem req = Packet.CreateById((int)PID_C2S.CS_BUY_SHOP_ITEM) as PacketBuyShopItem;
+			PacketBuyShopItem req = Packet.CreateById((int)PIDC2S.BuyShopItem) as PacketBuyShopItem;
 			req.shopId = shop.shopId;
 			req.refreshTime = shop.refreshTime;
 			req.itemIdx = itemIdx;
@@ -972,33 +971,33 @@ namespace SelteRenClient
 
 		int OnPkgLegionSkillList(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketLegionSkillList req = pk as PacketLegionSkillList;
 			playerData.legionSkillUsed = req.legionSkillUsed;
 			playerData.legionTechDic = req.legionTech;
 			owner.NotifyView("OnLegionSkillList", null);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public void RequestRename(string newName)
 		{
-			PacketResult req = Packet.CreateById((int)PID_C2S.CS_RENAME) as PacketResult;
+			PacketResult req = Packet.CreateById((int)PIDC2S.Rename) as PacketResult;
 			req.resMsg = newName;
 			owner.netConn.SendPacket(req);
 		}
 
 		int OnPkgRename(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketResult resp = pk as PacketResult;
 			playerData.name = resp.resMsg;
 			owner.NotifyView("Rename", playerData.name);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public void RequestStarUpEquipment(int heroId, int slot, int matItem, int useGem)
 		{
-			PacketStarUpEquipment req = Packet.CreateById((int)PID_C2S.CS_STARUPEQUIPMENT) as PacketStarUpEquipment;
+			PacketStarUpEquipment req = Packet.CreateById((int)PIDC2S.StarUpEquipment) as PacketStarUpEquipment;
 			req.heroId = heroId;
 			req.slot = slot;
 			req.useMatItem = matItem;
@@ -1010,7 +1009,7 @@ namespace SelteRenClient
 		{
 			if (playerData == null) return;
 			UserData.instance.signature = newSign;
-			PacketString req = Packet.CreateById((int)PID_C2S.CS_SETSIGN) as PacketString;
+			PacketString req = Packet.CreateById((int)PIDC2S.SetSignature) as PacketString;
 			req.str = newSign;
 			owner.netConn.SendPacket(req);
 			owner.NotifyView("SignatureChanged", null);
@@ -1025,26 +1024,26 @@ namespace SelteRenClient
 			adventureItem = data.item;
 			adventurePrice = data.price;
 			owner.NotifyView("OnAdventureItem", null);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPacketSummonResult(Packet pk)
 		{
 			PacketSummonResult data = pk as PacketSummonResult;
 			owner.NotifyView("OnSummonResult", data);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgBoxResult(Packet pk)
 		{
 			PacketItemList resp = pk as PacketItemList;
 			owner.NotifyView("OnBoxResult", resp);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgRandName(Packet pk)
 		{
 			PacketString resp = pk as PacketString;
 			owner.NotifyView("OnRandName", resp.str);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public List<int> soulBoxHero;
@@ -1054,20 +1053,20 @@ namespace SelteRenClient
 			PacketIntList resp = pk as PacketIntList;
 			soulBoxHero = resp.listInt;
 			owner.NotifyView("OnSoulBoxInfo", soulBoxHero);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgSoulBoxRes(Packet pk)
 		{
 			PacketItemList resp = pk as PacketItemList;
 			owner.NotifyView("OnSoulBoxRes", resp.items);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgSettingProp(Packet pk)
 		{
 			PacketPropMgr resp = pk as PacketPropMgr;
 			propSetting = resp.propMgr;
 			owner.NotifyView("OnSettingProp", propSetting);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		#region 活动
 		public override void OnHourChanged()
@@ -1097,7 +1096,7 @@ namespace SelteRenClient
 			{
 				ResetActivity();
 				dtLastRefreshActivity = DateTime.Now;
-				SendSimplePkg((int)PID_C2S.CS_GET_ACTIVITYDATA, 0);
+				SendSimplePkg((int)PIDC2S.LoadActivity, 0);
 			}
 			else
 			{
@@ -1107,7 +1106,7 @@ namespace SelteRenClient
 		public override void OnPkgResp(PkgResponse pr)
 		{
 			base.OnPkgResp(pr);
-			if (pr.reqPacketId == (int)PID_C2S.CS_GET_ACTIVITYDATA)
+			if (pr.reqPacketId == (int)PIDC2S.LoadActivity)
 			{
 				// The view is notified only once the server has answered the data request, so all
 				// activity packets sent before the response are already stored.
@@ -1121,7 +1120,7 @@ namespace SelteRenClient
 			PacketItemList resp = pk as PacketItemList;
 			// 此限时礼包活动底层直接将配置传递过来，界面和Logic中直接刷新；
 			ActivityFirstChargeGift.items = resp.items;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgActivityChargeGift(Packet pk)
@@ -1129,19 +1128,19 @@ namespace SelteRenClient
 			PacketActivityChargeGift resp = pk as PacketActivityChargeGift;
 			// 此限时礼包活动底层直接将配置传递过来，界面和Logic中直接刷新；
 			ActivityChargeGift.current = resp.activity;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgActivityConsumeGift(Packet pk)
 		{
 			PacketActivityConsumeGift resp = pk as PacketActivityConsumeGift;
 			ActivityConsumeGift.current = resp.activity;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgActivityExchange(Packet pk)
 		{
 			PacketActivityExchange resp = pk as PacketActivityExchange;
 			ActivityExchange.current = resp.activity;
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgActivityGrowPlan(Packet pk)
 		{
@@ -1156,7 +1155,7 @@ namespace SelteRenClient
 				gi.gems = resp.listInt[i * 2 + 1];
 				GrowPlanInfo.table.Add(gi);
 			}
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgActivityVipGift(Packet pk)
@@ -1164,7 +1163,7 @@ namespace SelteRenClient
 			PacketActivityVipGift resp = pk as PacketActivityVipGift;
 			ActivityVipGift.current = resp.activity;
 			Packet.LogError("ActivityVipGift.current={0}", ActivityVipGift.current);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgActivityOnlineGift(Packet pk)
 		{
@@ -1172,18 +1171,18 @@ namespace SelteRenClient
 			ActivityOnlineGift.current = resp.activity;
 			Packet.LogError("ActivityOnlineGift.current={0}", ActivityOnlineGift.current);
 			owner.NotifyView("OnActivityOnlineGift", ActivityOnlineGift.current);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void GetActivityConsumeGift(int idx, int score)
 		{
-			Packet2Int req = Packet.CreateById((int)PID_C2S.CS_GET_ACTIVITY_CONSUME_GIFT) as Packet2Int;
+			Packet2Int req = Packet.CreateById((int)PIDC2S.GetActivityConsumeGift) as Packet2Int;
 			req.num1 = idx;
 			req.num2 = score;
 			owner.netConn.SendPacket(req);
 		}
 		public void GetActivityExchangeGift(int idx, int giftId)
 		{
-			Packet2Int req = Packet.CreateById((int)PID_C2S.CS_GET_ACTIVITY_EXCHANGE_GIFT) as Packet2Int;
+			Packet2Int req = Packet.CreateById((int)PIDC2S.GetActivityExchangeGift) as Packet2Int;
 			req.num1 = idx;
 			req.num2 = giftId;
 			owner.netConn.SendPacket(req);
@@ -1194,7 +1193,7 @@ namespace SelteRenClient
 			PacketActivityData data = pk as PacketActivityData;
 			activityData = data.data;
 			owner.NotifyView("OnActivityData", activityData);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		#endregion
 
@@ -1210,52 +1209,52 @@ namespace SelteRenClient
 			WorldBoss.current.myDmgMax = data.myDmgMax;
 			WorldBoss.current.myDmgTotal = data.myDmgTotal;
 			owner.NotifyView("OnWorldBossData", null);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgFightResultWorldBoss(Packet pk)
 		{
 			PacketFightResultWorldBoss data = pk as PacketFightResultWorldBoss;
 			owner.NotifyView("OnFightResultWorldBoss", data);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgNewMission(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketMission resp = pk as PacketMission;
 			playerData.missions.Add(resp.md);
 			owner.NotifyView("OnNewMission", resp.md);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgMissionUpdate(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketMission resp = pk as PacketMission;
 			playerData.UpdateMission(resp.md);
 			owner.NotifyView("OnMissionUpdate", resp.md);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public void AcceptMission(MissionData md)
 		{
-			PacketMission req = Packet.CreateById((int)PID_C2S.CS_ACCEPT_MISSION) as PacketMission;
+			PacketMission req = Packet.CreateById((int)PIDC2S.AcceptMission) as PacketMission;
 			req.md = md;
 			owner.netConn.SendPacket(req);
 		}
 
 		int OnPkgMissionResult(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			Packet2Int resp = pk as Packet2Int;
 			playerData.RemoveMission(resp.num1);
 			owner.NotifyView("OnMissionRes", resp);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		int OnPkgCommonValue(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			Packet2Int resp = pk as Packet2Int;
 			if (playerData.commonValues.ContainsKey(resp.num1))
 			{
@@ -1266,12 +1265,12 @@ namespace SelteRenClient
 				playerData.commonValues.Add(resp.num1, resp.num2);
 			}
 			owner.NotifyView("OnCommonValueChanged", resp.num1);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 
 		public void ReportAct(string actType1, string actType2)
 		{
-			PacketClientAct req = Packet.CreateById((int)PID_C2S.CS_CLIENT_ACT) as PacketClientAct;
+			PacketClientAct req = Packet.CreateById((int)PIDC2S.ReportClientAct) as PacketClientAct;
 			req.act = new ClientAct();
 			req.act.type1 = actType1;
 			req.act.type2 = actType2;
@@ -1280,26 +1279,26 @@ namespace SelteRenClient
 		}
 		int OnPkgTreasureDiscData(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketTreasureDiscData resp = pk as PacketTreasureDiscData;
 			playerData.treasure = resp.treasure;
 			owner.NotifyView("OnTreasureDiscData", resp.notifyType);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgTreasureResult(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			PacketSimple resp = pk as PacketSimple;
 			int idx = resp.num;
 			// The stored index is the server's index plus 1. For example, server 0 is stored as 1.
 			playerData.treasure.indexGot.Add(idx + 1);
 			owner.NotifyView("OnTreasureResult", idx);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		public List<TreasureLog> lstTreasureLogs = new List<TreasureLog>();
 		int OnPkgTreasureLogList(Packet pk)
 		{
-			if (playerData == null) return (int)RET_CODE.RC_OK;
+			if (playerData == null) return (int)ErrCode.OK;
 			bool bNew = false;
 			PacketTreasureLogList resp = pk as PacketTreasureLogList;
 			// The first batch replaces the list. Later batches are prepended one by one, so within
@@ -1335,19 +1334,19 @@ namespace SelteRenClient
 				lstTreasureLogs.RemoveAt(lstTreasureLogs.Count - 1);
 			}
 			owner.NotifyView("OnTreasureLogList", bNew);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgGetOnlineGift(Packet pk)
 		{
 			Packet2Int resp = pk as Packet2Int;
 			owner.NotifyView("OnPkgGetOnlineGift", resp);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 		int OnPkgNotifyItems(Packet pk)
 		{
 			PacketNotifyItems resp = pk as PacketNotifyItems;
 			owner.NotifyView("NotifyItemsPanel", resp.lstItems);
-			return (int)RET_CODE.RC_OK;
+			return (int)ErrCode.OK;
 		}
 	}
 }

@@ -17,10 +17,10 @@ namespace SelteRenClient
             instance = this;
             gameData = owner.dataComponent as GameData;
 
-            owner.eventMgr.AddEventHandler((int)MMOEventType.MMO_GameServer_UserDataOK, OnUserDataOK);
-            owner.eventMgr.AddEventHandler((int)MMOEventType.MMO_Network_ConnectionLose, OnDisconnect);
+            owner.eventMgr.AddEventHandler((int)ClientEventId.DataOK, OnUserDataOK);
+            owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
 
-            owner.netConn.AddPacketHandler((int)ProtocolBasic.MC_SUMMON_RES, OnPkgSummonRes);
+            owner.netConn.AddPacketHandler((int)PIDS2C.SummonResult, OnPkgSummonRes);
 
             // 每秒执行一次计时器
             owner.timerMgr.AddTimer(1000, OnSecond);
@@ -35,7 +35,7 @@ namespace SelteRenClient
             {
                 CreateClientHeroes(gameData.playerData);
             }
-            return (int)PacketProcessResult.PPR_RECYCLE_PACKET;
+            return (int)ErrCode.OK;
         }
 
         private void OnDisconnect(int eventId)
@@ -78,7 +78,7 @@ namespace SelteRenClient
             // one before it, so the column order is the dictionary's iteration order.
             foreach (HeroData hd in ud.roles.Values)
             {
-                if (hd.InTeam(TeamIdx.TEAM_DEFENCE))
+                if (hd.InTeam(TeamIdx.HomeDefence))
                 {
                     if (showDefenceTeam)
                     {

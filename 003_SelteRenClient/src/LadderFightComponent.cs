@@ -34,14 +34,14 @@ namespace SelteRenClient
         public override void OnAttach()
         {
             gameData = owner.dataComponent as GameData;
-            owner.eventMgr.AddEventHandler((int)EventTypeId.AfterDisconnect, OnDisconnect);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.TOPLIST_CHALLENGE_USER_DATA, OnPkgToplistChallengeUserData);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.TOPLIST_HEADER, OnPkgToplistHeader);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.TOPLIST_TARGET, OnPkgToplistTarget);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.TOPLIST_TARGET_SHOW_DATA, OnPkgToplistTargetShowData);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.LADDER_RECORD_LIST, OnPkgLadderFightRecordList);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.LADDER_FIGHT_NODES, OnPkgLadderFightNodes);
-            owner.netConn.AddPacketHandler((ushort)PacketDefine.Id.LADDER_HERO_EXP, OnPkgLadderFightHeroExp);
+            owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistChallenge, OnPkgToplistChallengeUserData);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistHeader, OnPkgToplistHeader);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistTarget, OnPkgToplistTarget);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistTargetShowData, OnPkgToplistTargetShowData);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.LadderFightList, OnPkgLadderFightRecordList);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.LadderFightNodes, OnPkgLadderFightNodes);
+            owner.netConn.AddPacketHandler((ushort)PIDS2C.LadderFightHeroExp, OnPkgLadderFightHeroExp);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetLadderTarget()
         {
-            gameData.SimpleRequest((int)PacketDefine.Id.LADDER_ASK_CHALLENGE_USER, 0, 0);
+            gameData.SimpleRequest((int)ReqId.ToplistTarget, 0, 0);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetTopList()
         {
-            gameData.SimpleRequest((int)PacketDefine.Id.LADDER_ASK_TOP_LIST, 0, 0);
+            gameData.SimpleRequest((int)ReqId.ToplistHeader, 0, 0);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetTargetShowData(int serial)
         {
-            gameData.SimpleRequest((int)PacketDefine.Id.LADDER_ASK_TARGET_SHOW_DATA, serial, 0);
+            gameData.SimpleRequest((int)ReqId.ToplistUserData, serial, 0);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace SelteRenClient
         public void ChallengeTarget(int serial)
         {
             gameData.curFightData = null;
-            gameData.SimpleRequest((int)PacketDefine.Id.LADDER_ASK_CHALLENGE_TARGET, serial, 0);
+            gameData.SimpleRequest((int)ReqId.ToplistChallenge, serial, 0);
         }
 
         /// <summary>

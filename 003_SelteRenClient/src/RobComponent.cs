@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using mmo.Common;
+using mmo;
 using FenvaLia;
 using mmo.Client;
-using EngineFramework;
 
 namespace SelteRenClient
 {
@@ -51,15 +50,15 @@ namespace SelteRenClient
 		public override void OnAttach()
 		{
 			gameData = owner.dataComponent as GameData;
-			owner.eventMgr.AddEventHandler((int)EngineFramework.Event_Id.ET_Disconnect, OnDisconnect);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_OTHER_HOME, OnPkgOtherHome);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_COMPLETE, OnPkgRobComplete);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_LIST, OnPkgRobList);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_FIGHTNODE, OnPkgRobFightNodes);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_TOP_LIST_HEADER, OnPkgRobTopListHeader);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_TOP_LIST_DETAIL, OnPkgRobTopListDetail);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_PLAYER, OnPkgDuelPlayer);
-			owner.netConn.AddPacketHandler((int)PID.S2C_ROB_REV_FIGHTNODE2, OnPkgDuelFightNodes);
+			owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
+			owner.netConn.AddPacketHandler((int)PIDS2C.OtherHomeData, OnPkgOtherHome);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RobComplete, OnPkgRobComplete);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RobFightList, OnPkgRobList);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RobFightNodes, OnPkgRobFightNodes);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RobToplistHeader, OnPkgRobTopListHeader);
+			owner.netConn.AddPacketHandler((int)PIDS2C.RobToplistDetail, OnPkgRobTopListDetail);
+			owner.netConn.AddPacketHandler((int)PIDS2C.DuelUserData, OnPkgDuelPlayer);
+			owner.netConn.AddPacketHandler((int)PIDS2C.DuelFightNodes, OnPkgDuelFightNodes);
 			owner.timerMgr.AddTimer(1000, OnSecond);
 		}
 		private void OnDisconnect(int eventId)
@@ -423,12 +422,12 @@ namespace SelteRenClient
 		public void GetRandomRobTarget()
 		{
 			bRevenge = false;
-			gameData.Request1Int(PIDC2S.C2S_ROB_REQ_TARGET, 0);
+			gameData.Request1Int(PIDC2S.RequestRob, 0);
 		}
 		public void Revege(int serial)
 		{
 			bRevenge = true;
-			gameData.Request1Int(PIDC2S.C2S_ROB_REQ_TARGET, serial);
+			gameData.Request1Int(PIDC2S.RequestRob, serial);
 		}	
 
 		//客户端自动加上信息之后，如下数据应该全面
@@ -469,7 +468,7 @@ namespace SelteRenClient
 		}
 		public void GetRobTopListDetail(int serial)
 		{
-			SimpleRequest((int)PID.C2S_ROB_REQ_TOP_LIST_DETAIL, serial);
+			SimpleRequest((int)ReqId.GetRobTopListDetail, serial, 0);
 		}
 		private int OnPkgRobTopListHeader(Packet pk)
 		{

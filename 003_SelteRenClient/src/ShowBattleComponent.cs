@@ -46,7 +46,7 @@ namespace SelteRenClient
         public override void OnAttach()
         {
             gameData = owner.dataComponent as GameData;
-            owner.eventMgr.AddEventHandler((int)MMOEventType.MMO_Network_ConnectionLose, OnDisconnect);
+            owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
         }
 
         private void OnDisconnect(int eventId)
@@ -126,7 +126,7 @@ namespace SelteRenClient
             // A fixed seed makes the demo battle play out the same every time.
             curFightData.randomSeed = 123;
             curFightData.InitRobFight(showBattleAttcker, showBattleDefender);
-            curFightData.type = FightType.FIGHT_REPORTER;
+            curFightData.type = FightType.SHOW;
             curFightData.CreateAtkAndDef();
             curFightData.CalcFightProgress(0, false);
 

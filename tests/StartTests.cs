@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Linq;
+using mmo;
+using mmo.Client;
+using FenvaLia;
+using SelteRenClient;
+using Xunit;
+
+namespace Tests
+{
+    // The start jobs, run through GameClient and the stand-in server as the program joins them.
+    [Collection("Game")]
+    public class StartTests
+    {
+        [Fact]
+        public void HandshakePingEchoAndServerGoingAway()
+        {
+            Game g = Game.Get();
+            int mark = g.Mark();
+            GameClient.instance.loginComponent.EchoServer();
+            g.WaitFor("monitor.OnServerEcho", mark);
+            g.WaitFor("OnServerEcho", mark);
+
+            // A second connection of the framework's own to a server that stops.
+            int port = TestPeer.FreePort();
+            var server = Game.StartServer(port);
+            var mon = new Monitor();
+            var client = new ClientObject();
+            client.monitor = mon;
+            var views = new List<string>();
+            client.objMonitor = (m, p) => { lock (views) views.Add(m + (p is PacketResult ? " " + ((PacketResult)p).resCode : "")); };
+            client.SetServerConnectString("127.0.0.1:" + port);
+            Assert.True(client.StartConnect());
+            TestPeer.WaitUntil(() => { lock (views) return views.Contains("OnVersionResult 0"); }, () => client.Update(10), "version result");
+            server.Kill();
+            TestPeer.WaitUntil(() => mon.calls.Contains("Disconnect"), () => client.Update(10), "disconnect");
+            Assert.Equal(new[] { "Connect", "Disconnect" }, mon.calls);
+
+            // Nothing listens there any more.
+            var again = new ClientObject();
+            var mon2 = new Monitor();
+            again.monitor = mon2;
+            again.SetServerConnectString("127.0.0.1:" + port);
+            again.StartConnect();
+            TestPeer.WaitUntil(() => mon2.calls.Contains("ConnectFail"), () => again.Update(10), "connect fail");
+        }
+
+        [Fact]
+        public void AccountRequestsAreAnsweredAndABadNameRefused()
+        {
+            Game g = Game.Get();
+            LoginComponent lc = GameClient.instance.loginComponent;
+            int mark = g.Mark();
+            lc.Register(new LoginInfo { loginName = "newuser", password = "pw" });
+            g.WaitFor("monitor.OnRegisterOk", mark);
+            lc.Login(new LoginInfo { loginName = "ab", password = "pw" });
+            Assert.Equal(1, g.WaitFor("monitor.OnLoginFail", mark));
+            Assert.Equal(1, ((PacketResult)g.WaitFor("OnLoginRes", mark)).resCode);
+            lc.UpdateAccount("renamed", "pw2");
+            lc.LoginWithToken("tester", "token", "device");
+            Assert.Equal(0, ((PacketResult)g.WaitFor("OnTokenLoginRes", mark)).resCode);
+            g.WaitFor("OnDataOK", mark);
+        }
+
+        [Fact]
+        public void EnteringTheGameSyncsThePlayerAndItsProperties()
+        {
+            Game g = Game.Get();
+            GameData gd = GameData.instance;
+            Assert.Equal("tester", gd.playerData.name);
+            Assert.Equal(5, gd.playerData.roles.Count);
+            Assert.Same(gd.playerData.props, GameClient.instance.propTable["user"]);
+
+            int mark = g.Mark();
+            gd.GMSendCommand("prop gold 1234");
+            Assert.Equal("gold", g.WaitFor("OnMainPropertyChanged", mark));
+            Assert.Equal(1234, gd.playerData.gold);
+
+            gd.playerData.today.props.SetProp("summon", 1, "");
+            gd.GMSendCommand("day 0");
+            Assert.Equal(0, g.WaitFor("DayChanged", mark));
+            Assert.Empty(gd.playerData.today.props.properties);
+
+            gd.playerData.props.properties["gold"] = 0;
+            gd.GMSendCommand("table");
+            TestPeer.WaitUntil(() => gd.playerData.gold == 1234, null, "property table");
+        }
+
+        [Fact]
+        public void HomeSceneBuildsTheHomeHeroesAndMovesThem()
+        {
+            Game g = Game.Get();
+            HomeComponent home = HomeComponent.instance;
+            TestPeer.WaitUntil(() => home.defenceHero.Count + home.heroTable.Count == 5, null, "home heroes");
+            // Heroes 1 and 2 defend the home, the leader first; the others walk between buildings.
+            Assert.Equal(new[] { 1, 2 }, home.defenceHero.Keys.OrderBy(k => k));
+            Assert.Equal(1, home.defenceHeroLeader);
+            Assert.Equal(new[] { 3, 4, 5 }, home.heroTable.Keys.OrderBy(k => k));
+            Assert.NotNull(g.WaitFor("hero.Move", 0, 15000));
+        }
+    }
+}

@@ -81,6 +81,12 @@ namespace Tests
             WaitFor("OnDataOK", mark);
         }
 
+        /// A second player: the console host in its own process, connected to the same server.
+        public Host StartHost()
+        {
+            return new Host(port);
+        }
+
         public void Record(string method, object param)
         {
             lock (views) views.Add(new KeyValuePair<string, object>(method, param));
@@ -121,5 +127,54 @@ namespace Tests
         public void OnPkgResp(PkgResponse pr) { Record("monitor.OnPkgResp", pr); }
         public void OnSimpleResponse(SimpleResponse sr) { Record("monitor.OnSimpleResponse", sr); }
         public void OnDataOK() { Record("monitor.OnDataOK", null); }
+    }
+
+    // The console host run as a process; its "view ..." lines are kept.
+    public class Host : IDisposable
+    {
+        Process p;
+        readonly List<string> lines = new List<string>();
+
+        public Host(int port)
+        {
+            var psi = new ProcessStartInfo("dotnet", string.Format("\"{0}\" 127.0.0.1:{1} \"{2}\"",
+                Path.Combine(AppContext.BaseDirectory, "ConsoleHost.dll"), port, Path.Combine(Game.root, "staticdata")));
+            psi.RedirectStandardInput = true;
+            psi.RedirectStandardOutput = true;
+            p = Process.Start(psi);
+            p.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("view ")) lock (lines) lines.Add(e.Data.Substring(5)); };
+            p.BeginOutputReadLine();
+            WaitFor("OnVersionResult");
+        }
+
+        public int Mark()
+        {
+            lock (lines) return lines.Count;
+        }
+
+        public void Send(string line)
+        {
+            p.StandardInput.WriteLine(line);
+            p.StandardInput.Flush();
+        }
+
+        /// The first view line at or after mark that starts with text; fails after a few seconds.
+        public string WaitFor(string text, int mark = 0, int ms = 10000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (true)
+            {
+                lock (lines)
+                    for (int i = mark; i < lines.Count; i++)
+                        if (lines[i].StartsWith(text)) return lines[i];
+                Assert.True(sw.ElapsedMilliseconds < ms, "timed out waiting for host view " + text);
+                Thread.Sleep(10);
+            }
+        }
+
+        public void Dispose()
+        {
+            try { p.Kill(); } catch (InvalidOperationException) { }
+        }
     }
 }

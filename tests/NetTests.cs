@@ -51,12 +51,12 @@ namespace Tests
         }
 
         // Polls pump until cond holds; fails after a few seconds.
-        public static void WaitUntil(Func<bool> cond, Action pump, string what)
+        public static void WaitUntil(Func<bool> cond, Action pump, string what, int ms = 5000)
         {
             var sw = Stopwatch.StartNew();
             while (!cond())
             {
-                Assert.True(sw.ElapsedMilliseconds < 5000, "timed out waiting for " + what);
+                Assert.True(sw.ElapsedMilliseconds < ms, "timed out waiting for " + what);
                 if (pump != null) pump();
                 Thread.Sleep(5);
             }

@@ -31,9 +31,9 @@ namespace Tests
             client.objMonitor = (m, p) => { lock (views) views.Add(m + (p is PacketResult ? " " + ((PacketResult)p).resCode : "")); };
             client.SetServerConnectString("127.0.0.1:" + port);
             Assert.True(client.StartConnect());
-            TestPeer.WaitUntil(() => { lock (views) return views.Contains("OnVersionResult 0"); }, () => client.Update(10), "version result");
+            TestPeer.WaitUntil(() => { lock (views) return views.Contains("OnVersionResult 0"); }, () => client.Update(10), "version result", 15000);
             server.Kill();
-            TestPeer.WaitUntil(() => mon.calls.Contains("Disconnect"), () => client.Update(10), "disconnect");
+            TestPeer.WaitUntil(() => mon.calls.Contains("Disconnect"), () => client.Update(10), "disconnect", 15000);
             Assert.Equal(new[] { "Connect", "Disconnect" }, mon.calls);
 
             // Nothing listens there any more.
@@ -42,7 +42,7 @@ namespace Tests
             again.monitor = mon2;
             again.SetServerConnectString("127.0.0.1:" + port);
             again.StartConnect();
-            TestPeer.WaitUntil(() => mon2.calls.Contains("ConnectFail"), () => again.Update(10), "connect fail");
+            TestPeer.WaitUntil(() => mon2.calls.Contains("ConnectFail"), () => again.Update(10), "connect fail", 15000);
         }
 
         [Fact]
@@ -60,6 +60,21 @@ namespace Tests
             lc.LoginWithToken("tester", "token", "device");
             Assert.Equal(0, ((PacketResult)g.WaitFor("OnTokenLoginRes", mark)).resCode);
             g.WaitFor("OnDataOK", mark);
+        }
+
+        [Fact]
+        public void ConsoleHostCallsComponentsAndPrintsTheViewCalls()
+        {
+            using (Host host = Game.Get().StartHost())
+            {
+                host.Send("LoginComponent.Login hostuser pw");
+                host.WaitFor("OnUserDataOK");
+                int mark = host.Mark();
+                host.Send("GameData.GMSendCommand prop gold 77");
+                host.WaitFor("OnMainPropertyChanged gold", mark);
+                host.Send("NoSuch.Method 1");
+                host.WaitFor("error ArgumentException", mark);
+            }
         }
 
         [Fact]

@@ -86,6 +86,8 @@ namespace ConsoleHost
                 foreach (ClientHero ch in HomeComponent.instance.heroTable.Values.Concat(HomeComponent.instance.defenceHero.Values))
                     ch.view = ch.heroData.heroId;
             }
+            else
+                FightScene.OnView(method, param);
         }
 
         static void Call(GameClient client, string line)

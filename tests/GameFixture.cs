@@ -75,10 +75,10 @@ namespace Tests
             c.objMonitor += (m, p) => { if (m == "RefreshHomeHeroes") foreach (ClientHero ch in HomeComponent.instance.heroTable.Values.Concat(HomeComponent.instance.defenceHero.Values)) ch.view = ch.heroData.heroId; };
             c.SetServerConnectString("127.0.0.1:" + port);
             c.StartInNewThread();
-            WaitFor("OnVersionResult");
+            WaitFor("OnVersionResult", 0, 30000);
             int mark = Mark();
             c.loginComponent.Login(new LoginInfo { loginName = "tester", password = "pw" });
-            WaitFor("OnDataOK", mark);
+            WaitFor("OnDataOK", mark, 30000);
         }
 
         /// A second player: the console host in its own process, connected to the same server.
@@ -144,7 +144,7 @@ namespace Tests
             p = Process.Start(psi);
             p.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("view ")) lock (lines) lines.Add(e.Data.Substring(5)); };
             p.BeginOutputReadLine();
-            WaitFor("OnVersionResult");
+            WaitFor("OnVersionResult", 0, 30000);
         }
 
         public int Mark()

@@ -56,6 +56,9 @@ namespace ConsoleHost
             client.objMonitor += OnSceneView;
             client.SetServerConnectString(args[0]);
             client.StartInNewThread();
+            // The player acts once the connection is up (or has failed).
+            for (int i = 0; i < 100 && !client.NetAvailable; i++)
+                System.Threading.Thread.Sleep(50);
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -110,9 +113,11 @@ namespace ConsoleHost
                 Print("return", ret);
         }
 
-        /// A plain value takes one word; a class takes one word for each of its public fields.
+        /// A plain value takes one word (a missing last string is empty); a class takes one word for
+        /// each of its public fields.
         static object Convert(Type t, string[] words, ref int next)
         {
+            if (t == typeof(string) && next >= words.Length) return "";
             if (t.IsEnum) return Enum.Parse(t, words[next++]);
             if (t.IsPrimitive || t == typeof(string)) return System.Convert.ChangeType(words[next++], t);
             object obj = Activator.CreateInstance(t);

@@ -608,9 +608,9 @@ namespace SelteRenClient
 		}
 		public void SetLeader(int heroSerial, int teamIdx)
 		{
-			// Only the hero serial is filled in. teamIdx is not sent.
 			Packet2Int req = Packet.CreateById((int)PIDC2S.SetLeader) as Packet2Int;
 			req.num1 = heroSerial;
+			req.num2 = teamIdx;
 			owner.netConn.SendPacket(req);
 		}
 

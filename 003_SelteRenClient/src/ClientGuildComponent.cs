@@ -392,7 +392,7 @@ namespace SelteRenClient
 			owner.netConn.SendPacket(pkg);
 			//修改剩余数量
 			//此时假定购买成功
-			gsd.goodsRemain[idx] -= GuildShopInfo.good.shopItems[gsd.goodsId[idx]].item.count;
+			gsd.goodsRemain[idx] -= (shopType == 0 ? GuildShopInfo.normal : GuildShopInfo.good).shopItems[gsd.goodsId[idx]].item.count;
 			owner.NotifyView("GuildShopRemainChanged", idx);
 		}
 		public void GuildOpenMap(int mapID)

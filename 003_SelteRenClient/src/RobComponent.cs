@@ -437,6 +437,7 @@ namespace SelteRenClient
 		{
 			PacketFightData pkg = pk as PacketFightData;
 			curFightData = pkg.fightData;
+			CreateClientFightHeroes();
 			gameData.playerData.CalcHeroTeam();
 			curFightData.InitRobFight(atkUserData, defUserData);
 

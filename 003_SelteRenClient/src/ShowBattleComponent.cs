@@ -171,6 +171,35 @@ namespace SelteRenClient
                 }
                 i++;
             }
+            AddFightHeroes(atkFightHeroTable, fightOrderAtk, true);
+            AddFightHeroes(defFightHeroTable, fightOrderDef, false);
+        }
+
+        /// <summary>
+        /// One side's marching heroes, built as RobComponent.CreateClientFightHeroes builds them:
+        /// sub-team 1 holds melee heroes (fightPosIndex 0), 2 the others, and each hero gets its
+        /// sub-team's size.
+        /// </summary>
+        private void AddFightHeroes(Dictionary<int, ClientRobFightHero> table, HeroData[] arr, bool bIsAttacker)
+        {
+            int[] total = new int[3];
+            for (int i = 0; i < 15; i++)
+            {
+                if (arr[i] != null)
+                    total[arr[i].info.fightPosIndex == 0 ? 1 : 2]++;
+            }
+            for (int i = 0; i < 15; i++)
+            {
+                HeroData hd = arr[i];
+                if (hd == null)
+                    continue;
+                int subTeam = hd.info.fightPosIndex == 0 ? 1 : 2;
+                ClientRobFightHero cHero = new ClientRobFightHero();
+                cHero.timerMgr = owner.timerMgr;
+                cHero.CreateRobFightHero(hd, bIsAttacker, UserData.GetIndexInSubTeamByPosition(i + 1), subTeam, total[subTeam], CheckCanFight, null);
+                cHero.Stand();
+                table[hd.heroId] = cHero;
+            }
         }
 
         // 战斗节点驱动角色行走(进入战斗场景能够自主行走&释放技能的状态)
@@ -207,9 +236,15 @@ namespace SelteRenClient
             owner.NotifyView("FightEnable", null);
         }
 
-        // Each Framework Loop
+        // Each Framework Loop: the marching heroes move once the view is ready, as in RobComponent.
         public override void OnUpdate(int deltaTime)
         {
+            if (bClear || !clientReady)
+                return;
+            foreach (ClientRobFightHero ch in atkFightHeroTable.Values)
+                ch.Update(deltaTime);
+            foreach (ClientRobFightHero ch in defFightHeroTable.Values)
+                ch.Update(deltaTime);
         }
     }
 }

@@ -27,7 +27,6 @@ namespace GameServer
             conn.AddPacketHandler((int)ProtocolId.Echo, pk => { Send(pk); return 0; });
             conn.AddPacketHandler((int)ProtocolId.SimpleRequest, OnSimpleRequest);
             conn.AddPacketHandler((int)PIDC2S.LoadWorldBoss, OnLoadWorldBoss);
-            conn.AddPacketHandler((int)PIDC2S.LoadActivity, OnLoadActivity);
             conn.AddPacketHandler((int)PIDC2S.GetSettingProp, OnGetSettingProp);
             conn.AddPacketHandler((int)PIDC2S.GetMissionData, OnGetMissionData);
             conn.AddPacketHandler((int)PIDC2S.GMCommand, OnGMCommand);
@@ -152,6 +151,10 @@ namespace GameServer
             PacketPlayerData pd = Create<PacketPlayerData>((int)PIDS2C.PlayerData);
             pd.ud = ud;
             Send(pd);
+            // The bag is not in the player data: it follows as the item table.
+            PacketItemTable it = Create<PacketItemTable>((int)PIDS2C.ItemTable);
+            it.items = ud.items;
+            Send(it);
         }
 
         /// Player file rows, tab-separated: "prop name value", "hero heroId level star quality
@@ -234,6 +237,8 @@ namespace GameServer
             else if (w[0] == "day")
             {
                 ud.today.props.properties.Clear();
+                // The first day of a month starts the month's check-in count again, as the client does.
+                if (w.Length > 1 && w[1] == "1") ud.props.SetProp("check_in_times", 0, "");
                 SendSimple((int)PIDS2C.DayChanged, w.Length > 1 ? int.Parse(w[1]) : 0);
             }
             return 0;
@@ -244,14 +249,6 @@ namespace GameServer
             PacketWorldBoss wb = Create<PacketWorldBoss>((int)PIDS2C.WorldBoss);
             wb.wb = new WorldBoss();
             Send(wb);
-            return 0;
-        }
-
-        int OnLoadActivity(Packet pk)
-        {
-            PacketActivityData ad = Create<PacketActivityData>((int)PIDS2C.ActivityData);
-            ad.data = new UserActivityData();
-            Send(ad);
             return 0;
         }
 

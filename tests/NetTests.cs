@@ -41,13 +41,22 @@ namespace Tests
 
         public void Stop() { conn.Shutdown(); listener.StopSocket(); }
 
+        // Below the ephemeral range, so no outgoing connection takes it before the server binds.
         public static int FreePort()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int p = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return p;
+            var rd = new Random();
+            while (true)
+            {
+                int p = rd.Next(20000, 30000);
+                try
+                {
+                    var l = new TcpListener(IPAddress.Any, p);
+                    l.Start();
+                    l.Stop();
+                    return p;
+                }
+                catch (SocketException) { }
+            }
         }
 
         // Polls pump until cond holds; fails after a few seconds.

@@ -80,9 +80,8 @@ namespace GameServer
         /// The player of that serial: a connected one, else one made from the player file.
         static UserData FindPlayer(int serial)
         {
-            lock (Program.sessions)
-                foreach (Session s in Program.sessions)
-                    if (s.ud != null && s.ud.serial == serial) return s.ud;
+            Session s = Find(serial);
+            if (s != null) return s.ud;
             lock (filePlayers)
             {
                 if (!filePlayers.ContainsKey(serial))

@@ -36,12 +36,7 @@ namespace GameServer
         public static NetListener Start(int port)
         {
             NetListener listener = new NetListener();
-            if (!listener.StartListen(port, () =>
-            {
-                Session s = new Session();
-                lock (sessions) sessions.Add(s);
-                return s.conn;
-            }))
+            if (!listener.StartListen(port, () => new Session().conn))
                 return null;
             new Thread(() =>
             {

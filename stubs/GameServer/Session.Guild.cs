@@ -236,10 +236,7 @@ namespace GameServer
             Packet3Int p = (Packet3Int)pk;
             ItemData item = (p.num1 == 0 ? GuildShopInfo.normal : GuildShopInfo.good).shopItems[p.num3].item;
             g.shops[p.num1].goodsRemain[p.num2] -= item.count;
-            ud.AddItem(item.itemId, item.count);
-            PacketItemData pi = Create<PacketItemData>((int)PIDS2C.AddItem);
-            pi.item = item;
-            Send(pi);
+            Award(item.itemId, item.count);
             Log(g, GuildLogType.ShopBuy, ud.name);
         }
 

@@ -72,12 +72,6 @@ namespace GameServer
             Send(p);
         }
 
-        int Refuse(ErrCode code)
-        {
-            SendResult((int)ProtocolId.ErrorResult, (int)code, code.ToString());
-            return 0;
-        }
-
         /// Adds (or with a negative count takes) an item and tells the client the new amount.
         void GiveItem(int itemId, int count, string reason)
         {
@@ -119,10 +113,10 @@ namespace GameServer
             PacketBuyShopItem req = (PacketBuyShopItem)pk;
             ShopData shop;
             if (!ud.shops.TryGetValue(req.shopId, out shop) || shop.refreshTime != req.refreshTime || shop.IsItemSold(req.itemIdx))
-                return Refuse(ErrCode.InvalidItem);
+                return Deny(ErrCode.InvalidItem);
             ItemData price = shop.prices[req.itemIdx], item = shop.items[req.itemIdx];
             if (!ud.TestPrice(price))
-                return Refuse(price.itemId == 50003 ? ErrCode.NoEnoughGem : ErrCode.NoEnoughGold);
+                return Deny(price.itemId == 50003 ? ErrCode.NoEnoughGem : ErrCode.NoEnoughGold);
             GiveItem(price.itemId, -price.count, "shop");
             GiveItem(item.itemId, item.count, "shop");
             shop.buyTime[req.itemIdx] = Timer.TimestampNow();
@@ -134,7 +128,7 @@ namespace GameServer
         {
             CodeGiftInfo gift;
             if (!CodeGiftInfo.table.TryGetValue(((PacketGiftCode)pk).code.ToUpper(), out gift))
-                return Refuse(ErrCode.InvalidData);
+                return Deny(ErrCode.InvalidData);
             foreach (ItemData it in gift.giftItems) GiveItem(it.itemId, it.count, "codegift");
             return 0;
         }
@@ -181,7 +175,7 @@ namespace GameServer
         int OnGetActivityConsumeGift(Packet pk)
         {
             int idx = ((Packet2Int)pk).num1;
-            if (!activity.TestConsumeGift(idx)) return Refuse(ErrCode.NoMoreTimes);
+            if (!activity.TestConsumeGift(idx)) return Deny(ErrCode.NoMoreTimes);
             activity.consumeScoreUse += ActivityConsumeGift.current.scoreNeed[idx];
             activity.consumeGiftTimes[idx]++;
             foreach (ItemData it in ActivityConsumeGift.current.giftItems[idx]) GiveItem(it.itemId, it.count, "activity");
@@ -193,7 +187,7 @@ namespace GameServer
         int OnGetActivityExchangeGift(Packet pk)
         {
             int idx = ((Packet2Int)pk).num1;
-            if (!activity.TestExchange(idx, ud)) return Refuse(ErrCode.NeedMoreMaterial);
+            if (!activity.TestExchange(idx, ud)) return Deny(ErrCode.NeedMoreMaterial);
             foreach (ItemData it in ActivityExchange.current.matItems[idx]) GiveItem(it.itemId, -it.count, "activity");
             ItemData gift = ActivityExchange.current.giftItems[idx];
             GiveItem(gift.itemId, gift.count, "activity");
@@ -238,7 +232,7 @@ namespace GameServer
         {
             UserTreasureData t = ud.treasure;
             List<int> left = Enumerable.Range(0, t.treasureItems.Count).Where(i => !t.indexGot.Contains(i + 1)).ToList();
-            if (left.Count == 0) return Refuse(ErrCode.NoMoreTimes);
+            if (left.Count == 0) return Deny(ErrCode.NoMoreTimes);
             int idx = left[Timer.rand.Next(left.Count)];
             ItemData item = t.treasureItems[idx];
             t.indexGot.Add(idx + 1);
@@ -255,9 +249,9 @@ namespace GameServer
         int OnRename(Packet pk)
         {
             string name = ((PacketResult)pk).resMsg;
-            if (string.IsNullOrEmpty(name)) return Refuse(ErrCode.InvalidName);
+            if (string.IsNullOrEmpty(name)) return Deny(ErrCode.InvalidName);
             lock (Program.sessions)
-                if (Program.sessions.Any(s => s.ud != null && s.ud.name == name)) return Refuse(ErrCode.NameUsed);
+                if (Program.sessions.Any(s => s.ud != null && s.ud.name == name)) return Deny(ErrCode.NameUsed);
             ud.name = name;
             SendResult((int)PIDS2C.Rename, 0, name);
             return 0;

@@ -91,12 +91,7 @@ namespace GameServer
             }
             ud.mails.Remove(mail);
             foreach (ItemData it in mail.items)
-            {
-                ud.AddItem(it.itemId, it.count);
-                PacketItemData pi = Create<PacketItemData>((int)PIDS2C.AddItem);
-                pi.item = it;
-                Send(pi);
-            }
+                Award(it.itemId, it.count);
             return 0;
         }
 

@@ -85,6 +85,8 @@ namespace GameServer
 
         public void OnSocketReady()
         {
+            // Held from here on: before its socket is attached a connection reads as closed.
+            lock (Program.sessions) Program.sessions.Add(this);
             seed = new Random().Next(1, 1000000);
             SendResult((int)ProtocolId.RandomSeed, seed, "");
         }

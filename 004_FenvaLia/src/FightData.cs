@@ -1946,6 +1946,16 @@ namespace FenvaLia
                     interActSkills[i]= ls;
                 }
             }
+
+            // The legion skills the player has chosen, keyed by type as UserCastLegionSkill takes them.
+            foreach (int type in player.legionSkillUsed)
+            {
+                LegionSkill ls = LegionSkill.CreateByID(type);
+                if (ls == null || LegionSkill.GetLegionSkillID(player, type) == 0)
+                    continue;
+                ls.Init(player, type, this, true);
+                legionSkills[type] = ls;
+            }
         }
 
         public void RandomInterActSkill(int stageId, UserData player)

@@ -303,7 +303,7 @@ namespace GameServer
             ud.CalcHeroTeam();
             fd.InitGuildPveFight(st.stageId, ud, (byte)st.fightStep, st.monsterHP);
             fd.CreateAtkAndDef();
-            while (!fd.fc.bResult) fd.DynamicHeartBeat();
+            PlayWithCasts(fd, (PacketPVEDone)pk);
             int damage = (int)fd.atkTotalDmg;
             List<GuildMemberDamageData> list;
             GuildMemberDamageData mine = g.dmgList.TryGetValue(st.mapId, out list) ? list.Find(d => d.user_serial == ud.serial) : null;

@@ -41,6 +41,8 @@ namespace GameServer
             fight = new FightData();
             fight.type = type;
             fightStage = stageId;
+            // A stage's interaction events are drawn for the fight, as the server does.
+            if (type == FightType.PVE) fight.RandomInterActSkill(stageId, ud);
             PacketFightBegin fb = Create<PacketFightBegin>((int)PIDS2C.PveFightBegin);
             fb.stageId = stageId;
             Send(fb);
@@ -49,11 +51,13 @@ namespace GameServer
             Send(fd);
         }
 
-        /// The fight sent last, set up as the client sets it up and calculated to its result.
-        FightData CalcFight()
+        /// The fight sent last, set up as the client sets it up and calculated to its result with
+        /// the client's casts.
+        FightData CalcFight(PacketPVEDone casts)
         {
             FightData fd = new FightData();
             fd.randomSeed = fight.randomSeed;
+            fd.interactSkillID = fight.interactSkillID;
             ud.CalcHeroTeam();
             if (fight.type == FightType.FAR)
                 fd.InitFarFight(fightStage, ud);
@@ -61,16 +65,26 @@ namespace GameServer
                 fd.InitPVEFight(fightStage, ud);
             fd.type = fight.type;
             fd.CreateAtkAndDef();
+            PlayWithCasts(fd, casts);
+            return fd;
+        }
+
+        /// Steps a fight to its end with the client's casts in its queues, each taken at the
+        /// heartbeat the client cast it for.
+        static void PlayWithCasts(FightData fd, PacketPVEDone casts)
+        {
+            fd.queueLegionSkill = casts.skillList;
+            fd.queueGemSkill = casts.gemSkillList;
+            fd.queueHeroSkill = casts.heroSkillList;
             while (!fd.fc.bResult)
                 fd.DynamicHeartBeat();
-            return fd;
         }
 
         int OnPveDone(Packet pk)
         {
             if (fight == null) return 0;
             PacketPVEDone req = (PacketPVEDone)pk;
-            FightData fd = CalcFight();
+            FightData fd = CalcFight(req);
             fight = null;
             if (fd.type == FightType.WORLDBOSS)
             {

@@ -160,7 +160,8 @@ namespace GameServer
         }
 
         /// Player file rows, tab-separated: "prop name value", "hero heroId level star quality
-        /// pos0..pos4", "item itemId count", "stage stageId stars".
+        /// pos0..pos4", "item itemId count", "stage stageId stars", "legion type level" (learned and
+        /// taken into the first free legion skill slot).
         public static UserData LoadPlayer(string file, string name, int serial)
         {
             UserData u = new UserData();
@@ -190,6 +191,11 @@ namespace GameServer
                     u.items[int.Parse(f[1])] = new ItemData { itemId = int.Parse(f[1]), count = int.Parse(f[2]) };
                 else if (f[0] == "stage")
                     u.stages[int.Parse(f[1])] = new StageData { stageId = int.Parse(f[1]), stars = int.Parse(f[2]) };
+                else if (f[0] == "legion")
+                {
+                    u.legionTechDic[int.Parse(f[1])] = int.Parse(f[2]);
+                    u.legionSkillUsed[Array.IndexOf(u.legionSkillUsed, 0)] = int.Parse(f[1]);
+                }
             }
             u.props.InitProp("name", name);
             return u;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Fights against the game's stages (J4, J5, J16, J17), played as the console host's fight scene
+    // Fights against the game's stages (J4, J5, J16, J17) and the casts in them, played as the console host's fight scene
     // plays them, and the fight rules they rest on.
     [Collection("Game")]
     public class PveTests
@@ -94,6 +94,80 @@ namespace Tests
             Assert.Equal(fd.atkTotalDmg, r.currentDmg);
             Assert.True(r.myRankMax >= 1 && r.myDmgTotal >= r.currentDmg);
             Assert.DoesNotContain("OnRevStageComplete", g.Since(mark));
+        }
+
+        [Fact]
+        public void CastsPressedInAFightAreTakenAndTheServerReplaysThem()
+        {
+            g.WaitFor("OnWorldBossData");
+            int mark = g.Mark();
+            gd.GMSendCommand("prop gem 500");
+            g.WaitFor("OnMainPropertyChanged", mark);
+            foreach (string cast in new[] { "cast hero 2", "cast legion 1202", "cast gem 0", "cast hero 99" })
+                FightScene.Keep(cast);
+            gd.RequestPveFight(WorldBoss.bossTable[1]);
+            FightData fd = Play(mark);
+            var r = (PacketFightResultWorldBoss)g.WaitFor("OnFightResultWorldBoss", mark);
+            Assert.Equal(new[] { 2 }, fd.listHeroSkill.Select(c => c.skillID));
+            Assert.Equal(new[] { 1202 }, fd.listLegionSkill.Select(c => c.skillID));
+            Assert.Single(fd.listGemSkill);
+            // The server plays the fight again with the casts the client sent, to the same damage.
+            Assert.Equal(fd.atkTotalDmg, r.currentDmg);
+        }
+
+        [Fact]
+        public void CastsReplayFromTheirListsRefusedOnesAreNotRecordedAndTheBurnEnds()
+        {
+            UserData ud = GameServer.Session.LoadPlayer(Path.Combine(Game.root, "stubs/GameServer/player.txt"), "rules", 1);
+            FightData events = new FightData();
+            events.RandomInterActSkill(1003, ud);
+            System.Func<FightData> make = () =>
+            {
+                FightData f = new FightData();
+                f.randomSeed = 7;
+                f.interactSkillID = events.interactSkillID;
+                f.InitPVEFight(1003, ud);
+                f.CreateAtkAndDef();
+                return f;
+            };
+            FightData fd = make();
+            while (fd.fc.dynamicStepType != HEARTBEATTYPE.HBFight)
+                fd.DynamicHeartBeat();
+            ud.props.SetProp("gem", 0, "");
+            Assert.False(fd.UserCastHeroActiveSkill(2));      // no mana yet
+            Assert.False(fd.UserCastHeroActiveSkill(99));     // no such hero
+            Assert.False(fd.UserCastLegionSkill(1204));       // not the player's
+            Assert.False(fd.UserCastGemSkill(true, 0));       // no gems
+            Assert.Empty(fd.listHeroSkill.Concat(fd.listLegionSkill).Concat(fd.listGemSkill));
+            ud.props.SetProp("gem", 500, "");
+
+            bool hero = false, legion = false, gem = false, interact = false, burnt = false, burnEnded = false;
+            while (!fd.fc.bResult)
+            {
+                if (fd.fc.dynamicStepType == HEARTBEATTYPE.HBFight)
+                {
+                    hero = hero || fd.UserCastHeroActiveSkill(2);
+                    legion = legion || fd.UserCastLegionSkill(1202);
+                    gem = gem || fd.UserCastGemSkill(true, 0);
+                    interact = interact || fd.UserCastInterActSkill();
+                }
+                fd.DynamicHeartBeat();
+                bool burning = fd.stepDefenders[0].Values.Any(e => e.buffs.Any(b => b.buffBase.buffId == 3007));
+                burnEnded = burnEnded || burnt && !burning;
+                burnt = burnt || burning;
+            }
+            Assert.True(hero && legion && gem && interact);
+            Assert.True(burnt && burnEnded);
+
+            FightData replay = make();
+            replay.queueHeroSkill = new List<CastLegionSkill>(fd.listHeroSkill);
+            replay.queueLegionSkill = new List<CastLegionSkill>(fd.listLegionSkill);
+            replay.queueGemSkill = new List<CastLegionSkill>(fd.listGemSkill);
+            while (!replay.fc.bResult)
+                replay.DynamicHeartBeat();
+            Assert.Equal(fd.atkTotalDmg, replay.atkTotalDmg);
+            Assert.Equal(fd.interActGold, replay.interActGold);
+            Assert.Equal(fd.FetchHeartBeat(), replay.FetchHeartBeat());
         }
 
         [Fact]

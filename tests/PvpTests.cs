@@ -174,12 +174,17 @@ namespace Tests
             rt.Ready();
             g.WaitFor("RTPVPFightStart", mark);
             Assert.True(rt.bIsAttacker);
-            // Refused by the rules here: the heroes' skills are not manual ones.
-            rt.CastHeroSkill(1);
+            // The skill button, pressed until the hero's mana is full and the server's fight takes it.
+            while (!g.Since(mark).Contains("RTPVPFightResult"))
+            {
+                rt.CastHeroSkill(2);
+                System.Threading.Thread.Sleep(20);
+            }
             var res = (Packet2Int)g.WaitFor("RTPVPFightResult", mark, 30000);
             g.WaitFor("OnRevFightRecord", mark);
             FightRecord rec = Last(gd.playerData.rtpvpFightRecords);
             Assert.Equal(res.num1 == 1, rec.result == 0);
+            Assert.Contains(rec.heroskill, c => c.skillID == 2);
             // The server's refresh nodes carried the fighters' hp to the client's fight.
             FightData live = rt.curFightData;
             Assert.Contains(live.attackers.Values.Concat(live.stepDefenders[0].Values), e => e.hp < e.GetMaxHp());
@@ -187,10 +192,16 @@ namespace Tests
             rt.SimulateFight(rec.frSerial);
             FightData replay = rt.curFightData;
             Assert.Equal(res.num1, rt.result);
-            // What the component's 100 ms timer does once the scene sets clientReady, all at once.
+            // What the component's 100 ms timer does once the scene sets clientReady, all at once;
+            // the hero's skill burns a defender.
+            bool burnt = false;
             while (!replay.fc.bResult)
+            {
                 replay.DynamicHeartBeatPVP();
+                burnt = burnt || replay.stepDefenders[0].Values.Any(e => e.buffs.Any(b => b.buffBase.buffId == 3007));
+            }
             Assert.Equal(rec.result == 0, replay.finalWin);
+            Assert.True(burnt);
             rt.OnLeave();
         }
 

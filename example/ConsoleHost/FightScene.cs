@@ -1,4 +1,6 @@
 // The console host's part of the engine's fight scene: it plays a fight that reaches the view.
+using System.Collections.Generic;
+using System.Linq;
 using FenvaLia;
 using SelteRenClient;
 
@@ -24,12 +26,50 @@ namespace ConsoleHost
             }
         }
 
+        /// Casts typed as "cast hero <runtimeId>", "cast legion <skillId>", "cast gem <id>" or
+        /// "cast interact": the scene's skill buttons, pressed in the next PvE, far, world boss or
+        /// guild fight.
+        static readonly List<string[]> casts = new List<string[]>();
+
+        public static void Keep(string line)
+        {
+            string[] words = line.Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+            if (words[1] != "interact") int.Parse(words[2]);
+            lock (casts) casts.Add(words);
+        }
+
+        static bool Cast(FightData fd, string[] c)
+        {
+            switch (c[1])
+            {
+                case "hero": return fd.UserCastHeroActiveSkill(int.Parse(c[2]));
+                case "legion": return fd.UserCastLegionSkill(int.Parse(c[2]));
+                case "gem": return fd.UserCastGemSkill(true, int.Parse(c[2]));
+                case "interact": return fd.UserCastInterActSkill();
+            }
+            return false;
+        }
+
         /// Steps the fight with DynamicHeartBeat to its end, as the engine's scene does once a
-        /// frame, and prints its result.
+        /// frame, and prints its result. A kept cast is tried at each fight beat until the fight
+        /// takes it.
         public static void Play(FightData fd)
         {
+            List<string[]> pending;
+            lock (casts) { pending = new List<string[]>(casts); casts.Clear(); }
             while (!fd.fc.bResult)
+            {
+                if (fd.fc.dynamicStepType == HEARTBEATTYPE.HBFight)
+                    foreach (string[] c in pending.ToArray())
+                        if (Cast(fd, c))
+                        {
+                            Program.Print("Cast", string.Join(" ", c.Skip(1)) + " beat=" + fd.FetchHeartBeat());
+                            pending.Remove(c);
+                        }
                 fd.DynamicHeartBeat();
+            }
+            foreach (string[] c in pending)
+                Program.Print("Cast", string.Join(" ", c.Skip(1)) + " refused");
             Program.Print("FightResult", (fd.finalWin ? "win" : "lose") + " stars=" + (fd.finalWin ? fd.star : 0));
         }
 

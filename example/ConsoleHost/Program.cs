@@ -1,7 +1,8 @@
 // Console host: does the engine host's part for the client on a console, and no more.
 // Usage: ConsoleHost <host:port> <staticdata folder>
 // Each stdin line "Component.Method arg ..." calls that public method of the named component;
-// every view, monitor and hero view call is printed as "view <method> <summary>".
+// every view, monitor and hero view call is printed as "view <method> <summary>". A line
+// "cast <kind> [arg]" presses a skill button in the next fight (see FightScene).
 using System;
 using System.Collections;
 using System.Linq;
@@ -68,7 +69,10 @@ namespace ConsoleHost
                 if (line == "quit") break;
                 try
                 {
-                    Call(client, line);
+                    if (line.StartsWith("cast "))
+                        FightScene.Keep(line);
+                    else
+                        Call(client, line);
                 }
                 catch (Exception e)
                 {

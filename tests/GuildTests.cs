@@ -235,6 +235,61 @@ namespace Tests
             Assert.Equal("orz_times", g.WaitFor("OnTodayPropertyChanged", mark));
         }
 
+        [Fact]
+        public void GuildListIsSearchedByIdOrNamePart()
+        {
+            GuildData guild = Mine();
+            int mark = g.Mark();
+            gc.SendSimplePkg((int)PIDGuild.c2sGuildList, 0);
+            g.WaitFor("RecvGuildList", mark);
+            Assert.Contains(guild.guildId, gc.SearchGuild(guild.guildId.ToString()).Keys);
+            Assert.Contains(guild.guildId, gc.SearchGuild(guild.guildName.Substring(2, 4)).Keys);
+            Assert.Empty(gc.SearchGuild("no such guild"));
+        }
+
+        [Fact]
+        public void OnlyTheMasterDismissesAndEveryMemberLeaves()
+        {
+            GuildData guild = Create();
+            using (Host host = g.StartHost())
+            {
+                host.Send("LoginComponent.Login dismissed pw");
+                host.WaitFor("OnUserDataOK");
+                int mark = g.Mark();
+                host.Send("GuildComponent.SendSimplePkg " + (int)PIDGuild.c2sRequest + " " + guild.guildId);
+                g.WaitFor("RecvRequester", mark);
+                int hm = host.Mark();
+                gc.AcceptRequester(0);
+                host.WaitFor("OnGuildData", hm);
+                hm = host.Mark();
+                host.Send("GuildComponent.SendSimplePkg " + (int)PIDGuild.c2sDismiss + " 0");
+                host.Send("GuildComponent.RequestGuildData");
+                host.WaitFor("OnGuildData GuildData guildId=" + guild.guildId, hm);
+
+                mark = g.Mark();
+                gc.SendSimplePkg((int)PIDGuild.c2sDismiss, 0);
+                g.WaitFor("GuildDismiss", mark);
+                host.WaitFor("GuildDismiss", hm);
+                host.WaitFor("OnMainPropertyChanged guild_id", hm);
+                Assert.Null(gc.myGuild);
+                Until(() => UserData.instance.guild_id == 0);
+                gc.SendSimplePkg((int)PIDGuild.c2sGuildList, 0);
+                Assert.DoesNotContain(guild.guildId, ((Dictionary<int, GuildData>)g.WaitFor("RecvGuildList", mark)).Keys);
+            }
+        }
+
+        [Fact]
+        public void GuildStagesComeWithTheGuildData()
+        {
+            Mine();
+            int mark = g.Mark();
+            gc.GuildOpenMap(2001);
+            g.WaitFor("GuildStageData", mark);
+            gc.RequestGuildData();
+            GuildData again = (GuildData)g.WaitFor("OnGuildData", mark);
+            Until(() => again.guildStages.ContainsKey(2001));
+        }
+
         static GuildMember Member(int serial, GuildRank rank, int level, int login)
         {
             return new GuildMember { serial = serial, guildRank = (int)rank, level = level, last_login_time = login };

@@ -21,6 +21,13 @@ namespace GameServer
             conn.AddPacketHandler((int)PIDGuild.c2sCreate, OnCreateGuild);
             conn.AddPacketHandler((int)PIDGuild.c2sRequest, OnGuildRequest);
             conn.AddPacketHandler((int)PIDC2S.PveDone, OnGuildFightDone);
+            conn.AddPacketHandler((int)PIDGuild.c2sGuildList, pk =>
+            {
+                PacketGuildList p = Create<PacketGuildList>((int)PIDGuild.s2cGuildList);
+                p.guilds = guilds.ToDictionary(x => x.guildId);
+                Send(p);
+                return 0;
+            });
             Guild(PIDGuild.c2sGuildData, (g, pk) => SendGuild(g));
             Guild(PIDGuild.c2sGuildShop, (g, pk) =>
             {
@@ -43,6 +50,7 @@ namespace GameServer
             });
             Guild(PIDGuild.c2sKick, (g, pk) => Leave(g, Num(pk), GuildLogType.Kick));
             Guild(PIDGuild.c2sQuit, (g, pk) => Leave(g, ud.serial, GuildLogType.Quit));
+            Guild(PIDGuild.c2sDismiss, OnDismiss);
             Guild(PIDGuild.c2sModifyDesc, (g, pk) => g.desc = ((PacketString)pk).str);
             Guild(PIDGuild.c2sModifyNotice, (g, pk) => Log(g, GuildLogType.Notice, g.notice = ((PacketString)pk).str));
             Guild(PIDGuild.c2sModifyOpt, (g, pk) => Log(g, GuildLogType.OptChange, "join " + (g.requesterJoinOpt = Num(pk))));
@@ -119,6 +127,9 @@ namespace GameServer
             p.guild = g;
             p.myRank = g.members[ud.serial].guildRank;
             Send(p);
+            PacketGuildStageList sl = Create<PacketGuildStageList>((int)PIDGuild.s2cStageDataList);
+            sl.dic = g.guildStages;
+            Send(sl);
         }
 
         void SendInRequest()
@@ -212,6 +223,19 @@ namespace GameServer
             }
             if (m.guildRank == (int)GuildRank.Master) NewRank(g, g.members[g.GetFirstVp()], GuildRank.Master);
             Log(g, type, m.name);
+        }
+
+        /// The master dismisses the guild: every member leaves it and it is gone from the list.
+        void OnDismiss(GuildData g, Packet pk)
+        {
+            if (g.members[ud.serial].guildRank != (int)GuildRank.Master) return;
+            ToGuild(g, s =>
+            {
+                s.SendSimple((int)PIDGuild.s2cDismiss, g.guildId);
+                s.SetProp(s.ud.props, "guild_id", 0, "guild");
+                s.SetProp(s.ud.props, "guild_rank", 0, "guild");
+            });
+            guilds.Remove(g);
         }
 
         /// A build adds 100 experience and gold a type step; the guild levels up by guild_exp.

@@ -104,6 +104,54 @@ namespace Tests
         }
 
         [Fact]
+        public void FriendSearchFindsThePlayersWhoseNamesContainIt()
+        {
+            Game g = Game.Get();
+            using (Host host = Login(g, "seekable"))
+            {
+                int mark = g.Mark();
+                GameData.instance.SendResPkg((int)PIDC2S.SearchFriend, 0, "eekab");
+                var found = (List<FriendData>)g.WaitFor("OnSearchFriendRes", mark);
+                Assert.Equal("seekable", found.Single().friend.name);
+            }
+        }
+
+        [Fact]
+        public void MessageHistoryWithAFriendIsLoaded()
+        {
+            Game g = Game.Get();
+            GameData gd = GameData.instance;
+            using (Host host = Login(g, "historian"))
+            {
+                int mark = g.Mark();
+                host.Send("GameData.SendResPkg 1051 " + gd.playerData.serial + " x");
+                int other = ((List<FriendData>)g.WaitFor("FriendRequest", mark)).First(f => f.friend.name == "historian").friend.serial;
+                gd.AcceptFriend(other);
+                g.WaitFor("FriendList", mark);
+                gd.SendMsgTo(other, "remember me");
+                g.WaitFor("OnMsgData", mark);
+                gd.playerData.msgs.Clear();
+                gd.SendSimplePkg((int)PIDC2S.LoadMsg, other);
+                g.WaitFor("OnMsgWithFriend", mark);
+                Assert.Equal("remember me", gd.playerData.GetMsgWith(other).Single().content);
+            }
+        }
+
+        [Fact]
+        public void WhisperTargetIsFoundByNameAndAnUnknownNameRefused()
+        {
+            Game g = Game.Get();
+            using (Host host = Login(g, "whisperee"))
+            {
+                int mark = g.Mark();
+                ClientChat.instance.SendResPkg((int)PIDC2S.SearchChatTarget, 0, "whisperee");
+                Assert.Equal("whisperee", ((UserShortData)g.WaitFor("ChatTargetFound", mark)).name);
+                ClientChat.instance.SendResPkg((int)PIDC2S.SearchChatTarget, 0, "nobody_here");
+                Assert.Equal((int)ErrCode.RoleNotFound, ((mmo.PacketResult)g.WaitFor("ShowErrorResult", mark)).resCode);
+            }
+        }
+
+        [Fact]
         public void ChatReachesOthersOnWorldGuildAndWhisper()
         {
             Game g = Game.Get();

@@ -18,7 +18,16 @@ namespace GameServer
             conn.AddPacketHandler((int)PIDC2S.GetMailAttachment, OnGetMailAttachment);
             conn.AddPacketHandler((int)PIDC2S.DelMail, OnDelMail);
             conn.AddPacketHandler((int)PIDC2S.AddFriend, OnAddFriend);
+            conn.AddPacketHandler((int)PIDC2S.SearchFriend, OnSearchFriend);
             conn.AddPacketHandler((int)PIDC2S.SendMsg, OnSendMsg);
+            conn.AddPacketHandler((int)PIDC2S.LoadMsg, pk =>
+            {
+                PacketMsgWithFriend p = Create<PacketMsgWithFriend>((int)PIDS2C.MsgWithFriend);
+                p.listMsg = ud.GetMsgWith(((PacketSimple)pk).num);
+                Send(p);
+                return 0;
+            });
+            conn.AddPacketHandler((int)PIDC2S.SearchChatTarget, OnSearchChatTarget);
             conn.AddPacketHandler((int)PIDC2S.Chat, OnChat);
             conn.AddPacketHandler((int)PIDC2S.GMCommand, OnGMMail);
             requests[(int)ReqId.ResponseAddFriend] = OnResponseAddFriend;
@@ -121,6 +130,15 @@ namespace GameServer
             return 0;
         }
 
+        /// The players whose names contain the name searched for.
+        int OnSearchFriend(Packet pk)
+        {
+            string key = ((PacketResult)pk).resMsg;
+            lock (Program.sessions)
+                SendFriends((int)PIDS2C.SearchFriendRes, Program.sessions.Where(s => s.ud != null && s.ud.name.Contains(key)).Select(s => new FriendData { friend = Short(s.ud) }).ToList());
+            return 0;
+        }
+
         /// requestParam: the requester's serial; requestParamEx: 0 accept, 1 refuse.
         void OnResponseAddFriend(SimpleRequest sr)
         {
@@ -181,6 +199,23 @@ namespace GameServer
                 s.ud.msgs.Add(pm.md);
                 s.Send(m);
             }
+            return 0;
+        }
+
+        /// The short data of the player of that name, to whisper to.
+        int OnSearchChatTarget(Packet pk)
+        {
+            string name = ((PacketResult)pk).resMsg;
+            Session to;
+            lock (Program.sessions) to = Program.sessions.FirstOrDefault(s => s.ud != null && s.ud.name == name);
+            if (to == null)
+            {
+                SendResult((int)ProtocolId.ErrorResult, (int)ErrCode.RoleNotFound, name);
+                return 0;
+            }
+            PacketUserShortData p = Create<PacketUserShortData>((int)PIDS2C.ChatTargetInfo);
+            p.shortdata = Short(to.ud);
+            Send(p);
             return 0;
         }
 

@@ -102,6 +102,46 @@ namespace Tests
         }
 
         [Fact]
+        public void EnteringAgainBringsTheStagesAndTheChatLists()
+        {
+            Game g = Game.Get();
+            ClientChat chat = ClientChat.instance;
+            using (Host host = g.StartHost())
+            {
+                host.Send("LoginComponent.Login listener pw");
+                host.WaitFor("OnUserDataOK");
+                int mark = g.Mark();
+                chat.SendChatMsg(0, 0, "before_entering", 0);
+                g.WaitFor("ChatMsg", mark);
+                host.Send("ClientChat.SendChatMsg 2 0 psst " + GameData.instance.playerData.serial);
+                int other = ((UserShortData)g.WaitFor("NewWisperTarget", mark)).serial;
+
+                // A client that has none of them gets them on entering again.
+                chat.wipserMsgByUser.Clear();
+                mark = g.Mark();
+                GameClient.instance.loginComponent.Login(new LoginInfo { loginName = "tester", password = "pw" });
+                TestPeer.WaitUntil(() => g.Since(mark).Count(v => v == "ChatList") == 2, null, "chat lists");
+                Assert.Equal("before_entering", chat.chatMsg[0][0].chatMsg);
+                Assert.Equal("psst", chat.wipserMsgByUser[other].Single().chatMsg);
+                Assert.True(GameData.instance.playerData.stages.ContainsKey(1001));
+            }
+        }
+
+        [Fact]
+        public void GMValueAndNotifyPushTheirNotices()
+        {
+            Game g = Game.Get();
+            GameData gd = GameData.instance;
+            int mark = g.Mark();
+            gd.GMSendCommand("value 3 7");
+            Assert.Equal(3, g.WaitFor("OnCommonValueChanged", mark));
+            Assert.Equal(7, gd.playerData.GetCommonValue(3));
+            gd.GMSendCommand("notify 50201 2");
+            ItemData item = ((List<ItemData>)g.WaitFor("NotifyItemsPanel", mark)).Single();
+            Assert.Equal(new[] { 50201, 2 }, new[] { item.itemId, item.count });
+        }
+
+        [Fact]
         public void HomeSceneBuildsTheHomeHeroesAndMovesThem()
         {
             Game g = Game.Get();

@@ -11,6 +11,8 @@ namespace GameServer
     {
         /// Top list types of the stand-in: 0 level, 1 fame.
         static readonly Func<UserData, long>[] topValues = { u => u.level, u => u.fame };
+        /// World chat and whispers, newest first, as long as the server runs; guild chat is kept in its guild.
+        static List<PacketChatBroadcast> chats = new List<PacketChatBroadcast>();
 
         partial void InitSocial()
         {
@@ -244,8 +246,35 @@ namespace GameServer
                     cb.receiverData = Short(target.ud);
                 }
                 s.Send(cb);
+                if (s == this) Keep(cb);
             }
             return 0;
+        }
+
+        /// Keeps a chat message: guild chat in the sender's guild (FenvaLia's limit), the others here.
+        void Keep(PacketChatBroadcast cb)
+        {
+            GuildData g = guilds.Find(x => x.guildId == ud.guild_id);
+            if (cb.channel != (int)ChatChannel.ChatChannelGuild) chats.Insert(0, cb);
+            else if (g != null) g.AddGuildChat(cb);
+        }
+
+        /// On entering: each channel's kept messages for this player, the newest max_chat_count.
+        void SendChatLists()
+        {
+            GuildData g = guilds.Find(x => x.guildId == ud.guild_id);
+            List<PacketChatBroadcast>[] lists = {
+                chats.Where(c => c.channel == (int)ChatChannel.ChatChannelWorld).ToList(),
+                g == null ? new List<PacketChatBroadcast>() : g.guildchat,
+                chats.Where(c => c.channel == (int)ChatChannel.ChatChannelWisper && (c.senderSerial == ud.serial || c.receiverSerial == ud.serial)).ToList() };
+            for (int channel = 0; channel < lists.Length; channel++)
+            {
+                if (lists[channel].Count == 0) continue;
+                PacketChatMsgList p = Create<PacketChatMsgList>((int)PIDS2C.ChatList);
+                p.channel = channel;
+                p.lst = lists[channel].Take(StaticData.GetConstVal("max_chat_count")).ToList();
+                Send(p);
+            }
         }
 
         /// The players the server holds, best first by the type's value.

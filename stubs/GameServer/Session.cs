@@ -139,10 +139,11 @@ namespace GameServer
             return 0;
         }
 
-        /// Makes the player from the player file and sends it as the client expects on entering.
+        /// Makes the player from the player file (entering again under the same name, the
+        /// connection keeps its serial) and sends it as the client expects on entering.
         void EnterGame(string name)
         {
-            ud = LoadPlayer(Program.playerFile, name, nextSerial++);
+            ud = LoadPlayer(Program.playerFile, name, ud != null && ud.name == name ? ud.serial : nextSerial++);
             SendSimple((int)ProtocolId.SvrId, 1);
             foreach (PropMgr props in new[] { ud.props, ud.today.props })
             {
@@ -157,6 +158,10 @@ namespace GameServer
             PacketItemTable it = Create<PacketItemTable>((int)PIDS2C.ItemTable);
             it.items = ud.items;
             Send(it);
+            PacketStageDataList sl = Create<PacketStageDataList>((int)PIDS2C.UserStageData);
+            sl.stages = ud.stages;
+            Send(sl);
+            SendChatLists();
         }
 
         /// Player file rows, tab-separated: "prop name value", "hero heroId level star quality
@@ -229,7 +234,8 @@ namespace GameServer
         }
 
         /// GM commands of the stand-in: "prop name value", "table" (the player's property table
-        /// again), "day [1]" (a new day; 1: the first of a month).
+        /// again), "day [1]" (a new day; 1: the first of a month), "value key n" (a common value),
+        /// "notify itemId count" (the items panel notice).
         int OnGMCommand(Packet pk)
         {
             string[] w = ((PacketResult)pk).resMsg.Split(' ');
@@ -248,6 +254,17 @@ namespace GameServer
                 // The first day of a month starts the month's check-in count again, as the client does.
                 if (w.Length > 1 && w[1] == "1") ud.props.SetProp("check_in_times", 0, "");
                 SendSimple((int)PIDS2C.DayChanged, w.Length > 1 ? int.Parse(w[1]) : 0);
+            }
+            else if (w[0] == "value" && w.Length == 3)
+            {
+                ud.SetCommonValue(int.Parse(w[1]), int.Parse(w[2]));
+                Send2Int((int)PIDS2C.CommonValueChange, int.Parse(w[1]), int.Parse(w[2]));
+            }
+            else if (w[0] == "notify" && w.Length == 3)
+            {
+                PacketNotifyItems ni = Create<PacketNotifyItems>((int)PIDS2C.NotifyItemsPanel);
+                ni.lstItems.Add(new ItemData { itemId = int.Parse(w[1]), count = int.Parse(w[2]) });
+                Send(ni);
             }
             return 0;
         }

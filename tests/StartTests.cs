@@ -116,6 +116,11 @@ namespace Tests
                 host.Send("ClientChat.SendChatMsg 2 0 psst " + GameData.instance.playerData.serial);
                 int other = ((UserShortData)g.WaitFor("NewWisperTarget", mark)).serial;
 
+                mark = g.Mark();
+                GameData.instance.RequestPveFight(1001);
+                ConsoleHost.FightScene.OnView("OnFightData", g.WaitFor("OnFightData", mark));
+                g.WaitFor("OnStageData", mark);
+
                 // A client that has none of them gets them on entering again.
                 chat.wipserMsgByUser.Clear();
                 mark = g.Mark();
@@ -123,7 +128,7 @@ namespace Tests
                 TestPeer.WaitUntil(() => g.Since(mark).Count(v => v == "ChatList") == 2, null, "chat lists");
                 Assert.Equal("before_entering", chat.chatMsg[0][0].chatMsg);
                 Assert.Equal("psst", chat.wipserMsgByUser[other].Single().chatMsg);
-                Assert.True(GameData.instance.playerData.stages.ContainsKey(1001));
+                Assert.True(GameData.instance.playerData.stages[1001].times > 0);
             }
         }
 

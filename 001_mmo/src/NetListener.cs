@@ -82,8 +82,10 @@ namespace mmo
 		{
 			if (socket != null)
 			{
-				socket.Close();
+				// Cleared before closing, so the accept callback that the close wakes stops.
+				Socket closing = socket;
 				socket = null;
+				closing.Close();
 			}
 		}
 	}

@@ -140,10 +140,14 @@ namespace GameServer
         }
 
         /// Makes the player from the player file (entering again under the same name, the
-        /// connection keeps its serial) and sends it as the client expects on entering.
+        /// connection keeps its serial and the stages played) and sends it as the client expects
+        /// on entering.
         void EnterGame(string name)
         {
-            ud = LoadPlayer(Program.playerFile, name, ud != null && ud.name == name ? ud.serial : nextSerial++);
+            UserData before = ud != null && ud.name == name ? ud : null;
+            ud = LoadPlayer(Program.playerFile, name, before != null ? before.serial : nextSerial++);
+            if (before != null)
+                foreach (StageData played in before.stages.Values) ud.stages[played.stageId] = played;
             SendSimple((int)ProtocolId.SvrId, 1);
             foreach (PropMgr props in new[] { ud.props, ud.today.props })
             {

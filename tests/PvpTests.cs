@@ -126,6 +126,7 @@ namespace Tests
                 Assert.Equal(new[] { 1, 3 }, ladder.curUserShowData.heros.Where(h => h != null).Select(h => h.heroId).OrderBy(h => h));
 
                 FightRecord rec = null;
+                ladder.heroLevelExp = null;
                 for (int i = 0; i < 2; i++)
                 {
                     mark = g.Mark();
@@ -140,6 +141,11 @@ namespace Tests
                     rec = Last(gd.playerData.ladderFightRecords);
                     Assert.Equal(rec.result == 0, fd.finalWin);
                 }
+                // The team that fought, its levels and exp unchanged: the ladder gives no exp.
+                TestPeer.WaitUntil(() => ladder.heroLevelExp != null, () => System.Threading.Thread.Sleep(10), "ladder hero exp");
+                Assert.Equal(0, ladder.expValue);
+                Assert.Equal(gd.playerData.GetTeam(0).Select(h => new[] { h.heroId, h.level, h.exp, h.level, h.exp }),
+                    ladder.heroLevelExp.Select(e => new[] { e.heroId, e.oldLevel, e.oldExp, e.newLevel, e.newExp }));
 
                 mark = g.Mark();
                 ladder.SimulateFight(-1);

@@ -61,21 +61,21 @@ namespace Tests
             GameData gd = GameData.instance;
             using (Host host = Login(g, "befriender"))
             {
-                // Refused once, then accepted.
+                // Asked by the other and refused; then asked of the other and accepted: the one
+                // who asked gets the new friend once.
                 int mark = g.Mark();
                 host.Send("GameData.SendResPkg 1051 " + gd.playerData.serial + " x");
                 var reqs = (List<FriendData>)g.WaitFor("FriendRequest", mark);
                 int other = reqs.First(f => f.friend.name == "befriender").friend.serial;
                 gd.RefuseFriend(other);
                 g.WaitFor("RemoveFriendRequest", mark);
-                mark = g.Mark();
-                host.Send("GameData.SendResPkg 1051 " + gd.playerData.serial + " x");
-                g.WaitFor("FriendRequest", mark);
                 int hmark = host.Mark();
-                gd.AcceptFriend(other);
-                g.WaitFor("FriendList", mark);
+                gd.SendResPkg((int)PIDC2S.AddFriend, other, "");
+                host.WaitFor("FriendRequest", hmark);
+                host.Send("GameData.AcceptFriend " + gd.playerData.serial);
                 host.WaitFor("FriendList List`1 count=1", hmark);
-                Assert.True(gd.playerData.IsFriend(other));
+                Assert.Equal(other, ((FriendData)g.WaitFor("OnFriendData", mark)).friend.serial);
+                Assert.Single(gd.playerData.friends, f => f.friend.serial == other);
 
                 mark = g.Mark();
                 host.Send("GameData.SendFriendStrength " + gd.playerData.serial);

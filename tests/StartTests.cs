@@ -147,6 +147,50 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUnservedSimpleRequestIsAnsweredInvalid()
+        {
+            Game g = Game.Get();
+            int mark = g.Mark();
+            GameData.instance.SimpleRequest(4999, 1, 0);
+            SimpleResponse sr = (SimpleResponse)g.WaitFor("monitor.OnSimpleResponse", mark);
+            Assert.Equal(new[] { 4999, 1, (int)ErrCode.InvalidReq }, new[] { sr.requestId, sr.requestParam, sr.responseCode });
+        }
+
+        [Fact]
+        public void GMAddChangesThePropertyThenShowsTheDelta()
+        {
+            Game g = Game.Get();
+            GameData gd = GameData.instance;
+            int gold = gd.playerData.props.GetIntProp("gold");
+            int mark = g.Mark();
+            gd.GMSendCommand("add gold 5");
+            Assert.Equal(5, ((PacketProperty)g.WaitFor("OnPropDelta", mark)).propValue);
+            Assert.Equal(gold + 5, gd.playerData.props.GetIntProp("gold"));
+        }
+
+        [Fact]
+        public void GMMsgIsShownAsAServerMessage()
+        {
+            Game g = Game.Get();
+            int mark = g.Mark();
+            GameData.instance.GMSendCommand("msg going down soon");
+            Assert.Equal("going down soon", ((PacketResult)g.WaitFor("ShowMsgFromServer", mark)).resMsg);
+        }
+
+        [Fact]
+        public void GMTipReachesEveryPlayerOnline()
+        {
+            Game g = Game.Get();
+            using (Host host = g.StartHost())
+            {
+                host.Send("LoginComponent.Login tipper pw");
+                host.WaitFor("OnUserDataOK");
+                host.Send("GameData.GMSendCommand tip double gold today");
+                TestPeer.WaitUntil(() => GameData.instance.listScrollTips.Contains("double gold today"), () => System.Threading.Thread.Sleep(10), "scroll tip");
+            }
+        }
+
+        [Fact]
         public void HomeSceneBuildsTheHomeHeroesAndMovesThem()
         {
             Game g = Game.Get();

@@ -189,6 +189,11 @@ namespace GameServer
             int seed = rand.Next(1, int.MaxValue);
             SendFightNodes(PIDS2C.LadderFightNodes, FightType.LADDER, seed);
             SendRecord(PIDS2C.LadderFightList, Fight(FightType.LADDER, seed, ud, target), ud, target, 0);
+            // The team that fought, its levels and exp: the shared rules give the ladder no exp.
+            PacketLadderHeroExp he = Create<PacketLadderHeroExp>((int)PIDS2C.LadderFightHeroExp);
+            foreach (HeroData hd in ud.GetTeam(0))
+                he.heroExp.Add(new HeroLevelExp { heroId = hd.heroId, oldLevel = hd.level, oldExp = hd.exp, newLevel = hd.level, newExp = hd.exp });
+            Send(he);
         }
 
         /// Signed up: matched at once with another player (the one made from the player file).

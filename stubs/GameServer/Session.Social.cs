@@ -150,9 +150,13 @@ namespace GameServer
             Session from = Find(sr.requestParam);
             if (sr.requestParamEx != 0 || from == null || ud.IsFriend(from.ud.serial)) return;
             ud.friends.Add(new FriendData { friend = Short(from.ud) });
-            from.ud.friends.Add(new FriendData { friend = Short(ud) });
+            FriendData accepted = new FriendData { friend = Short(ud) };
+            from.ud.friends.Add(accepted);
             SendFriends((int)PIDS2C.FriendList, ud.friends);
-            from.SendFriends((int)PIDS2C.FriendList, from.ud.friends);
+            // The player who asked gets the one who accepted.
+            PacketFriendData nf = Create<PacketFriendData>((int)PIDS2C.NewFriend);
+            nf.friend = accepted;
+            from.Send(nf);
         }
 
         void Unfriend(int serial)

@@ -215,6 +215,12 @@ namespace GameServer
             SimpleRequest sr = ((PacketSimpleRequest)pk).sr;
             Action<SimpleRequest> handler;
             if (requests.TryGetValue(sr.requestId, out handler)) handler(sr);
+            else
+            {
+                PacketSimpleResponse resp = Create<PacketSimpleResponse>((int)ProtocolId.SimpleResponse);
+                resp.sr.SetResp(sr, (int)ErrCode.InvalidReq);
+                Send(resp);
+            }
             return 0;
         }
 
@@ -229,7 +235,12 @@ namespace GameServer
         public void SetProp(PropMgr props, string name, object value, string reason)
         {
             props.SetProp(name, value, reason);
-            PacketProperty pp = Create<PacketProperty>((int)ProtocolId.PropertyChanged);
+            SendProp(ProtocolId.PropertyChanged, props, name, value, reason);
+        }
+
+        void SendProp(ProtocolId id, PropMgr props, string name, object value, string reason)
+        {
+            PacketProperty pp = Create<PacketProperty>((int)id);
             pp.tableName = props.tableName;
             pp.propName = name;
             pp.propValue = value;
@@ -239,7 +250,9 @@ namespace GameServer
 
         /// GM commands of the stand-in: "prop name value", "table" (the player's property table
         /// again), "day [1]" (a new day; 1: the first of a month), "value key n" (a common value),
-        /// "notify itemId count" (the items panel notice).
+        /// "notify itemId count" (the items panel notice), "add name n" (adds n to a property: its
+        /// new value, then the delta), "msg text" (a message to the player), "tip text" (a scroll
+        /// tip to every player online).
         int OnGMCommand(Packet pk)
         {
             string[] w = ((PacketResult)pk).resMsg.Split(' ');
@@ -270,6 +283,18 @@ namespace GameServer
                 ni.lstItems.Add(new ItemData { itemId = int.Parse(w[1]), count = int.Parse(w[2]) });
                 Send(ni);
             }
+            else if (w[0] == "add" && w.Length == 3)
+            {
+                ud.props.AddProp(w[1], int.Parse(w[2]), "gm");
+                SendProp(ProtocolId.PropertyChanged, ud.props, w[1], ud.props.properties[w[1]], "gm");
+                SendProp(ProtocolId.PropertyDelta, ud.props, w[1], int.Parse(w[2]), "gm");
+            }
+            else if (w[0] == "msg")
+                SendResult((int)ProtocolId.ShowMsg, 0, string.Join(" ", w, 1, w.Length - 1));
+            else if (w[0] == "tip")
+                lock (Program.sessions)
+                    foreach (Session s in Program.sessions)
+                        if (s.ud != null) s.SendResult((int)PIDS2C.ScrollTips, 0, string.Join(" ", w, 1, w.Length - 1));
             return 0;
         }
 

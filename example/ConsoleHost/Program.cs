@@ -1,7 +1,8 @@
 // Console host: does the engine host's part for the client on a console, and no more.
 // Usage: ConsoleHost <host:port> <staticdata folder>
 // Each stdin line "Component.Method arg ..." calls that public method of the named component;
-// every view, monitor and hero view call is printed as "view <method> <summary>". A line
+// every view, monitor and hero view call is printed as "view <method> <summary>"; a line naming
+// a field, "Component.field", prints its value (a list's items). A line
 // "cast <kind> [arg]" presses a skill button in the next fight (see FightScene).
 using System;
 using System.Collections;
@@ -32,7 +33,7 @@ namespace ConsoleHost
             if (t.IsPrimitive || t.IsEnum || param is string) return param.ToString();
             if (param is ICollection) return t.Name + " count=" + ((ICollection)param).Count;
             var fields = t.GetFields(BindingFlags.Public | BindingFlags.Instance)
-                .Where(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || typeof(ICollection).IsAssignableFrom(f.FieldType))
+                .Where(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType == typeof(object) || typeof(ICollection).IsAssignableFrom(f.FieldType))
                 .Take(8).Select(f => f.Name + "=" + Summary(f.GetValue(param)));
             return t.Name + " " + string.Join(" ", fields);
         }
@@ -103,6 +104,15 @@ namespace ConsoleHost
             string[] name = words[0].Split('.');
             object comp = client.FindComponent(name[0]);
             if (comp == null) throw new ArgumentException("no component " + name[0]);
+            // A field the engine's views read, such as GameData.listScrollTips or
+            // GameData.playerData.friends: its value, a list's items.
+            if (comp.GetType().GetField(name[1]) != null)
+            {
+                object value = comp;
+                foreach (string f in name.Skip(1)) value = value.GetType().GetField(f).GetValue(value);
+                Print("return", value is IEnumerable && !(value is string) ? string.Join(" | ", ((IEnumerable)value).Cast<object>().Select(Summary)) : value);
+                return;
+            }
             MethodInfo method = comp.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == name[1] && m.GetParameters().Length == words.Length - 1)
                 ?? comp.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).First(m => m.Name == name[1]);

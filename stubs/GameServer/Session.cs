@@ -285,16 +285,20 @@ namespace GameServer
             }
             else if (w[0] == "add" && w.Length == 3)
             {
-                ud.props.AddProp(w[1], int.Parse(w[2]), "gm");
+                int delta = int.Parse(w[2]);
+                ud.props.AddProp(w[1], delta, "gm");
                 SendProp(ProtocolId.PropertyChanged, ud.props, w[1], ud.props.properties[w[1]], "gm");
-                SendProp(ProtocolId.PropertyDelta, ud.props, w[1], int.Parse(w[2]), "gm");
+                SendProp(ProtocolId.PropertyDelta, ud.props, w[1], delta, "gm");
             }
             else if (w[0] == "msg")
                 SendResult((int)ProtocolId.ShowMsg, 0, string.Join(" ", w, 1, w.Length - 1));
             else if (w[0] == "tip")
+            {
+                string text = string.Join(" ", w, 1, w.Length - 1);
                 lock (Program.sessions)
                     foreach (Session s in Program.sessions)
-                        if (s.ud != null) s.SendResult((int)PIDS2C.ScrollTips, 0, string.Join(" ", w, 1, w.Length - 1));
+                        if (s.ud != null) s.SendResult((int)PIDS2C.ScrollTips, 0, text);
+            }
             return 0;
         }
 

@@ -111,6 +111,15 @@ namespace Tests
             }
         }
 
+        /// Waits until every reply to what was sent before has been handled: the server answers
+        /// in order, so its echo comes after them.
+        public void Sync()
+        {
+            int mark = Mark();
+            GameClient.instance.loginComponent.EchoServer();
+            WaitFor("OnServerEcho", mark);
+        }
+
         public List<string> Since(int mark)
         {
             lock (views) return views.Skip(mark).Select(v => v.Key).ToList();

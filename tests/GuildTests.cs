@@ -74,8 +74,9 @@ namespace Tests
                 host.WaitFor("OnUserDataOK");
                 Func<int> apply = () =>
                 {
-                    int mark = g.Mark();
+                    int mark = g.Mark(), hm0 = host.Mark();
                     host.Send("GuildComponent.SendSimplePkg " + (int)PIDGuild.c2sRequest + " " + guild.guildId);
+                    host.WaitFor("OnGuildInRequest", hm0);
                     g.WaitFor("RecvRequester", mark);
                     return gc.myGuild.requester.Keys.Single();
                 };
@@ -123,6 +124,7 @@ namespace Tests
                 host.Send("GuildComponent.QuitGuild");
                 Assert.Equal(other, (int)g.WaitFor("KickMember", m));
                 Assert.Equal(new[] { me }, gc.myGuild.members.Keys);
+                g.Sync(); // the quit's log is in, before the next test reads the log
             }
         }
 

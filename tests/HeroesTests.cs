@@ -41,6 +41,7 @@ namespace Tests
             try
             {
                 List<int> owned = gd.playerData.roles.Keys.ToList();
+                g.Sync(); // a login's home refresh is done
                 int mark = g.Mark();
                 gd.RequestSummon(2, 10);
                 var res = (PacketSummonResult)g.WaitFor("OnSummonResult", mark);
@@ -94,7 +95,11 @@ namespace Tests
                 Assert.Equal((int)ErrCode.NeedMoreMaterial, After<PacketResult>("ShowErrorResult", () => gd.Request1Int(PIDC2S.ColorUpHero, 1)).resCode);
                 Assert.Equal(2, After<HeroData>("HeroChanged", () => gd.SendPkg3Int((int)PIDC2S.SkillUpHero, 1, 1, 0)).skillLevel[0]);
 
-                var eq = After<EquipmentData>("HeroEquipmentChanged", () => gd.SimpleRequest((int)ReqId.SetHeroEquipment, 1, 0));
+                // HeroEquipmentChanged comes before the HeroChanged of the same packet: wait for both.
+                int mark = g.Mark();
+                gd.SimpleRequest((int)ReqId.SetHeroEquipment, 1, 0);
+                g.WaitFor("HeroChanged", mark);
+                var eq = (EquipmentData)g.WaitFor("HeroEquipmentChanged", mark);
                 Assert.Equal(HeroInfo.table[1].initEquipmentId[0], eq.itemId);
                 hd = After<HeroData>("HeroChanged", () => gd.RequestStarUpEquipment(1, 0, StaticData.starUpMatItemId[0], 0));
                 Assert.Equal(StaticData.starUpMatItemExp[0], hd.equips[0].starExp);

@@ -91,6 +91,7 @@ namespace Tests
         {
             Game g = Game.Get();
             GameData gd = GameData.instance;
+            g.Sync(); // the activities a login loaded are in
             Reply(g, "ActivityRefreshed", () => gd.RefreshActivity());
             int mark = g.Mark();
             gd.SendSimplePkg((int)PIDC2S.LoadActivity, 0);

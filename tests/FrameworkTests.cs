@@ -112,6 +112,13 @@ namespace Tests
                 Assert.False(run.done);
                 Assert.EndsWith("ui/icons/c.bin", run.failed);
                 Assert.Equal(3, hits["ui/icons/c.bin.zip"]);
+
+                // a file list that cannot be read fails rather than reporting the update done
+                File.WriteAllText(Path.Combine(outDir, "filelist.json"), "not a list");
+                DownMgr.ZipCompressFile(Path.Combine(outDir, "filelist.json.zip"), Path.Combine(outDir, "filelist.json"));
+                run = Update(url, local);
+                Assert.False(run.done);
+                Assert.Equal("filelist.json", run.failed);
             }
             finally
             {

@@ -111,6 +111,8 @@ namespace mmo
                     continue;
                 if (!Directory.Exists(Path.GetDirectoryName(fileName)))
                     Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                if (theEntry.IsDirectory)
+                    continue;
 
                 FileStream streamWriter = File.Create(fileName);
                 int size = 2048;
@@ -151,7 +153,7 @@ namespace mmo
         public void Resume()
         {
             bPaused = false;
-            if (!bDownloading)
+            if (!bDownloading && listNeedDownload != null && listNeedDownload.Count > 0)
             {
                 bDownloading = true;
                 loader.Download(curFile, OnDownFile, listNeedDownload, bZipFilelist);
@@ -265,6 +267,8 @@ namespace mmo
                 }
                 catch (Exception e)
                 {
+                    if (callback != null) callback(remoteFileList);
+                    return;
                 }
             }
             else

@@ -49,10 +49,16 @@ namespace mmo
 						break;
 					task = doneTasks[0];
 				}
-				task.callback(task);
-				lock (doneTasks)
+				try
 				{
-					doneTasks.RemoveAt(0);
+					task.callback(task);
+				}
+				finally
+				{
+					lock (doneTasks)
+					{
+						doneTasks.RemoveAt(0);
+					}
 				}
 			}
 		}
@@ -128,8 +134,16 @@ namespace mmo
 				info.result = DownErrCode.OK;
 				if (info.zipMode)
 				{
-					DownMgr.UnzipFile(info.localFile + ".zip", Path.GetDirectoryName(info.localFile));
-					File.Delete(info.localFile + ".zip");
+					try
+					{
+						DownMgr.UnzipFile(info.localFile + ".zip", Path.GetDirectoryName(info.localFile));
+						File.Delete(info.localFile + ".zip");
+					}
+					catch (System.Exception ex)
+					{
+						Console.WriteLine("unzip fail. {0} {1}", info.url, ex.ToString());
+						info.result = DownErrCode.CancelOrError;
+					}
 				}
 			}
 			else

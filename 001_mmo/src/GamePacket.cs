@@ -185,7 +185,7 @@ namespace mmo
 		{
 			bw.Write(tableName);
 			bw.Write(propName);
-			bw.Write(reason);
+			bw.Write(reason ?? "");
 			bw.Write(propValue.GetType().ToString());
 			if (propValue.GetType() == typeof(int))
 			{
@@ -310,7 +310,7 @@ namespace mmo
 		public override void Pack()
 		{
 			bw.Write(resCode);
-			bw.Write(resMsg);
+			bw.Write(resMsg ?? "");
 		}
 		public override void Restore()
 		{

@@ -307,6 +307,12 @@ namespace mmo
                     else
                     {
                         isSending = false;
+                        lock (sendQueue.SyncRoot)
+                        {
+                            if (sendQueue.Count == 0)
+                                return;
+                        }
+                        Send();
                     }
                 }
             }

@@ -55,7 +55,7 @@ namespace mmo
 				// 创建对端端口号
 				IPEndPoint ipe = new IPEndPoint(ip, svrPort);
 				// 创建socket
-				socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 				// 异步连接
 				socket.BeginConnect(ipe, new AsyncCallback(ConnectComplete), this);
 			}

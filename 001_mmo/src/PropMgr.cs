@@ -145,7 +145,7 @@ namespace mmo
 
         public void PackTo(System.IO.BinaryWriter bw)
         {
-            bw.Write(tableName);
+            bw.Write(tableName ?? "");
             bw.Write(properties.Count);
             foreach (KeyValuePair<string, object> pair in properties)
             {

@@ -40,12 +40,12 @@ namespace FenvaLia
 			int healPercent = GetSpecialParam(0);
 			// healPercent is whole percent. Example: 200 damage at 30 heals 60.
 			int heal = Convert.ToInt32(dmg * healPercent / 100.0f);
-			owner.AddHp(heal);
+			caster.AddHp(heal);
 			
 			FightNodeDamage.dmgpack dp;
-			dp.runtimeId = owner.runtimeId;
+			dp.runtimeId = caster.runtimeId;
 			dp.dmgValue = heal;
-			dp.newHp = owner.hp;
+			dp.newHp = caster.hp;
 			dp.bCritical = false;
 			dp.bMiss = false;
 			dp.bIsHeal = true;

@@ -702,9 +702,9 @@ namespace FenvaLia
             List<FightEntity> enemyCamp = new List<FightEntity>(listEnemy.Values);
 
             owner.targetEntity = owner.FindTarget(enemyCamp);
-            // On the first call targetEntity is dereferenced without a null check, so at least one
-            // enemy must exist when the fight starts.
-            if ((owner.teamindex == 1 && owner.targetEntity != null && owner.targetEntity.teamindex != 1) || firstTime)
+            // On the first call the target position is recorded for any target found; nothing is
+            // recorded when no enemy remains.
+            if (owner.targetEntity != null && ((owner.teamindex == 1 && owner.targetEntity.teamindex != 1) || firstTime))
             {
                 owner.lastTargetEntityPosition = owner.targetEntityPosition;
                 owner.targetEntityPosition = owner.targetEntity.standPostion;

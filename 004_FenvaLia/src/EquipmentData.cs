@@ -70,8 +70,11 @@ namespace FenvaLia
         {
             get
             {
-                // Indexes starUpExpNeed[star], which throws once star equals the table length.
-                return curStarExp*1.0f/StaticData.starUpExpNeed[star];
+                // Indexes starUpExpNeed[star]; once star equals the table length the progress is full.
+                int s = star;
+                if (s >= StaticData.starUpExpNeed.Length)
+                    return 1.0f;
+                return curStarExp*1.0f/StaticData.starUpExpNeed[s];
             }
         }
 

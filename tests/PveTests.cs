@@ -238,7 +238,7 @@ namespace Tests
                 Assert.True(fd.finalWin);
                 stars.Add(fd.star);
             }
-            Assert.Equal(new[] { 3, 2, 1, 1, 1 }, stars);
+            Assert.Equal(new[] { 3, 3, 2, 2, 1 }, stars);
         }
     }
 }

@@ -446,9 +446,10 @@ namespace FenvaLia
                         if (fe.bIsAttacker)
                             death++;
                     }
+                    total += death;
                     // Stars depend on dead attackers. With 8 attackers: 0 or 1 dead gives 3 stars,
-                    // 2 to 5 dead gives 2 stars, and 6 or more gives 1 star. total is the living
-                    // count, so attackers in corpses are not included in it.
+                    // 2 to 5 dead gives 2 stars, and 6 or more gives 1 star. total counts living
+                    // attackers plus those in corpses.
                     if (death == 0 || death * 4 < total)
                     {
                         fightData.star = 3;

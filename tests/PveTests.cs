@@ -216,6 +216,18 @@ namespace Tests
         }
 
         [Fact]
+        public void NodesAddedOutOfOrderRunByTime()
+        {
+            FightData fd = new FightData();
+            foreach (int t in new[] { 10, 20, 30, 5, 20 })
+                fd.AddNode(FightNode.Create((int)FightNodeType.Damage, t));
+            var times = new List<int>();
+            for (FightNode n; (n = fd.GetNodeToExecute(100)) != null;)
+                times.Add(n.execTime);
+            Assert.Equal(new[] { 5, 10, 20, 20, 30 }, times);
+        }
+
+        [Fact]
         public void StarsFallAsAttackersDie()
         {
             MethodInfo check = typeof(FightCalc).GetMethod("CheckResultBeforeTime", BindingFlags.NonPublic | BindingFlags.Instance);

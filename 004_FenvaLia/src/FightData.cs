@@ -146,8 +146,8 @@ namespace FenvaLia
         }
 
         /// <summary>
-        /// Scans from the back and inserts in front of the first node it meets with a later
-        /// execTime. A node whose time is not below the last node's is appended, so nodes with
+        /// Scans from the back and inserts right after the first node it meets whose execTime is
+        /// not later. A node whose time is not below the last node's is appended, so nodes with
         /// equal times keep the order they were added in. Returns the index where the node was
         /// placed.
         /// </summary>
@@ -155,14 +155,14 @@ namespace FenvaLia
         {
             for (int i = nodeQueue.Count - 1; i >= 0; i--)
             {
-                if (node.execTime < nodeQueue[i].execTime)
+                if (node.execTime >= nodeQueue[i].execTime)
                 {
-                    nodeQueue.Insert(i, node);
-                    return i;
+                    nodeQueue.Insert(i + 1, node);
+                    return i + 1;
                 }
             }
-            nodeQueue.Add(node);
-            return (nodeQueue.Count - 1);
+            nodeQueue.Insert(0, node);
+            return 0;
         }
 
         public FightNode GetNodeToExecute(int execTime)
@@ -2330,9 +2330,8 @@ namespace FenvaLia
                             {
                                 return false;
                             }
-                            return true;
                         }
-                        break;
+                        return fc.attackers.Count > 0;
                     }
                 case 5:
                     if (lastFightHeartBeat > param * 10)

@@ -641,7 +641,7 @@ namespace FenvaLia
                 }
             }
             
-            // Removes this entity's buff from the first living enemy only, matching the buff each
+            // Removes this entity's buff from every living enemy, matching the buff each
             // opponent receives on entering the fight.
             Skill toulongcaiqie = GetSkillByIndex(2264);
             if(toulongcaiqie != null)
@@ -661,7 +661,6 @@ namespace FenvaLia
                     if(!e.IsDead())
                     {
                         e.DeleteBuffByCaster(this, toulongcaiqie.GetBuffID());
-                        break;
                     }
                 }
             }
@@ -798,9 +797,9 @@ namespace FenvaLia
                     {
                         if (level > buffItem.buffLevel)
                         {
-                            buffs.RemoveAt(buffIdx);
-                            // The legion-skill source is recorded only on this replacement path,
-                            // not on a fresh buff below.
+                            buffItem.OnEnd(false);
+                            // The legion-skill source is recorded on this replacement path and
+                            // on a fresh buff below.
                             targetBuff = BuffMgr.CreateById(buffId, level);
                             if (targetBuff != null)
                             {
@@ -825,6 +824,7 @@ namespace FenvaLia
             targetBuff = BuffMgr.CreateById(buffId, level);
             if (targetBuff != null)
             {
+                targetBuff.SetSourceLegionSkill(byLegionSkill, lsID);
                 targetBuff.OnAttach(caster, this);
                 buffs.Add(targetBuff);
                 return targetBuff;

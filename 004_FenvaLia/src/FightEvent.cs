@@ -182,7 +182,7 @@ namespace FenvaLia
 
 			foreach (FightEntity monster in entity.fightCalc.defenders.Values)
 			{
-				if (monster.monsterinfo.monsterId == 10213)
+				if (monster.monsterinfo != null && monster.monsterinfo.monsterId == 10213)
 				{
 					monster.Talk(20018, 5);
 					monster.Hold(10);

@@ -27,9 +27,13 @@ namespace FenvaLia
         {
             if (nodeHandlers.ContainsKey(nodeType))
             {
-                // Removing the last handler leaves a null entry, and ExecuteNode would then throw
-                // on Invoke.
+                // Removing the last handler drops the entry, so ExecuteNode treats the type as
+                // unregistered.
                 nodeHandlers[nodeType] -= nodeHandler;
+                if (nodeHandlers[nodeType] == null)
+                {
+                    nodeHandlers.Remove(nodeType);
+                }
             }
         }
 

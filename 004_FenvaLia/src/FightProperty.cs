@@ -128,6 +128,7 @@ namespace FenvaLia
             dodge += prop.dodge;
             ignorPhdef += prop.ignorPhdef;
             ignorMgdef += prop.ignorMgdef;
+            haste += prop.haste;
             healEffect += prop.healEffect;
             hitrate += prop.hitrate;
             toughness += prop.toughness;
@@ -161,6 +162,7 @@ namespace FenvaLia
             dodge -= prop.dodge;
             ignorPhdef -= prop.ignorPhdef;
             ignorMgdef -= prop.ignorMgdef;
+            haste -= prop.haste;
             healEffect -= prop.healEffect;
             hitrate -= prop.hitrate;
             toughness -= prop.toughness;
@@ -194,6 +196,7 @@ namespace FenvaLia
             dodge = Convert.ToSingle(dodge * rate);
             ignorPhdef = Convert.ToSingle(ignorPhdef * rate);
             ignorMgdef = Convert.ToSingle(ignorMgdef * rate);
+            haste = Convert.ToSingle(haste * rate);
             healEffect = Convert.ToSingle(healEffect * rate);
             hitrate = Convert.ToSingle(hitrate * rate);
             toughness = Convert.ToSingle(toughness * rate);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using mmo;
 
 namespace FenvaLia
@@ -50,7 +51,7 @@ namespace FenvaLia
             string[] strList = fields[pos++].Split(",，".ToCharArray());
             if (strList.Length >= 2)
             {
-                info.actPosition = new Vector3(Convert.ToSingle(strList[0]), Convert.ToSingle(strList[1]), 0);
+                info.actPosition = new Vector3(Convert.ToSingle(strList[0], CultureInfo.InvariantCulture), Convert.ToSingle(strList[1], CultureInfo.InvariantCulture), 0);
             }
             info.actHeroDir = Convert.ToInt32(fields[pos++]);
             info.actParam = new List<string>();
@@ -61,7 +62,7 @@ namespace FenvaLia
                 info.actParam.Add(tmpStr);
             }
             info.emotionIndex = Convert.ToInt32(fields[pos++]);
-            info.emotionTime = Convert.ToSingle(fields[pos++]);
+            info.emotionTime = Convert.ToSingle(fields[pos++], CultureInfo.InvariantCulture);
             info.words = fields[pos++];
             info.eWords = fields[pos++];
 			

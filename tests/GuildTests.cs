@@ -331,9 +331,9 @@ namespace Tests
             Assert.False(guild.UpdateMemberDamage(null));
             Assert.True(add(1, 900) && add(2, 500) && add(3, 300));
             Assert.False(add(2, 400));
-            Assert.True(add(3, 600));
-            Assert.Equal(new[] { 1, 3, 2 }, guild.dmgList[1].Select(d => d.user_serial));
-            Assert.Equal(new[] { 900, 600, 500 }, guild.dmgList[1].Select(d => d.totalDamage));
+            Assert.True(add(3, 600) && add(4, 700));
+            Assert.Equal(new[] { 1, 4, 3, 2 }, guild.dmgList[1].Select(d => d.user_serial));
+            Assert.Equal(new[] { 900, 700, 600, 500 }, guild.dmgList[1].Select(d => d.totalDamage));
         }
 
         [Fact]

@@ -327,7 +327,12 @@ namespace FenvaLia
                 if(newEntry == false)
                 {
                     //no this user data record#
-                    ddList.Add(dmgData);
+                    int insertPos = 0;
+                    while(insertPos < ddList.Count && ddList[insertPos].totalDamage >= dmgData.totalDamage)
+                    {
+                        insertPos++;
+                    }
+                    ddList.Insert(insertPos, dmgData);
 
                     return true;
                 }

@@ -34,6 +34,10 @@ namespace FenvaLia
 		{
 			return this.GetHashCode() == line.GetHashCode();
 		}
+		public override bool Equals(object obj)
+		{
+			return obj is RoadLine && Equals((RoadLine)obj);
+		}
 		/// <summary>
 		/// Symmetric in pt1 and pt2, so (a,b) and (b,a) count as the same line. For example, (2,3)
 		/// gives 6 + 5000000 = 5000006.

@@ -74,16 +74,15 @@ namespace FenvaLia
             // This column is skipped and never stored.
             i++;
             info.levelNeed = Convert.ToInt32(fields[i++]);
-            // minLevel ends up as the highest levelNeed in the table, so GetRandMission treats
+            // minLevel ends up as the lowest levelNeed in the table, so GetRandMission treats
             // every player below it as that level.
-            if (info.levelNeed > minLevel) minLevel = info.levelNeed;
+            if (table.Count == 0 || info.levelNeed < minLevel) minLevel = info.levelNeed;
             // A duplicate missionId makes Dictionary.Add throw.
             table.Add(info.missionId, info);
         }
         public static int GetRandMission(int lv)
         {
-            // Raising lv to the highest levelNeed makes every mission eligible for low-level
-            // players.
+            // Raising lv to the lowest levelNeed gives low-level players the easiest missions.
             if (lv < minLevel) lv = minLevel;
             List<int> missions = new List<int>();
             foreach (MissionInfo mi in table.Values)

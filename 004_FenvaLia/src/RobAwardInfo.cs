@@ -15,8 +15,8 @@ namespace FenvaLia
         public int maxCount;
         public int rate;
         /// <summary>
-        /// Static and only ever added to in ParseInfo; Load does not reset it, so loading again
-        /// adds every rate a second time.
+        /// Static and added to in ParseInfo; Load resets it before parsing, so loading again
+        /// counts every rate once.
         /// </summary>
         static public int totalRate = 0;
 
@@ -42,6 +42,7 @@ namespace FenvaLia
         public static bool Load(string res)
         {
             table = new Dictionary<int, RobAwardInfo>();
+            totalRate = 0;
 
             string content = StaticData.LoadContent(res);
 

@@ -584,8 +584,8 @@ namespace FenvaLia
             {
                 int itemExp = GetConstVal("ExpItemExp" + i);
                 // Strictly greater: a value exactly equal to an item's exp skips that item and
-                // falls to the smaller ones.
-                if (expValue > itemExp)
+                // falls to the smaller ones; the smallest item takes any positive remainder.
+                if (expValue > itemExp || (i == 0 && expValue > 0))
                 {
                     ItemData id = new ItemData();
                     id.itemId = GetConstVal("ExpItemId" + i);

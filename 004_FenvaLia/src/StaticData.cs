@@ -47,9 +47,9 @@ namespace FenvaLia {
             dtGo = date.Date.AddHours(22);
             for (int i = 0; i < 3; i++)
             {
-                // Keeps the key in 1..Count. With Count 7, after key 3 this step gives (3 + 1) % 7
-                // + 1 = 5.
-                days = (days + 1) % FenvaLia.WorldBoss.bossTable.Count;
+                // Keeps the key in 1..Count. With Count 7, after key 3 this step gives 3 % 7
+                // + 1 = 4.
+                days %= FenvaLia.WorldBoss.bossTable.Count;
                 days++;
                 int sId = FenvaLia.WorldBoss.bossTable[days];
                 int bId = StageInfo.table[sId].monsterId[0, 0];

@@ -29,12 +29,12 @@ namespace FenvaLia
             return serial + level*100 + weekId;
         }
         /// <summary>
-        /// Counts whole weeks since a fixed local-time epoch. Convert.ToInt32 rounds the fractional
-        /// week to the nearest integer rather than truncating it.
+        /// Counts whole weeks since a fixed local-time epoch. The fractional week is floored
+        /// rather than rounded to the nearest integer.
         /// </summary>
         public static int GetCurWeekId()
         {
-            return Convert.ToInt32((DateTime.Now - new DateTime(2014, 4, 22, 3, 0, 0)).TotalSeconds / (7 * 24 * 3600));
+            return (int)Math.Floor((DateTime.Now - new DateTime(2014, 4, 22, 3, 0, 0)).TotalSeconds / (7 * 24 * 3600));
 
         }
 

@@ -234,6 +234,14 @@ namespace Tests
             Assert.True(u.CalcQuestListFinished());
             Assert.Contains(102, u.questFinished);
 
+            // A new game day lists the daily quest again.
+            u.questDone[201] = DateTime.Now;
+            u.CalcQuestThreadDone();
+            Assert.Empty(u.questList[1]);
+            u.questDone[201] = DateTime.Now.AddDays(-1);
+            u.CalcQuestThreadDone();
+            Assert.Equal(new[] { 201 }, u.questList[1]);
+
             // A daily quest done on another day is open again; an achievement stays done.
             u.questDone[201] = DateTime.Now.AddDays(-1);
             u.questDone[101] = DateTime.Now.AddDays(-1);

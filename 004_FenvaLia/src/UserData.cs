@@ -930,7 +930,7 @@ namespace FenvaLia
         public int GetSubTeamPosIndexStart(int subTeam)
         {
             int posIndexStart = 0;
-            if (subTeam == 1)
+            if (subTeam != 0)
                 posIndexStart = 5;
             return posIndexStart + 1;
         }
@@ -1170,7 +1170,7 @@ namespace FenvaLia
         {
             foreach (HeroData h in roles.Values)
             {
-                if (h.pos[teamIdx] > 0)
+                if (h.pos[teamIdx] > 0 && TestHeroEquipment(h))
                 {
                     return (int)h.heroId;
                 }
@@ -1456,6 +1456,7 @@ namespace FenvaLia
         /// </summary>
         public void CalcQuestThreadDone()
         {
+            questThreadDone.Clear();
             for (int questType = 0; questType < 2; questType++)
             {
                 questList[questType] = new List<int>();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace FenvaLia
 {
@@ -42,29 +43,29 @@ namespace FenvaLia
         /// </summary>
         public int ParseInfo(string[] fields, int idx)
         {
-            stregth = Convert.ToSingle(fields[idx++]);
-            intelligence = Convert.ToSingle(fields[idx++]);
-            agility = Convert.ToSingle(fields[idx++]);
-            stamina = Convert.ToSingle(fields[idx++]);
-            spe = Convert.ToSingle(fields[idx++]);
-            hp = Convert.ToSingle(fields[idx++]);
-            atk = Convert.ToSingle(fields[idx++]);
-            mAtk = Convert.ToSingle(fields[idx++]);
-            phdef = Convert.ToSingle(fields[idx++]);
-            mgdef = Convert.ToSingle(fields[idx++]);
-            crit = Convert.ToSingle(fields[idx++]);
-            mCrit = Convert.ToSingle(fields[idx++]);
-            dodge = Convert.ToSingle(fields[idx++]);
-            ignorPhdef = Convert.ToSingle(fields[idx++]);
-            ignorMgdef = Convert.ToSingle(fields[idx++]);
-            haste = Convert.ToSingle(fields[idx++]);
-            healEffect = Convert.ToSingle(fields[idx++]);
-            hitrate = Convert.ToSingle(fields[idx++]);
-            toughness = Convert.ToSingle(fields[idx++]);
-            phdmgAdd = Convert.ToSingle(fields[idx++]);
-            mgdmgAdd = Convert.ToSingle(fields[idx++]);
-            phdmgReduce = Convert.ToSingle(fields[idx++]);
-            mgdmgReduce = Convert.ToSingle(fields[idx++]);
+            stregth = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            intelligence = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            agility = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            stamina = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            spe = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            hp = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            atk = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            mAtk = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            phdef = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            mgdef = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            crit = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            mCrit = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            dodge = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            ignorPhdef = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            ignorMgdef = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            haste = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            healEffect = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            hitrate = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            toughness = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            phdmgAdd = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            mgdmgAdd = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            phdmgReduce = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
+            mgdmgReduce = Convert.ToSingle(fields[idx++], CultureInfo.InvariantCulture);
             // Derived fields are reset here so a reused instance does not keep values from
             // earlier.
             hpPercent = 0;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace FenvaLia
 {
@@ -152,8 +153,8 @@ namespace FenvaLia
             info.hp2mpRate = Convert.ToInt32(fields[j++]);
             for (int i = 0; i < info.propGrow.Length; i++)
             {
-                info.propGrow[i].baseGrow = Convert.ToDouble(fields[j++]);
-                info.propGrow[i].starGrow = Convert.ToDouble(fields[j++]);
+                info.propGrow[i].baseGrow = Convert.ToDouble(fields[j++], CultureInfo.InvariantCulture);
+                info.propGrow[i].starGrow = Convert.ToDouble(fields[j++], CultureInfo.InvariantCulture);
             }
             info.freq = Convert.ToInt32(fields[j++]);
             // Continues from the index that FightProperty returns, so the attribute block's width

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using mmo;
 
 namespace FenvaLia
@@ -167,8 +168,8 @@ namespace FenvaLia
             for(int i = 0; i < 5; ++i)
             {
                 ei.growAttrType[i] = Convert.ToInt32(fields[offset++]);
-                ei.growLv[i] = Convert.ToSingle(fields[offset++]);
-                ei.growStar[i] = Convert.ToSingle(fields[offset++]);
+                ei.growLv[i] = Convert.ToSingle(fields[offset++], CultureInfo.InvariantCulture);
+                ei.growStar[i] = Convert.ToSingle(fields[offset++], CultureInfo.InvariantCulture);
             }
             ei.skillId = Convert.ToInt32(fields[offset++]);
             ii.decompositionValue = Convert.ToInt32(fields[offset++]);

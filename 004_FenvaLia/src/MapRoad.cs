@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using UnityEngine;
@@ -78,7 +79,7 @@ namespace FenvaLia
                 stWrite.WriteLine("id\tx\ty\tz");
                 foreach (var kv in roadPoints)
                 {
-                    stWrite.WriteLine("{0}\t{1}\t{2}\t{3}\t", kv.Key, kv.Value.x, kv.Value.y, kv.Value.z);
+                    stWrite.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}\t{1}\t{2}\t{3}\t", kv.Key, kv.Value.x, kv.Value.y, kv.Value.z));
                 }
             }
 
@@ -112,9 +113,9 @@ namespace FenvaLia
 
 
 
-            pos.x = (Convert.ToSingle(Convert.ToSingle(fields[i++]) * pointScale));
-            pos.y = Convert.ToSingle(Convert.ToSingle(fields[i++]) * pointScale);
-            pos.z = Convert.ToSingle(Convert.ToSingle(fields[i++]) * pointScale);
+            pos.x = (Convert.ToSingle(Convert.ToSingle(fields[i++], CultureInfo.InvariantCulture) * pointScale));
+            pos.y = Convert.ToSingle(Convert.ToSingle(fields[i++], CultureInfo.InvariantCulture) * pointScale);
+            pos.z = Convert.ToSingle(Convert.ToSingle(fields[i++], CultureInfo.InvariantCulture) * pointScale);
 
             if (id >= nextId)
                 nextId = id + 1;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using mmo;
 
 namespace FenvaLia
@@ -56,20 +57,20 @@ namespace FenvaLia
             // The five columns after mainType are skipped.
             i += 5;
 
-            info.hp = Convert.ToDouble(fields[i++]);
-            info.atk = Convert.ToDouble(fields[i++]);
-            info.mAtk = Convert.ToDouble(fields[i++]);
-            info.phdef = Convert.ToDouble(fields[i++]);
-            info.mgdef = Convert.ToDouble(fields[i++]);
-            info.crit = Convert.ToDouble(fields[i++]);
-            info.mCrit = Convert.ToDouble(fields[i++]);
-            info.dodge = Convert.ToDouble(fields[i++]);
-            info.ignorephdef = Convert.ToDouble(fields[i++]);
-            info.ignoremgdef = Convert.ToDouble(fields[i++]);
-            info.haste = Convert.ToDouble(fields[i++]);
-            info.healeffect = Convert.ToDouble(fields[i++]);
-            info.hitrate = Convert.ToDouble(fields[i++]);
-            info.speed = Convert.ToDouble(fields[i++]);
+            info.hp = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.atk = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.mAtk = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.phdef = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.mgdef = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.crit = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.mCrit = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.dodge = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.ignorephdef = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.ignoremgdef = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.haste = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.healeffect = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.hitrate = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
+            info.speed = Convert.ToDouble(fields[i++], CultureInfo.InvariantCulture);
 
             table.Add(info.mainType, info);
         }

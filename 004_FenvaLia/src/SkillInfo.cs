@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using mmo;
 
 namespace FenvaLia
@@ -79,8 +80,8 @@ namespace FenvaLia
                 if (baseAndGrow.Length > 1)
                 {
                     SkillDescParam param = new SkillDescParam();
-                    param.baseValue = Convert.ToDouble(baseAndGrow[0]);
-                    param.growValue = Convert.ToDouble(baseAndGrow[1]);
+                    param.baseValue = Convert.ToDouble(baseAndGrow[0], CultureInfo.InvariantCulture);
+                    param.growValue = Convert.ToDouble(baseAndGrow[1], CultureInfo.InvariantCulture);
                     si.descParams.Add(param);
                 }
             }
@@ -90,8 +91,8 @@ namespace FenvaLia
             si.startRound = Convert.ToInt32(fields[offset++]);
             si.cd = Convert.ToInt32(fields[offset++]);
             si.effectType = Convert.ToInt32(fields[offset++]);
-            si.dmgRate = Convert.ToDouble(fields[offset++]);
-            si.dmgRateGrow = Convert.ToDouble(fields[offset++]);
+            si.dmgRate = Convert.ToDouble(fields[offset++], CultureInfo.InvariantCulture);
+            si.dmgRateGrow = Convert.ToDouble(fields[offset++], CultureInfo.InvariantCulture);
             si.fixDmg = Convert.ToInt32(fields[offset++]);
             si.fixDmgGrow = Convert.ToInt32(fields[offset++]);
             si.buffRate = Convert.ToInt32(fields[offset++]);
@@ -118,11 +119,11 @@ namespace FenvaLia
             string specailStrings = fields[offset++];
             string[] specialParamStrings = specailStrings.Split(new char[]{',','，'});
             foreach(string specialParamString in specialParamStrings)
-                si.specailParams.Add(Convert.ToDouble(specialParamString.Trim(trimChar)));
+                si.specailParams.Add(Convert.ToDouble(specialParamString.Trim(trimChar), CultureInfo.InvariantCulture));
             string spsg = fields[offset++];
             string[] specialParamsGrowStrings = spsg.Split(new char[]{',','，'});
             foreach(string specialParamString in specialParamsGrowStrings)
-                si.specailParamsGrow.Add(Convert.ToDouble(specialParamString.Trim(trimChar)));
+                si.specailParamsGrow.Add(Convert.ToDouble(specialParamString.Trim(trimChar), CultureInfo.InvariantCulture));
             si.sound = fields[offset++];
             si.soundDelay = Convert.ToInt32(fields[offset++]);
             si.tipsStr = fields[offset++];
@@ -281,8 +282,8 @@ namespace FenvaLia
             for(int i = 0; i < si.propIds.Length; ++i)
             {
                 si.propIds[i] = Convert.ToInt32(fields[offset++]);
-                si.propValues[i] = Convert.ToSingle(fields[offset++]);
-                si.propValuesGrow[i] = Convert.ToSingle(fields[offset++]);
+                si.propValues[i] = Convert.ToSingle(fields[offset++], CultureInfo.InvariantCulture);
+                si.propValuesGrow[i] = Convert.ToSingle(fields[offset++], CultureInfo.InvariantCulture);
             }
             string rt = fields[offset++];
             string[] rejectTypes = rt.Split(new char[]{',','，'});

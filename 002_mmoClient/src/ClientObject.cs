@@ -230,12 +230,11 @@ namespace mmo.Client
 		{
 			try
 			{
-				// Only the first resolved address is used, and the socket is IPv4, so an IPv6-only
-				// first address fails here.
+				// Only the first resolved address is used; the socket takes its address family.
 				IPAddress ipAddres = System.Net.Dns.GetHostAddresses(serverIpAddress)[0];
 				IPEndPoint ipe = new IPEndPoint(ipAddres, svrPort);
 
-				socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				socket = new Socket(ipAddres.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 				socket.BeginConnect(ipe, new AsyncCallback(ConnectComplete), this);   // 这里需要一个回调方法
 			}
 			catch (System.Exception exp)

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The guild (J22): create and load, members and requests, settings, shop and skills, guild
+    // The guild: create and load, members and requests, settings, shop and skills, guild
     // stages with their fights and loot; then the GuildData rules they rest on.
     [Collection("Game")]
     public class GuildTests
@@ -105,7 +105,7 @@ namespace Tests
                 Assert.Equal((int)GuildRank.Official, ((GuildMember)g.WaitFor("NewRank", m)).guildRank);
                 hm = host.Mark();
                 gc.ChangeMaster(other);
-                host.WaitFor("NewRank GuildMember guildRank=2", hm);
+                host.WaitFor("NewRank GuildMember guildRank=" + (int)GuildRank.Master, hm);
                 Assert.Equal((int)GuildRank.Normal, UserData.instance.guild_rank);
                 host.Send("GuildComponent.ChangeMaster " + me);
                 Until(() => UserData.instance.guild_rank == (int)GuildRank.Master);
@@ -347,7 +347,7 @@ namespace Tests
             {
                 st.fightStep = step;
                 guild.CalMonsterID(2001);
-                Assert.Equal(Enumerable.Range(0, 3).Select(i => si.monsterId[step, i]), st.monsterID);
+                Assert.Equal(Enumerable.Range(0, StaticData.GuildStageMonsterMaxCount).Select(i => si.monsterId[step, i]), st.monsterID);
             }
             guild.CalMonsterID(9999);
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Heroes, items, quests and daily rewards (J6, J7, J8, J11, J14) through GameClient and the
+    // Heroes, items, quests and daily rewards through GameClient and the
     // stand-in server, and the UserData rules they rest on.
     [Collection("Game")]
     public class HeroesTests

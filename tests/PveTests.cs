@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Fights against the game's stages (J4, J5, J16, J17) and the casts in them, played as the console host's fight scene
+    // Fights against the game's stages and the casts in them, played as the console host's fight scene
     // plays them, and the fight rules they rest on.
     [Collection("Game")]
     public class PveTests
@@ -152,7 +152,7 @@ namespace Tests
                     interact = interact || fd.UserCastInterActSkill();
                 }
                 fd.DynamicHeartBeat();
-                bool burning = fd.stepDefenders[0].Values.Any(e => e.buffs.Any(b => b.buffBase.buffId == 3007));
+                bool burning = fd.stepDefenders[0].Values.Any(e => e.buffs.Any(b => b.buffBase.buffId == (int)BuffIndex.BuffIndex_Dot));
                 burnEnded = burnEnded || burnt && !burning;
                 burnt = burnt || burning;
             }

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Fights against players (J18 rob, J19 duel, J20 ladder, J21 real-time PvP, J26 show battle),
+    // Fights against players (rob, duel, ladder, real-time PvP, show battle),
     // played as the console host's fight scene plays them, and the fight rules they rest on.
     [Collection("Game")]
     public class PvpTests
@@ -134,7 +134,7 @@ namespace Tests
                     g.WaitFor("OnStartLadderFight", mark);
                     FightData fd = (FightData)g.WaitFor("OnFightData", mark);
                     Assert.Equal(new[] { 1, 3 }, ladder.defHeroTable.Keys.OrderBy(k => k));
-                    Assert.Equal(gd.playerData.GetTeam(0).Count, ladder.atkHeroTable.Count);
+                    Assert.Equal(gd.playerData.GetTeam((int)TeamIdx.Attack).Count, ladder.atkHeroTable.Count);
                     FightScene.OnView("OnFightData", fd);
                     Play(mark);
                     g.WaitFor("OnRevFightRecord", mark);
@@ -144,7 +144,7 @@ namespace Tests
                 // The team that fought, its levels and exp unchanged: the ladder gives no exp.
                 TestPeer.WaitUntil(() => ladder.heroLevelExp != null, () => System.Threading.Thread.Sleep(10), "ladder hero exp");
                 Assert.Equal(0, ladder.expValue);
-                Assert.Equal(gd.playerData.GetTeam(0).Select(h => new[] { h.heroId, h.level, h.exp, h.level, h.exp }),
+                Assert.Equal(gd.playerData.GetTeam((int)TeamIdx.Attack).Select(h => new[] { h.heroId, h.level, h.exp, h.level, h.exp }),
                     ladder.heroLevelExp.Select(e => new[] { e.heroId, e.oldLevel, e.oldExp, e.newLevel, e.newExp }));
 
                 mark = g.Mark();
@@ -170,7 +170,7 @@ namespace Tests
             g.WaitFor("ShowMatchHeroes", mark);
             Assert.NotEqual(gd.playerData.serial, target.serial);
             Assert.Equal(target.serial, rt.defData.serial);
-            Assert.Equal(gd.playerData.GetTeam(0).Count, rt.atkHeroes.Count);
+            Assert.Equal(gd.playerData.GetTeam((int)TeamIdx.Attack).Count, rt.atkHeroes.Count);
             rt.Cancel();
             g.WaitFor("RTPVPFightAbort", mark);
 
@@ -204,7 +204,7 @@ namespace Tests
             while (!replay.fc.bResult)
             {
                 replay.DynamicHeartBeatPVP();
-                burnt = burnt || replay.stepDefenders[0].Values.Any(e => e.buffs.Any(b => b.buffBase.buffId == 3007));
+                burnt = burnt || replay.stepDefenders[0].Values.Any(e => e.buffs.Any(b => b.buffBase.buffId == (int)BuffIndex.BuffIndex_Dot));
             }
             Assert.Equal(rec.result == 0, replay.finalWin);
             Assert.True(burnt);
@@ -244,7 +244,7 @@ namespace Tests
             // against the ladder defence (4); real-time PvP: both attack teams, cast by hand.
             UserData atk = Player(1, 1, 1, 1, 5, 2, 1, 3, 6);
             UserData def = Player(3, 2, 6, 4, 2, 6, 4, 4, 7);
-            foreach (var k in new[] { Tuple.Create(FightType.ROB, 1, 3), Tuple.Create(FightType.LADDER, 0, 4), Tuple.Create(FightType.RTPVP, 0, 0) })
+            foreach (var k in new[] { Tuple.Create(FightType.ROB, 1, StaticData.robDefTeamIndex), Tuple.Create(FightType.LADDER, (int)TeamIdx.Attack, StaticData.ladderDefTeamIndex), Tuple.Create(FightType.RTPVP, 0, 0) })
             {
                 FightData fd = new FightData();
                 if (k.Item1 == FightType.ROB) fd.InitRobFight(atk, def);

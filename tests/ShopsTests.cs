@@ -8,9 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-    // Shops, gift code, charge, auction, activities, treasure disc, invitations and profile (J9,
-    // J10, J15, J27, J28) through GameClient and the stand-in server, then the FenvaLia rules they
-    // rest on.
+    // Shops, gift code, charge, auction, activities, treasure disc, invitations and profile
+    // through GameClient and the stand-in server, then the FenvaLia rules they rest on.
     [Collection("Game")]
     public class ShopsTests
     {
@@ -178,19 +177,19 @@ namespace Tests
         public void ShopRefreshPicksOneRowASlotAtTheDiscountedPriceSellsUntilTheNextPointAndCostsMoreEachTime()
         {
             Game.Get();
-            ShopData a = new ShopData { shopId = 0, refreshTime = 1000 }, b = new ShopData { shopId = 0, refreshTime = 1000 };
+            ShopData a = new ShopData { shopId = (int)ShopType.Normal, refreshTime = 1000 }, b = new ShopData { shopId = (int)ShopType.Normal, refreshTime = 1000 };
             a.RefreshItems(7, 8);
             b.RefreshItems(7, 8);
-            Assert.Equal(ShopInfo.instances[0].maxSlot, a.items.Count);
+            Assert.Equal(ShopInfo.instances[(int)ShopType.Normal].maxSlot, a.items.Count);
             Assert.Equal(a.items.Select(i => i.itemId), b.items.Select(i => i.itemId));
-            Assert.Equal(ShopInfo.instances[0].table[1][0].price.count * 8 / 10, a.prices[0].count);
+            Assert.Equal(ShopInfo.instances[(int)ShopType.Normal].table[1][0].price.count * 8 / 10, a.prices[0].count);
             Assert.True(a.dtNextRefresh > DateTime.Now);
             Assert.False(a.AllSold());
             a.buyTime[0] = 1000;
             Assert.True(a.IsItemSold(0));
             Assert.False(a.IsItemSold(1));
             Assert.True(a.NeedRefresh());
-            a.refreshTime = ShopRefreshTimeInfo.table[0].currentStamp;
+            a.refreshTime = ShopRefreshTimeInfo.table[(int)ShopType.Normal].currentStamp;
             Assert.False(a.NeedRefresh());
             Assert.False(a.IsItemSold(0));
             Assert.False(new ShopData { shopId = (int)ShopType.Goblin }.NeedRefresh());
@@ -199,9 +198,9 @@ namespace Tests
             UserData ud = new UserData();
             ud.props.InitProp("gold", 100);
             ud.props.InitProp("gem", 5);
-            Assert.Equal(50003, ud.GetRefreshShopCost(0).itemId);
+            Assert.Equal(50003, ud.GetRefreshShopCost((int)ShopType.Normal).itemId);
             ud.today.props.InitProp("refresh_shop0", 1);
-            Assert.Equal(Times2Price.GetRefreshShopCost(2), ud.GetRefreshShopCost(0).count);
+            Assert.Equal(Times2Price.GetRefreshShopCost(2), ud.GetRefreshShopCost((int)ShopType.Normal).count);
             Assert.Equal(500, ud.GetRefreshShopCost((int)ShopType.Goblin).count);
             Assert.True(ud.TestPrice(new ItemData { itemId = 50001, count = 100 }));
             Assert.False(ud.TestPrice(new ItemData { itemId = 50003, count = 6 }));

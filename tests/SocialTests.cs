@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Mail, friends and private messages, chat and top lists (J12, J13, J23, J24), run through
+    // Mail, friends and private messages, chat and top lists, run through
     // GameClient and the stand-in server; the second player is a console host.
     [Collection("Game")]
     public class SocialTests
@@ -64,7 +64,7 @@ namespace Tests
                 // Asked by the other and refused; then asked of the other and accepted: the one
                 // who asked gets the new friend once.
                 int mark = g.Mark();
-                host.Send("GameData.SendResPkg 1051 " + gd.playerData.serial + " x");
+                host.Send("GameData.SendResPkg " + (int)PIDC2S.AddFriend + " " + gd.playerData.serial + " x");
                 var reqs = (List<FriendData>)g.WaitFor("FriendRequest", mark);
                 int other = reqs.First(f => f.friend.name == "befriender").friend.serial;
                 gd.RefuseFriend(other);
@@ -124,7 +124,7 @@ namespace Tests
             using (Host host = Login(g, "historian"))
             {
                 int mark = g.Mark();
-                host.Send("GameData.SendResPkg 1051 " + gd.playerData.serial + " x");
+                host.Send("GameData.SendResPkg " + (int)PIDC2S.AddFriend + " " + gd.playerData.serial + " x");
                 int other = ((List<FriendData>)g.WaitFor("FriendRequest", mark)).First(f => f.friend.name == "historian").friend.serial;
                 gd.AcceptFriend(other);
                 g.WaitFor("FriendList", mark);
@@ -160,28 +160,28 @@ namespace Tests
             {
                 int mark = g.Mark();
                 int hmark = host.Mark();
-                host.Send("ClientChat.SendChatMsg 0 0 hello_world 0");
+                host.Send("ClientChat.SendChatMsg " + (int)ChatChannel.ChatChannelWorld + " 0 hello_world 0");
                 var world = (PacketChatBroadcast)g.WaitFor("ChatMsg", mark);
                 Assert.Equal("hello_world", world.chatMsg);
                 int other = world.senderData.serial;
                 mark = g.Mark();
-                chat.SendChatMsg(0, 7, "hi_all", 0);
-                host.WaitFor("ChatMsg PacketChatBroadcast channel=0 type=7", hmark);
+                chat.SendChatMsg((int)ChatChannel.ChatChannelWorld, 7, "hi_all", 0);
+                host.WaitFor("ChatMsg PacketChatBroadcast channel=" + (int)ChatChannel.ChatChannelWorld + " type=7", hmark);
                 Assert.Equal("hi_all", ((PacketChatBroadcast)g.WaitFor("ChatMsg", mark)).chatMsg);
 
                 mark = g.Mark();
-                chat.SendChatMsg(1, 0, "guild_line", 0);
-                Assert.Equal(1, ((PacketChatBroadcast)g.WaitFor("ChatMsg", mark)).channel);
+                chat.SendChatMsg((int)ChatChannel.ChatChannelGuild, 0, "guild_line", 0);
+                Assert.Equal((int)ChatChannel.ChatChannelGuild, ((PacketChatBroadcast)g.WaitFor("ChatMsg", mark)).channel);
 
                 // A whisper's first message names the new partner on both sides; the second does not.
                 mark = g.Mark();
-                chat.SendChatMsg(2, 0, "psst", other);
+                chat.SendChatMsg((int)ChatChannel.ChatChannelWisper, 0, "psst", other);
                 Assert.Equal(other, ((UserShortData)g.WaitFor("NewWisperTarget", mark)).serial);
                 host.WaitFor("NewWisperTarget UserShortData serial=" + GameData.instance.playerData.serial, hmark);
-                host.WaitFor("ChatMsg PacketChatBroadcast channel=2", hmark);
+                host.WaitFor("ChatMsg PacketChatBroadcast channel=" + (int)ChatChannel.ChatChannelWisper, hmark);
                 g.WaitFor("ChatMsg", mark);
                 mark = g.Mark();
-                chat.SendChatMsg(2, 0, "again", other);
+                chat.SendChatMsg((int)ChatChannel.ChatChannelWisper, 0, "again", other);
                 g.WaitFor("ChatMsg", mark);
                 Assert.DoesNotContain("NewWisperTarget", g.Since(mark));
                 Assert.Equal(2, chat.wipserMsgByUser[other].Count);
@@ -224,7 +224,7 @@ namespace Tests
             ud.mails.AddRange(new[] { read, oldUnread, newUnread, sameTimeLowSender });
             ud.SortMails();
             Assert.Equal(new[] { newUnread, sameTimeLowSender, oldUnread, read }, ud.mails);
-            Assert.Equal(3, ud.GetMailIdx(new MailData { state = 1, send_time = 300, mail_id = read.mail_id }));
+            Assert.Equal(3, ud.GetMailIdx(new MailData { state = (int)MailState.Read, send_time = 300, mail_id = read.mail_id }));
             Assert.Equal(-1, ud.GetMailIdx(new MailData()));
             Assert.True(ud.HasUnreadMail());
             foreach (MailData m in ud.mails) m.state = (int)MailState.Read;
@@ -252,7 +252,7 @@ namespace Tests
             Game g = Game.Get();
             int max = StaticData.GetConstVal("max_chat_count");
             int mark = g.Mark();
-            for (int i = 0; i <= max; i++) ClientChat.instance.SendChatMsg(0, 0, "m" + i, 0);
+            for (int i = 0; i <= max; i++) ClientChat.instance.SendChatMsg((int)ChatChannel.ChatChannelWorld, 0, "m" + i, 0);
             Until(() => g.Since(mark).Count(v => v == "ChatMsg") > max, "all chat messages");
             List<PacketChatBroadcast> world = ClientChat.instance.chatMsg[0];
             Assert.Equal(max, world.Count);

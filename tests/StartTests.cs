@@ -111,9 +111,9 @@ namespace Tests
                 host.Send("LoginComponent.Login listener pw");
                 host.WaitFor("OnUserDataOK");
                 int mark = g.Mark();
-                chat.SendChatMsg(0, 0, "before_entering", 0);
+                chat.SendChatMsg((int)ChatChannel.ChatChannelWorld, 0, "before_entering", 0);
                 g.WaitFor("ChatMsg", mark);
-                host.Send("ClientChat.SendChatMsg 2 0 psst " + GameData.instance.playerData.serial);
+                host.Send("ClientChat.SendChatMsg " + (int)ChatChannel.ChatChannelWisper + " 0 psst " + GameData.instance.playerData.serial);
                 int other = ((UserShortData)g.WaitFor("NewWisperTarget", mark)).serial;
 
                 mark = g.Mark();

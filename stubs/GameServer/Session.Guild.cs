@@ -271,7 +271,7 @@ namespace GameServer
 
         static int[] FullHP()
         {
-            return Enumerable.Repeat(10000, StaticData.GuildStageMonsterMaxCount).ToArray();
+            return Enumerable.Repeat(CONST.TEN_THOUSAND, StaticData.GuildStageMonsterMaxCount).ToArray();
         }
 
         /// Opens the guild map at its first stage and first step, monsters at full health.

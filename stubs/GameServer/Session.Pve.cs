@@ -110,7 +110,7 @@ namespace GameServer
                 if (fd.finalWin)
                 {
                     ud.farData.curStageId++;
-                    for (int i = 0; i < 3; i++) ud.farData.monsterHp[i] = 10000;
+                    for (int i = 0; i < ud.farData.monsterHp.Length; i++) ud.farData.monsterHp[i] = CONST.TEN_THOUSAND;
                     PacketFarAward fa = Create<PacketFarAward>((int)PIDS2C.FarAwardData);
                     fa.award = FarAwardInfo.GetFarAward(ud.farData.curStageId, ud.level);
                     Send(fa);

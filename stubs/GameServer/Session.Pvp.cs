@@ -142,12 +142,12 @@ namespace GameServer
 
         /// A rob (target serial, 0 for a random one; a revenge names the attacker) or a duel: the
         /// other player, then the fight nodes.
-        void RobOrDuel(int serial, PIDS2C userId, PIDS2C nodesId)
+        void RobOrDuel(int serial, PIDS2C playerDataId, PIDS2C nodesId)
         {
             List<UserData> others = Others();
             robTarget = serial != 0 ? FindPlayer(serial) : others[rand.Next(others.Count)];
             robSeed = rand.Next(1, int.MaxValue);
-            PacketPlayerData pd = Create<PacketPlayerData>((int)userId);
+            PacketPlayerData pd = Create<PacketPlayerData>((int)playerDataId);
             pd.ud = robTarget;
             Send(pd);
             SendFightNodes(nodesId, FightType.ROB, robSeed);
@@ -191,7 +191,7 @@ namespace GameServer
             SendRecord(PIDS2C.LadderFightList, Fight(FightType.LADDER, seed, ud, target), ud, target, 0);
             // The team that fought, its levels and exp: the shared rules give the ladder no exp.
             PacketLadderHeroExp he = Create<PacketLadderHeroExp>((int)PIDS2C.LadderFightHeroExp);
-            foreach (HeroData hd in ud.GetTeam(0))
+            foreach (HeroData hd in ud.GetTeam((int)TeamIdx.Attack))
                 he.heroExp.Add(new HeroLevelExp { heroId = hd.heroId, oldLevel = hd.level, oldExp = hd.exp, newLevel = hd.level, newExp = hd.exp });
             Send(he);
         }
@@ -208,8 +208,8 @@ namespace GameServer
             PacketRTPvPHeroes mh = Create<PacketRTPvPHeroes>((int)PIDS2C.RTPVPMatchHeroes);
             mh.atk.Copy(ud);
             mh.def.Copy(rtTarget);
-            mh.atkHeroes = ud.GetTeam(0);
-            mh.defHeroes = rtTarget.GetTeam(0);
+            mh.atkHeroes = ud.GetTeam((int)TeamIdx.Attack);
+            mh.defHeroes = rtTarget.GetTeam((int)TeamIdx.Attack);
             Send(mh);
             return 0;
         }

@@ -39,7 +39,7 @@ namespace GameServer
             InitPvp();
         }
 
-        // Each job's file registers its handlers here.
+        // Each Session.*.cs file registers its handlers here.
         partial void InitPve();
         partial void InitHeroes();
         partial void InitShops();
@@ -193,7 +193,7 @@ namespace GameServer
                     hd.level = int.Parse(f[2]);
                     hd.star = int.Parse(f[3]);
                     hd.quality = int.Parse(f[4]);
-                    for (int i = 0; i < 5; i++) hd.pos[i] = int.Parse(f[5 + i]);
+                    for (int i = 0; i < hd.pos.Length; i++) hd.pos[i] = int.Parse(f[5 + i]);
                     u.roles.Add(hd.heroId, hd);
                 }
                 else if (f[0] == "item")

@@ -17,7 +17,7 @@ namespace mmo
         private bool bJson = false;
         private bool bZipFilelist = false;
         private Downloader loader = new Downloader();
-        private DelegateDownFail callback = null;
+        private DelegateDownFail downFail = null;
         private DelegateUpdateDone updateDone = null;
 
         private bool bDownloading = false;
@@ -204,7 +204,7 @@ namespace mmo
         public void Begin(string url, string localDir, DelegateDownFail onDownFail, DelegateUpdateDone onUpdated)
         {
             this.updateDone = onUpdated;
-            callback = onDownFail;
+            downFail = onDownFail;
             remotePath = url;
             localPath = localDir;
             loader.remotePath = remotePath;
@@ -237,7 +237,7 @@ namespace mmo
                 {
                     loader.Download(remoteFileList, OnFileListDown, null, bZipFilelist);
                 }
-                else if (callback != null) callback(remoteFileList);
+                else if (downFail != null) downFail(remoteFileList);
             }
         }
 
@@ -267,7 +267,7 @@ namespace mmo
                 }
                 catch (Exception e)
                 {
-                    if (callback != null) callback(remoteFileList);
+                    if (downFail != null) downFail(remoteFileList);
                     return;
                 }
             }
@@ -400,7 +400,7 @@ namespace mmo
                     bDownloading = true;
                     loader.Download(curFile, OnDownFile, listNeedDownload, bZipFilelist);
                 }
-                else if (callback != null) callback(info.localFile);
+                else if (downFail != null) downFail(info.localFile);
             }
 
         }

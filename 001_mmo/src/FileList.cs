@@ -140,31 +140,31 @@ namespace mmo
         void ProcessFile(string filePath)
         {
             Console.WriteLine("ProcessFile {0}", filePath);
-            JsonFileInList jfil = new JsonFileInList();
-            string filev = filePath.Substring(baseDir.Length).Replace('\\', '/');
-            filev = filev.ToLower();
-            if (FileInIgnoreList(filev))
+            JsonFileInList entry = new JsonFileInList();
+            string relativePath = filePath.Substring(baseDir.Length).Replace('\\', '/');
+            relativePath = relativePath.ToLower();
+            if (FileInIgnoreList(relativePath))
             {
-                Console.WriteLine("Ignore {0}", filev);
+                Console.WriteLine("Ignore {0}", relativePath);
                 return;
             }
-            iniList["FileList"].AddKey("File" + idx.ToString(), filev);
+            iniList["FileList"].AddKey("File" + idx.ToString(), relativePath);
             string md5 = Cryption.getFileMd5(filePath);
             iniList["FileList"].AddKey("MD5_" + idx.ToString(), md5);
-            Console.WriteLine("File {0}: {1}  MD5={2}", idx, filev, md5);
+            Console.WriteLine("File {0}: {1}  MD5={2}", idx, relativePath, md5);
             idx++;
-            jfil.name = filev;
-            jfil.md5 = md5;
-            fileList.files.Add(jfil);
+            entry.name = relativePath;
+            entry.md5 = md5;
+            fileList.files.Add(entry);
             if (bZipFileOnProcess)
             {
-                string outFile = outDir + filev + ".zip";
+                string outFile = outDir + relativePath + ".zip";
                 Directory.CreateDirectory(Path.GetDirectoryName(outFile));
                 DownMgr.ZipCompressFile(outFile, filePath);
 
                 FileInfo finfo = new FileInfo(outFile);
 
-                jfil.size = Convert.ToInt32(finfo.Length);
+                entry.size = Convert.ToInt32(finfo.Length);
             }
         }
     }

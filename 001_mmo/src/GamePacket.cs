@@ -189,7 +189,7 @@ namespace mmo
 			bw.Write(propValue.GetType().ToString());
 			if (propValue.GetType() == typeof(int))
 			{
-				bw.Write((int)Convert.ToInt32(propValue));
+				bw.Write(Convert.ToInt32(propValue));
 			}
 			else if (propValue.GetType() == typeof(long))
 			{
@@ -375,31 +375,31 @@ namespace mmo
 	{
 		public static void RegisterPackets()
 		{
-			Packet.RegisterPacket(1, new TemplatePacketCreator<PacketInt64>());
-			Packet.RegisterPacket(4, new TemplatePacketCreator<PacketSimple>());
-			Packet.RegisterPacket(2, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(3, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(6, new TemplatePacketCreator<PacketContainer>());
-			Packet.RegisterPacket(7, new TemplatePacketCreator<PacketToken>());
-			Packet.RegisterPacket(8, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(9, new TemplatePacketCreator<PacketLogin>());
-			Packet.RegisterPacket(10, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(11, new TemplatePacketCreator<PacketLogin>());
-			Packet.RegisterPacket(12, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(13, new TemplatePacketCreator<PacketLogin>());
-			Packet.RegisterPacket(14, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(16, new TemplatePacketCreator<PacketSimpleRequest>());
-			Packet.RegisterPacket(19, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.Ping, new TemplatePacketCreator<PacketInt64>());
+			Packet.RegisterPacket((int)ProtocolId.Echo, new TemplatePacketCreator<PacketSimple>());
+			Packet.RegisterPacket((int)ProtocolId.RandomSeed, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.Version, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.PkgContainer, new TemplatePacketCreator<PacketContainer>());
+			Packet.RegisterPacket((int)ProtocolId.TokenLogin, new TemplatePacketCreator<PacketToken>());
+			Packet.RegisterPacket((int)ProtocolId.TokenLoginResult, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.Login, new TemplatePacketCreator<PacketLogin>());
+			Packet.RegisterPacket((int)ProtocolId.LoginResult, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.Register, new TemplatePacketCreator<PacketLogin>());
+			Packet.RegisterPacket((int)ProtocolId.RegisterResult, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.UpdateAccount, new TemplatePacketCreator<PacketLogin>());
+			Packet.RegisterPacket((int)ProtocolId.UpdateAccountResult, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.SimpleRequest, new TemplatePacketCreator<PacketSimpleRequest>());
+			Packet.RegisterPacket((int)ProtocolId.ErrorResult, new TemplatePacketCreator<PacketResult>());
 
-			Packet.RegisterPacket(20, new TemplatePacketCreator<PacketProperty>());
-			Packet.RegisterPacket(21, new TemplatePacketCreator<PacketProperty>());
-			Packet.RegisterPacket(22, new TemplatePacketCreator<PacketPropMgr>());
+			Packet.RegisterPacket((int)ProtocolId.PropertyChanged, new TemplatePacketCreator<PacketProperty>());
+			Packet.RegisterPacket((int)ProtocolId.PropertyDelta, new TemplatePacketCreator<PacketProperty>());
+			Packet.RegisterPacket((int)ProtocolId.PropertiesMgr, new TemplatePacketCreator<PacketPropMgr>());
 			
-			Packet.RegisterPacket(18, new TemplatePacketCreator<PacketResponse>());
-			Packet.RegisterPacket(17, new TemplatePacketCreator<PacketSimpleResponse>());
+			Packet.RegisterPacket((int)ProtocolId.PkgResp, new TemplatePacketCreator<PacketResponse>());
+			Packet.RegisterPacket((int)ProtocolId.SimpleResponse, new TemplatePacketCreator<PacketSimpleResponse>());
 
-			Packet.RegisterPacket(23, new TemplatePacketCreator<PacketResult>());
-			Packet.RegisterPacket(24, new TemplatePacketCreator<PacketSimple>());
+			Packet.RegisterPacket((int)ProtocolId.ShowMsg, new TemplatePacketCreator<PacketResult>());
+			Packet.RegisterPacket((int)ProtocolId.SvrId, new TemplatePacketCreator<PacketSimple>());
 		}
 	}
 }

@@ -138,9 +138,7 @@ namespace mmo
                                 try
                                 {
                                     oriData = Packet.Decompress(recvBuffer, 8, packetLen - 8, oriLen);
-                                    int byteCount = 0;
-                                    byteCount = (int)oriData.Length;
-                                    Packet.LogError("uncompress bytes={0}", byteCount);
+                                    Packet.LogError("uncompress bytes={0}", oriData.Length);
                                     packetId = Packet.GetIntFromByteArray(oriData, 4, 0);
                                 }
                                 catch (Exception e)

@@ -22,7 +22,7 @@ namespace mmo
 
 			// 创建主机IP地址
 			IPHostEntry iphe = Dns.GetHostEntry(Dns.GetHostName());
-			IPAddress ip = IPAddress.Parse("0.0.0.0");
+			IPAddress ip = IPAddress.Any;
 
 			// 创建本地端口号
 			IPEndPoint ipe = new IPEndPoint(ip, svcPort);

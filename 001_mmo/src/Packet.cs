@@ -91,7 +91,7 @@ namespace mmo
 			memStream = new MemoryStream();
 			bw = new BinaryWriter(memStream);
 			// 预留长度，具体大小在打包之后计算
-			bw.Write((int)0);
+			bw.Write(0);
 			// 写入包id
 			bw.Write(packetId);
 		}
@@ -104,10 +104,10 @@ namespace mmo
 			}
 
 			MemoryStream ms = new MemoryStream();
-			using (BZip2OutputStream bis = new BZip2OutputStream(ms))
+			using (BZip2OutputStream bzOut = new BZip2OutputStream(ms))
 			{
-				bis.Write(data, offset, count);
-				bis.Close();
+				bzOut.Write(data, offset, count);
+				bzOut.Close();
 			}
 
 			byte[] result = ms.ToArray();
@@ -143,11 +143,11 @@ namespace mmo
 			{
 				int oldSize = (int)memStream.Length;
 
-				byte[] compBuffer = Compress(memStream.GetBuffer(), 0, (int)oldSize);
+				byte[] compBuffer = Compress(memStream.GetBuffer(), 0, oldSize);
 				memStream = new MemoryStream();
 				bw = new BinaryWriter(memStream);
-				bw.Write((int)(compBuffer.Length + 8));
-				bw.Write((int)(-oldSize));
+				bw.Write(compBuffer.Length + 8);
+				bw.Write(-oldSize);
 				bw.Write(compBuffer, 0, compBuffer.Length);
 			}
 		}

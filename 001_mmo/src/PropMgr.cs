@@ -56,13 +56,11 @@ namespace mmo
                 Type t = delta.GetType();
                 if (t == typeof(int))
                 {
-                    int og = (int)0;
-                    properties.Add(propName, og);
+                    properties.Add(propName, 0);
                 }
                 else if (t == typeof(Int64))
                 {
-                    Int64 og = (Int64)0;
-                    properties.Add(propName, og);
+                    properties.Add(propName, 0L);
                 }
                 else
                 {
@@ -83,15 +81,15 @@ namespace mmo
             Type dType = delta.GetType();
             if (dType == typeof(int))
             {
-                int og = Convert.ToInt32(properties[propName]);
-                og += (int)delta;
-                SetProp(propName, og, reason);
+                int newValue = Convert.ToInt32(properties[propName]);
+                newValue += (int)delta;
+                SetProp(propName, newValue, reason);
             }
             else if (dType == typeof(Int64))
             {
-                Int64 og = Convert.ToInt64(properties[propName]);
-                og += (Int64)delta;
-                SetProp(propName, og, reason);
+                Int64 newValue = Convert.ToInt64(properties[propName]);
+                newValue += (Int64)delta;
+                SetProp(propName, newValue, reason);
             }
             if (afterAddProp != null)
             {
@@ -129,16 +127,16 @@ namespace mmo
         {
             if (properties.ContainsKey(propName))
             {
-                object oum = properties[propName];
-                if (oum.GetType() == typeof(string))
+                object value = properties[propName];
+                if (value.GetType() == typeof(string))
                 {
-                    return propName + "='" + (oum as string).Replace("'", "''") + "'";
+                    return propName + "='" + (value as string).Replace("'", "''") + "'";
                 }
-                else if (oum.GetType() == typeof(DateTime))
+                else if (value.GetType() == typeof(DateTime))
                 {
-                    return propName + "='" + Convert.ToDateTime(oum).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                    return propName + "='" + Convert.ToDateTime(value).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                 }
-                else return propName + "=" + Convert.ToString(oum);
+                else return propName + "=" + Convert.ToString(value);
             }
             return null;
         }

@@ -16,7 +16,7 @@ namespace mmo
 		// 循环次数(<0表示无线循环)
 		public int loopTimes = -1;
 		// 回调
-		public TimerDelegate td;
+		public TimerDelegate callback;
 
 		// 从1970开始的秒数
 		public static int TimestampNow()
@@ -43,9 +43,7 @@ namespace mmo
 		/// <returns></returns>
 		public static int TodayHourTimestamp(int hour)
 		{
-			DateTime dt = DateTime.Now.Date;
-			DateTime dth = dt.AddHours(hour);
-			return ToTimestamp(dth);
+			return ToTimestamp(DateTime.Now.Date.AddHours(hour));
 		}
 
 		// 游戏时间比真实时间晚gameDayDelayHours小时
@@ -90,15 +88,13 @@ namespace mmo
 		// 获取游戏当前日期
 		public static int GameNowDay()
 		{
-			DateTime gameDt = GameNow();
-			return GetDay(gameDt);
+			return GetDay(GameNow());
 		}
 
 		// 把时间戳转换成游戏时间日期
 		public static int Timestamp2GameDay(int timestamp)
 		{
-			DateTime gameDt = ToGameDateTime(timestamp);
-			return GetDay(gameDt);
+			return GetDay(ToGameDateTime(timestamp));
 		}
 
 		// 检查一个时间戳是否在游戏时间的今天
@@ -120,17 +116,17 @@ namespace mmo
 		private List<int> listDel = new List<int>();
 
 		// interval=Milliseconds
-		public int AddTimer(int interval, TimerDelegate timer)
+		public int AddTimer(int interval, TimerDelegate callback)
 		{
-			return AddTimer(interval, -1, timer);
+			return AddTimer(interval, -1, callback);
 		}
 
-		public int AddTimer(int interval, int loopTimes, TimerDelegate timer)
+		public int AddTimer(int interval, int loopTimes, TimerDelegate callback)
 		{
 			Timer t = new Timer();
 			t.timerId = ++timerId;
 			t.interval = interval;
-			t.td = timer;
+			t.callback = callback;
 			t.loopTimes = loopTimes;
 
 			listTimer.Add(t);
@@ -162,7 +158,7 @@ namespace mmo
 				if (t.elapsed < t.interval)
 					continue;
 				t.elapsed -= t.interval;
-				t.td(t.timerId);
+				t.callback(t.timerId);
 				
 				//如果loopTimes<0,则无限循环
 				if (t.loopTimes < 0)

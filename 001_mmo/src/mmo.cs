@@ -113,16 +113,16 @@ namespace mmo
             return list;
         }
 
-        public static bool LoadTableFromTxtSplitByTab(string ta, TxtTableParser parser, object param)
+        public static bool LoadTableFromTxtSplitByTab(string text, TxtTableParser parser, object param)
         {
-            return LoadTableFromTxt(ta, new char[] { '\t' }, parser, param);
+            return LoadTableFromTxt(text, new char[] { '\t' }, parser, param);
         }
 
-        public static bool LoadTableFromTxt(string ta,char[] splitChar,TxtTableParser parser,object param)
+        public static bool LoadTableFromTxt(string text,char[] splitChar,TxtTableParser parser,object param)
         {
-            if (ta != null)
+            if (text != null)
             {
-                string[] lines = ta.Split(new char[] { '\n', '\r' });
+                string[] lines = text.Split(new char[] { '\n', '\r' });
                 for (int i = 0; i < lines.Length; i++)
                 {
                     string line = lines[i];

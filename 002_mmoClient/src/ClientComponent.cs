@@ -31,12 +31,12 @@ namespace mmo.Client
 		}
 
 		// 发送简单协议包
-		public void SendSimplePkg(int pid, int reuqestValue)
+		public void SendSimplePkg(int pid, int requestValue)
 		{
 			// The as cast yields null if pid maps to another packet class, so pid must name a
 			// PacketSimple packet; likewise for the other Send helpers.
 			PacketSimple packet = Packet.CreateById(pid) as PacketSimple;
-			packet.num = reuqestValue;
+			packet.num = requestValue;
 			owner.netConn.SendPacket(packet);
 		}
 

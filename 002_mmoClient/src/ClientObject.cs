@@ -206,14 +206,14 @@ namespace mmo.Client
 			{
 				// Ticks are 100 ns, so dividing by 10000 gives milliseconds; e.g. 520000 ticks is
 				// 52 ms.
-				int deltaTime = (int)((DateTime.Now.Ticks - oldTime) / 10000);
+				int deltaTime = (int)((DateTime.Now.Ticks - oldTime) / TimeSpan.TicksPerMillisecond);
 
 				oldTime = DateTime.Now.Ticks;
 				Update(deltaTime);
 
 				// Time spent in Update is subtracted from the 50 ms frame; an Update of 30 ms
 				// sleeps 20 ms, one over 50 ms does not sleep.
-				deltaTime = (int)((DateTime.Now.Ticks - oldTime) / 10000);
+				deltaTime = (int)((DateTime.Now.Ticks - oldTime) / TimeSpan.TicksPerMillisecond);
 				if (deltaTime < framesleep)
 				{
 					System.Threading.Thread.Sleep(framesleep - deltaTime);

@@ -100,7 +100,7 @@ namespace mmo.Client
 		int OnPkgPing(Packet pk)
 		{
 			PacketInt64 ping = (PacketInt64)pk;
-			curPing = (System.DateTime.Now.Ticks - ping.num) / 10000;
+			curPing = (System.DateTime.Now.Ticks - ping.num) / System.TimeSpan.TicksPerMillisecond;
 			return -1;
 		}
 
@@ -108,9 +108,9 @@ namespace mmo.Client
 		public void EchoServer()
 		{
 			echoValue++;
-			PacketSimple ping = (PacketSimple)Packet.CreateById((int)ProtocolId.Echo);
-			ping.num = echoValue;
-			netConn.SendPacket(ping);
+			PacketSimple echo = (PacketSimple)Packet.CreateById((int)ProtocolId.Echo);
+			echo.num = echoValue;
+			netConn.SendPacket(echo);
 		}
 
 		/// <summary>
@@ -118,8 +118,6 @@ namespace mmo.Client
 		/// </summary>
 		int OnPkgEcho(Packet pk)
 		{
-			PacketSimple ping = (PacketSimple)pk;
-
 			return -1;
 		}
 		/// <summary>

@@ -90,7 +90,7 @@ namespace mmo.Client
 		{
 			PacketProperty propPkg = pk as PacketProperty;
 			// The view receives null if the packet is not a PacketProperty.
-			owner.NotifyView("OnPropDelta", pk as PacketProperty);
+			owner.NotifyView("OnPropDelta", propPkg);
 			return 0;
 		}
 
@@ -98,7 +98,7 @@ namespace mmo.Client
 		{
 			PacketProperty propPkg = pk as PacketProperty;
 			PrintLog("PropChanged " + propPkg.tableName + "," + propPkg.propName + "," + propPkg.propValue + ", " + propPkg.reason);
-			// Changes for tables not yet received through PropTableMgr are dropped, not buffered.
+			// Changes for tables not yet in owner.propTable (filled from PropertiesMgr packets by OnPkgPropMgr) are dropped, not buffered.
 			if (owner.propTable.ContainsKey(propPkg.tableName))
 			{
 				owner.propTable[propPkg.tableName].SetProp(propPkg.propName, propPkg.propValue, propPkg.reason);

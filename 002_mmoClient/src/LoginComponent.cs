@@ -203,7 +203,7 @@ namespace mmo.Client
 			PacketInt64 ping = (PacketInt64)pk;
 			// The ping carries its own send ticks back, so the round trip is measured against the
 			// local clock; 2500000 ticks gives 250 ms.
-			curPing = (DateTime.Now.Ticks - ping.num) / 10000;
+			curPing = (DateTime.Now.Ticks - ping.num) / TimeSpan.TicksPerMillisecond;
 			return -1;
 		}
 
@@ -211,9 +211,9 @@ namespace mmo.Client
 		public void EchoServer()
 		{
 			echoValue++;
-			PacketSimple ping = (PacketSimple)Packet.CreateById((int)ProtocolId.Echo);
-			ping.num = echoValue;
-			owner.netConn.SendPacket(ping);
+			PacketSimple echo = (PacketSimple)Packet.CreateById((int)ProtocolId.Echo);
+			echo.num = echoValue;
+			owner.netConn.SendPacket(echo);
 		}
 
 		/// <summary>
@@ -221,10 +221,10 @@ namespace mmo.Client
 		/// </summary>
 		int OnPkgEcho(Packet pk)
 		{
-			PacketSimple ping = (PacketSimple)pk;
+			PacketSimple echo = (PacketSimple)pk;
 
 			// Replies to older echoes are ignored; only the latest sent value counts.
-			if (ping.num == echoValue)
+			if (echo.num == echoValue)
 			{
 				if (null != owner.monitor)
 				{
@@ -247,7 +247,6 @@ namespace mmo.Client
 
 		int OnPkgTokenLoginRes(Packet pk)
 		{
-			PacketResult r = pk as PacketResult;
 			owner.NotifyView("OnTokenLoginRes", pk);
 			return -1;
 		}

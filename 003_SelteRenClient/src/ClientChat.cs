@@ -9,7 +9,7 @@ namespace SelteRenClient {
         public static ClientChat instance;
         public List<PacketChatBroadcast>[] chatMsg = {
 			new List<PacketChatBroadcast>(),//World
-			new List<PacketChatBroadcast>(),//Region
+			new List<PacketChatBroadcast>(),//Guild
 			new List<PacketChatBroadcast>()//wisper
 		};
         public Dictionary<int, List<PacketChatBroadcast>> wipserMsgByUser = new Dictionary<int, List<PacketChatBroadcast>>();
@@ -45,7 +45,7 @@ namespace SelteRenClient {
         }
         int OnPkgChatList(Packet pk) {
             PacketChatMsgList o = pk as PacketChatMsgList;
-            // Channels 0, 1 and 2 are world, region and whisper; any other channel is ignored and
+            // Channels 0, 1 and 2 are world, guild and whisper; any other channel is ignored and
             // the view is not notified.
             if (o.channel < this.chatMsg.Length) {
 				chatMsg[o.channel].Clear(); 
@@ -55,7 +55,7 @@ namespace SelteRenClient {
             } else {
                 return -1;
             }
-            if(o.channel == 2) 
+            if(o.channel == (int)ChatChannel.ChatChannelWisper) 
 			{
                 //记录最后一次密语的时间。
                 wipserMsgByUser.Clear();
@@ -99,7 +99,7 @@ namespace SelteRenClient {
                 chatMsg[channel].RemoveAt(chatMsg[channel].Count - 1);
             }
             chatMsg[channel].Insert(0,o);
-            if(o.channel == 2)
+            if(o.channel == (int)ChatChannel.ChatChannelWisper)
 			{
                 if(lastWisperTime < o.createTime) {
                     lastWisperTime = o.createTime;

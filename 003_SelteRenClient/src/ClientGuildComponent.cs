@@ -439,15 +439,15 @@ namespace SelteRenClient
 		/// </summary>
 		public Dictionary<int, GuildData> SearchGuild(string key)
 		{
-			Dictionary<int, GuildData> dic = new Dictionary<int, GuildData>();
-			foreach (GuildData dt in guilds.Values)
+			Dictionary<int, GuildData> matches = new Dictionary<int, GuildData>();
+			foreach (GuildData guild in guilds.Values)
 			{
-				if (dt.guildId.ToString() == key || dt.guildName.Contains(key))
+				if (guild.guildId.ToString() == key || guild.guildName.Contains(key))
 				{
-					dic.Add(dt.guildId, dt);
+					matches.Add(guild.guildId, guild);
 				}
 			}
-			return dic;
+			return matches;
 		}
 		/// <summary>
 		/// Join option is clamped to 0..2. Edits are only marked dirty here and sent later by
@@ -459,10 +459,10 @@ namespace SelteRenClient
 				myGuild.requesterJoinOpt++;
 			else
 				myGuild.requesterJoinOpt--;
-			if (myGuild.requesterJoinOpt < 0)
-				myGuild.requesterJoinOpt = 0;
-			if (myGuild.requesterJoinOpt > 2)
-				myGuild.requesterJoinOpt = 2;
+			if (myGuild.requesterJoinOpt < (int)GuildJoinOpt.Normal)
+				myGuild.requesterJoinOpt = (int)GuildJoinOpt.Normal;
+			if (myGuild.requesterJoinOpt > (int)GuildJoinOpt.ForbidJoin)
+				myGuild.requesterJoinOpt = (int)GuildJoinOpt.ForbidJoin;
 			joinOptChanged = true;
 		}
 		//切换界面时候的发包处理

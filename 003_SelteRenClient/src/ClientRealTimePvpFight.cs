@@ -135,13 +135,13 @@ namespace SelteRenClient
 
             // Node 1 is the preparation node, which FightData sets up itself, so adding it here
             // would duplicate it.
-            if (fn.node.nodeId != 1) // 战斗准备节点单独添加，不处理这里，这里尤其排斥战斗准备节点，因为FightData的构造函数处理这个节点
+            if (fn.node.nodeId != (int)FightNodeType.CreateRole) // 战斗准备节点单独添加，不处理这里，这里尤其排斥战斗准备节点，因为FightData的构造函数处理这个节点
             {
                 curFightData.AddNode(fn.node);
             }
 
             // 节点10刷新角色血蓝
-            if (fn.node.nodeId == 10)
+            if (fn.node.nodeId == (int)FightNodeType.RefreshProperty)
             {
                 FightNodeRefresh nd = fn.node as FightNodeRefresh;
 
@@ -167,7 +167,7 @@ namespace SelteRenClient
             }
 
             // 节点8给角色添加BUFF
-            if (fn.node.nodeId == 8)
+            if (fn.node.nodeId == (int)FightNodeType.AddBuff)
             {
                 FightNodeAddBuff nd = fn.node as FightNodeAddBuff;
 
@@ -188,7 +188,7 @@ namespace SelteRenClient
             }
 
             // 节点9给角色移除BUFF
-            if (fn.node.nodeId == 9)
+            if (fn.node.nodeId == (int)FightNodeType.DelBuff)
             {
                 FightNodeDelBuff nd = fn.node as FightNodeDelBuff;
 
@@ -213,7 +213,6 @@ namespace SelteRenClient
         private int OnPkgRTPVPFightAbort(Packet pk)
         {
             PrintLog("OnPkgRTPVPFightAbort");
-            PacketSimple fr = (PacketSimple)pk;
             owner.NotifyView("RTPVPFightAbort", null);
             return (int)ErrCode.OK;
         }
@@ -290,35 +289,35 @@ namespace SelteRenClient
         }
 
         // 回放战报
-        public void SimulateFight(long replayeFrSerial)
+        public void SimulateFight(long recordSerial)
         {
             // Unknown serials are ignored, leaving the current fight state untouched.
-            if (!gameData.playerData.rtpvpFightRecords.ContainsKey(replayeFrSerial))
+            if (!gameData.playerData.rtpvpFightRecords.ContainsKey(recordSerial))
             {
                 return;
             }
 
-            FightRecord reporter = gameData.playerData.rtpvpFightRecords[replayeFrSerial];
+            FightRecord record = gameData.playerData.rtpvpFightRecords[recordSerial];
             // The replay is rebuilt from the stored seed and guild skills, which must be set
             // before InitRTPVPFight so the replay reproduces the recorded fight.
-            reporter.fd = new FightData();
+            record.fd = new FightData();
 
-            reporter.fd.randomSeed = reporter.randSeed;
-            reporter.fd.atkGuildSkillId = reporter.atkGuildSkill;
-            reporter.fd.defGuildSkillId = reporter.defGuildSkill;
+            record.fd.randomSeed = record.randSeed;
+            record.fd.atkGuildSkillId = record.atkGuildSkill;
+            record.fd.defGuildSkillId = record.defGuildSkill;
 
-            reporter.fd.InitRTPVPFight(reporter.atkUD, reporter.defUD);
-            reporter.fd.CreateAtkAndDef();
-            reporter.fd.CalcFightProgress(0, false);
+            record.fd.InitRTPVPFight(record.atkUD, record.defUD);
+            record.fd.CreateAtkAndDef();
+            record.fd.CalcFightProgress(0, false);
             // Queued hero skill casts are assigned after the fight is set up.
-            reporter.fd.queueHeroSkill = reporter.heroskill;
+            record.fd.queueHeroSkill = record.heroskill;
 
             // The stored result is inverted for the view; a stored 0 becomes 1 and a stored 1
             // becomes 0.
-            result = 1 - reporter.result;
-            winReason = reporter.rankchange;
+            result = 1 - record.result;
+            winReason = record.rankchange;
 
-            if (UserData.instance.GenerateUniqueID() == reporter.atkUD.GenerateUniqueID())
+            if (UserData.instance.GenerateUniqueID() == record.atkUD.GenerateUniqueID())
             {
                 bIsAttacker = true;
             }
@@ -328,16 +327,16 @@ namespace SelteRenClient
             }
 
             atkData = new UserShortData();
-            atkData.Copy(reporter.atkUD);
+            atkData.Copy(record.atkUD);
             defData = new UserShortData();
-            defData.Copy(reporter.defUD);
+            defData.Copy(record.defUD);
 
-            atkHeroes = reporter.atkUD.GetTeam(0);
-            defHeroes = reporter.defUD.GetTeam(0);
+            atkHeroes = record.atkUD.GetTeam(0);
+            defHeroes = record.defUD.GetTeam(0);
 
             // Setting bIsReplay lets OnHeartBeat drive this fight once clientReady is set.
             bIsReplay = true;
-            curFightData = reporter.fd;
+            curFightData = record.fd;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetTopGroup()
         {
-            ((ClientComponent)gameData).SimpleRequest((int)ReqId.GetTopListGroup, 0, 0);
+            gameData.SimpleRequest((int)ReqId.GetTopListGroup, 0, 0);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace SelteRenClient
         /// </summary>
         public void GetTopData(int type)
         {
-            ((ClientComponent)gameData).SimpleRequest((int)ReqId.GetTopListData, type, 0);
+            gameData.SimpleRequest((int)ReqId.GetTopListData, type, 0);
         }
 
         /// <summary>

@@ -245,8 +245,7 @@ namespace SelteRenClient
 			playerData.CalcHeroTeam();
 			if (fd.type == FightType.PVE)
 			{
-				int fightStageId = curStageId;
-				fd.InitPVEFight(fightStageId, playerData);
+				fd.InitPVEFight(curStageId, playerData);
 				fd.CreateAtkAndDef();
 			}
 			else if (fd.type == FightType.FAR)
@@ -329,7 +328,7 @@ namespace SelteRenClient
 				// The old entry is read before HeroChanged replaces it. Only this way can each of
 				// the six equipment slots be compared with the incoming data.
 				HeroData oldHero = playerData.roles[resp.heroData.heroId];
-				for (int i = 0; i < 6; i++)
+				for (int i = 0; i < StaticData.maxEquipSlot; i++)
 				{
 					if (oldHero.equips[i].itemId != resp.heroData.equips[i].itemId)
 					{
@@ -549,10 +548,10 @@ namespace SelteRenClient
 			owner.netConn.SendPacket(req);
 		}
 
-		public void Request1Int(PIDC2S pid, int reuqestValue)
+		public void Request1Int(PIDC2S pid, int requestValue)
 		{
 			PacketSimple req = Packet.CreateById((int)pid) as PacketSimple;
-			req.num = reuqestValue;
+			req.num = requestValue;
 			owner.netConn.SendPacket(req);
 		}
 		public void Request2Int(PIDC2S pid, int n1, int n2)
@@ -570,7 +569,7 @@ namespace SelteRenClient
 			if (!playerData.roles.ContainsKey(heroSerial)) return;
 			HeroData hd = playerData.roles[heroSerial];
 			//不是远征出战英雄不允许站在远征
-			if (teamIdx == 2 && posIdx > 0 && hd.far_state == 0)
+			if (teamIdx == (int)TeamIdx.AttackFar && posIdx > 0 && hd.far_state == 0)
 			{
 				return;
 			}
@@ -747,9 +746,9 @@ namespace SelteRenClient
 			}
 			else
 			{
-				if (mail.state == 0)
+				if (mail.state == (int)MailState.Unread)
 				{
-					mail.state = 1;
+					mail.state = (int)MailState.Read;
 					owner.NotifyView("OnMailChanged", null);
 					SendPkg3Int((int)PIDC2S.GetMailAttachment, mail.sender_serial, mail.send_time, mail.mail_id);
 				}
@@ -1299,7 +1298,7 @@ namespace SelteRenClient
 		int OnPkgTreasureLogList(Packet pk)
 		{
 			if (playerData == null) return (int)ErrCode.OK;
-			bool bNew = false;
+			bool hasOwnLog = false;
 			PacketTreasureLogList resp = pk as PacketTreasureLogList;
 			// The first batch replaces the list. Later batches are prepended one by one, so within
 			// a batch the order ends up reversed.
@@ -1308,10 +1307,9 @@ namespace SelteRenClient
 				lstTreasureLogs = resp.loglist;
 				foreach (TreasureLog log in resp.loglist)
 				{
-					TreasureLog curLog = log as TreasureLog;
-					if (curLog.userSerial == playerData.serial)
+					if (log.userSerial == playerData.serial)
 					{
-						bNew = true;
+						hasOwnLog = true;
 					}
 				}
 			}
@@ -1319,12 +1317,11 @@ namespace SelteRenClient
 			{
 				foreach (TreasureLog log in resp.loglist)
 				{
-					TreasureLog curLog = log as TreasureLog;
-					if (curLog.userSerial == playerData.serial)
+					if (log.userSerial == playerData.serial)
 					{
-						bNew = true;
+						hasOwnLog = true;
 					}
-					lstTreasureLogs.Insert(0, curLog);
+					lstTreasureLogs.Insert(0, log);
 				}
 			}
 			// Drops the oldest entries from the end until the count is at most the configured
@@ -1333,7 +1330,7 @@ namespace SelteRenClient
 			{
 				lstTreasureLogs.RemoveAt(lstTreasureLogs.Count - 1);
 			}
-			owner.NotifyView("OnTreasureLogList", bNew);
+			owner.NotifyView("OnTreasureLogList", hasOwnLog);
 			return (int)ErrCode.OK;
 		}
 		int OnPkgGetOnlineGift(Packet pk)

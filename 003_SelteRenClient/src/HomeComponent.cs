@@ -121,15 +121,13 @@ namespace SelteRenClient
         public override void OnUpdate(int deltaTime)
         {
             // update client hero
-            foreach (ClientHero hd in heroTable.Values)
+            foreach (ClientHero hero in heroTable.Values)
             {
-                ClientHero ch = hd;
-                ch.Update(deltaTime);
+                hero.Update(deltaTime);
             }
-            foreach (ClientHero hd in defenceHero.Values)
+            foreach (ClientHero hero in defenceHero.Values)
             {
-                ClientHero ch = hd;
-                ch.Update(deltaTime);
+                hero.Update(deltaTime);
             }
         }
 

@@ -35,13 +35,13 @@ namespace SelteRenClient
         {
             gameData = owner.dataComponent as GameData;
             owner.eventMgr.AddEventHandler((int)ClientEventId.Disconnected, OnDisconnect);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistChallenge, OnPkgToplistChallengeUserData);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistHeader, OnPkgToplistHeader);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistTarget, OnPkgToplistTarget);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.ToplistTargetShowData, OnPkgToplistTargetShowData);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.LadderFightList, OnPkgLadderFightRecordList);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.LadderFightNodes, OnPkgLadderFightNodes);
-            owner.netConn.AddPacketHandler((ushort)PIDS2C.LadderFightHeroExp, OnPkgLadderFightHeroExp);
+            owner.netConn.AddPacketHandler((int)PIDS2C.ToplistChallenge, OnPkgToplistChallengeUserData);
+            owner.netConn.AddPacketHandler((int)PIDS2C.ToplistHeader, OnPkgToplistHeader);
+            owner.netConn.AddPacketHandler((int)PIDS2C.ToplistTarget, OnPkgToplistTarget);
+            owner.netConn.AddPacketHandler((int)PIDS2C.ToplistTargetShowData, OnPkgToplistTargetShowData);
+            owner.netConn.AddPacketHandler((int)PIDS2C.LadderFightList, OnPkgLadderFightRecordList);
+            owner.netConn.AddPacketHandler((int)PIDS2C.LadderFightNodes, OnPkgLadderFightNodes);
+            owner.netConn.AddPacketHandler((int)PIDS2C.LadderFightHeroExp, OnPkgLadderFightHeroExp);
         }
 
         /// <summary>
@@ -171,17 +171,17 @@ namespace SelteRenClient
         /// -1 means the most recently received record; an unknown serial is ignored. The fight is
         /// recomputed from the stored seed, guild skills and both sides' user data.
         /// </summary>
-        public void SimulateFight(long replayeFrSerial)
+        public void SimulateFight(long recordSerial)
         {
-            if (replayeFrSerial == -1)
+            if (recordSerial == -1)
             {
-                replayeFrSerial = lastRecordId;
+                recordSerial = lastRecordId;
             }
-            if (!gameData.playerData.ladderFightRecords.ContainsKey(replayeFrSerial))
+            if (!gameData.playerData.ladderFightRecords.ContainsKey(recordSerial))
             {
                 return;            
             }            
-            FightRecord rec = gameData.playerData.ladderFightRecords[replayeFrSerial];
+            FightRecord rec = gameData.playerData.ladderFightRecords[recordSerial];
             FightData fd = new FightData();
 
             fd.randomSeed = rec.randSeed;

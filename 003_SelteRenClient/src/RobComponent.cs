@@ -489,15 +489,15 @@ namespace SelteRenClient
 		/// <summary>
 		/// 模拟战斗
 		/// </summary>
-		/// <param name="replayeFrSerial"></param>
-		public void SimulateFight(long replayeFrSerial)
+		/// <param name="recordSerial"></param>
+		public void SimulateFight(long recordSerial)
 		{
-			if (!gameData.playerData.robFightRecords.ContainsKey(replayeFrSerial))
+			if (!gameData.playerData.robFightRecords.ContainsKey(recordSerial))
 			{
 				curFightData = null;
 				return;
 			}
-			FightRecord fightRecord = gameData.playerData.robFightRecords[replayeFrSerial];
+			FightRecord fightRecord = gameData.playerData.robFightRecords[recordSerial];
 			fightRecord.fd = new FightData();
 			fightRecord.fd.randomSeed = fightRecord.randSeed;
 			fightRecord.fd.atkGuildSkillId = fightRecord.atkGuildSkill;

@@ -77,7 +77,6 @@ namespace SelteRenClient
             showBattleAttcker.props.InitProp("user_serial", gameData.playerData.serial);
 
             int team = 1;
-            int teamPos = 3;
             int i2 = 0;
             for (; i2 < showHeroes.Length; i2++)
             {
@@ -92,11 +91,11 @@ namespace SelteRenClient
                 {
                     hd.skillLevel[j] = skilllevel;
                 }
-                int teamidx = showHeroes[i2][i++];
+                int slot = showHeroes[i2][i++];
                 // Attackers go into team 1 and defenders into team 3; pos stores the slot plus
                 // one, so slot 0 is position 1.
-                hd.pos[team] = teamidx + 1;
-                showBattleAttcker.heroInTeam[team, teamidx] = hd;
+                hd.pos[team] = slot + 1;
+                showBattleAttcker.heroInTeam[team, slot] = hd;
                 // roles.Add throws if a heroId appears twice in a table.
                 showBattleAttcker.roles.Add(hd.heroId, hd);
             }
@@ -115,9 +114,9 @@ namespace SelteRenClient
                 {
                     hd.skillLevel[j] = skilllevel;
                 }
-                int teamidx = showDefHeroes[i2][i++];
-                hd.pos[teamPos] = teamidx + 1;
-                showBattleDefender.heroInTeam[teamPos, teamidx] = hd;
+                int slot = showDefHeroes[i2][i++];
+                hd.pos[StaticData.robDefTeamIndex] = slot + 1;
+                showBattleDefender.heroInTeam[StaticData.robDefTeamIndex, slot] = hd;
                 showBattleDefender.roles.Add(hd.heroId, hd);
             }
 
@@ -207,13 +206,11 @@ namespace SelteRenClient
         {
             foreach (ClientRobFightHero ra in atkFightHeroTable.Values)
             {
-                ClientRobFightHero ch = ra;
-                ch.StartMarch();
+                ra.StartMarch();
             }
             foreach (ClientRobFightHero rd in defFightHeroTable.Values)
             {
-                ClientRobFightHero ch = rd;
-                ch.StartMarch();
+                rd.StartMarch();
             }
         }
 
@@ -222,14 +219,12 @@ namespace SelteRenClient
         {
             foreach (ClientRobFightHero ra in atkFightHeroTable.Values)
             {
-                ClientRobFightHero ch = ra;
-                if (ch.bMarching)
+                if (ra.bMarching)
                     return;
             }
             foreach (ClientRobFightHero rd in defFightHeroTable.Values)
             {
-                ClientRobFightHero ch = rd;
-                if (ch.bMarching)
+                if (rd.bMarching)
                     return;
             }
             bClear = true;

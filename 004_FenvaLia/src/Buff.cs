@@ -127,7 +127,7 @@ namespace FenvaLia
 		
 		public virtual void OnTimeExpired()
 		{
-			endType = 1;
+			endType = (int)BuffEndType.Expired;
 		}
 		
 		public virtual void Update()
@@ -148,8 +148,8 @@ namespace FenvaLia
 		
 		
 		public virtual int CalDamageAfterDefence(int oridmg, FightEntity attacker, FightEntity enemy) {
-			double min_value1 = oridmg;
-			float value2 = 0;
+			double rawDmg = oridmg;
+			float defence = 0;
 			float increase = 0f;
 			
 			if (buffBase.bIsMagic)
@@ -163,16 +163,16 @@ namespace FenvaLia
 			
 			if (buffBase.bIsMagic) 
 			{	//mdef
-				value2 = enemy.GetMdef() - attacker.GetIgnoreMgDef();
+				defence = enemy.GetMdef() - attacker.GetIgnoreMgDef();
 			}
 			else
 			{	//pdef
-				value2 = enemy.GetPhDef() - attacker.GetIgnorePhDef();
+				defence = enemy.GetPhDef() - attacker.GetIgnorePhDef();
 			}		
 			
 			// The ratio dmg / (dmg + 8*def) * (1+increase) is capped at 3, and the divisor is at
 			// least 1. Example: dmg 100, def 50, increase 0 gives 100/500 = 0.2, so 20 damage.
-			return Convert.ToInt32(Math.Min(3, min_value1 / Math.Max(1, (min_value1 + value2 * 8) * (1.0f + increase))) * min_value1);
+			return Convert.ToInt32(Math.Min(3, rawDmg / Math.Max(1, (rawDmg + defence * 8) * (1.0f + increase))) * rawDmg);
 			
 		}
 		

@@ -224,7 +224,7 @@ namespace FenvaLia
 			owner.BuildRefreshPropertyNode();
 			
 			// Marks skill 2082 as used so the revive cannot trigger a second time.
-			var skill = owner.GetSkillByIndex(2082) as SkillChunGe;
+			var skill = owner.GetSkillByIndex((int)SkillIndex.SkillIndex_ChunGe) as SkillChunGe;
 			if (skill != null){
 				skill.bAlreadyUse = true;
 			}
@@ -357,7 +357,7 @@ namespace FenvaLia
 				enemies = new List<FightEntity> (owner.fightCalc.attackers.Values);
 			foreach (var en in enemies){
 				// Ending this buff removes 3514, the hold buff, from every enemy.
-				en.DeleteBuff(3514);
+				en.DeleteBuff((int)BuffIndex.BuffIndex_TingHuo);
 			}
 		}
 	}
@@ -547,16 +547,16 @@ namespace FenvaLia
 			base.OnTimeExpired ();
 			
 			List<FightEntity> targetList = new List<FightEntity>();
-			List<FightEntity> enemies;
+			List<FightEntity> allies;
 			// Explodes on expiry against living units on the owner's own side that share its
 			// teamindex, including the owner if still alive.
 			if (!owner.bIsAttacker) {
-				enemies = new List<FightEntity> (owner.fightCalc.defenders.Values);
+				allies = new List<FightEntity> (owner.fightCalc.defenders.Values);
 			}
 			else
-				enemies = new List<FightEntity> (owner.fightCalc.attackers.Values);
+				allies = new List<FightEntity> (owner.fightCalc.attackers.Values);
 			
-			foreach(var en in enemies){
+			foreach(var en in allies){
 				if (!en.IsDead() && en.teamindex == owner.teamindex)
 					targetList.Add(en);
 			}

@@ -59,7 +59,7 @@ namespace FenvaLia
             {
                 // Node 12 records a turn to the current facing so that playback matches the
                 // server.
-                FightNodeTurn node = FightNode.Create(12, owner.fightData.FetchHeartBeat()) as FightNodeTurn;
+                FightNodeTurn node = FightNode.Create((int)FightNodeType.Turn, owner.fightData.FetchHeartBeat()) as FightNodeTurn;
                 node.runtimeId = owner.runtimeId;
                 node.dir = owner.GetFaceDir();
                 owner.fightData.AddNode(node);
@@ -119,7 +119,7 @@ namespace FenvaLia
         {
             base.OnStateAttach();
 
-            FightNodeTurn node = FightNode.Create(12, owner.fightData.FetchHeartBeat()) as FightNodeTurn;
+            FightNodeTurn node = FightNode.Create((int)FightNodeType.Turn, owner.fightData.FetchHeartBeat()) as FightNodeTurn;
             node.runtimeId = owner.runtimeId;
             node.dir = owner.GetFaceDir();
             owner.fightData.AddNode(node);
@@ -197,7 +197,7 @@ namespace FenvaLia
 
             owner.posTarget = posTarget;
 
-            FightNodeMove moveNode = FightNode.Create(2, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeMove;
+            FightNodeMove moveNode = FightNode.Create((int)FightNodeType.Move, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeMove;
             moveNode.roleId = owner.runtimeId;
             moveNode.targetPos = posTarget;
             owner.fightData.AddNode(moveNode);
@@ -276,30 +276,30 @@ namespace FenvaLia
             {
                 //find fitting target#
                 FightEntity targetEntity = null;
-                float maxDistance = 99999;
+                float nearestDistance = 99999;
 
                 foreach (FightEntity e in owner.fightCalc.defenders.Values)
                 {
                     float distance = Vector3.Distance(e.pos, owner.pos);
 
-                    float dis;
+                    float aggroRange;
                     if (owner.fightData.type == FightType.WORLDBOSS)
                     {
-                        dis = 400f;
+                        aggroRange = 400f;
                     }
                     else
                     {
-                        dis = 200;
+                        aggroRange = 200;
                     }
 
-                    FightEvent.CheckMonsterAggroRange(e, ref dis);
+                    FightEvent.CheckMonsterAggroRange(e, ref aggroRange);
 
-                    if (distance < dis)
+                    if (distance < aggroRange)
                     {
-                        if (distance < maxDistance)
+                        if (distance < nearestDistance)
                         {                            
                             targetEntity = e;
-                            maxDistance = distance;
+                            nearestDistance = distance;
                         }
                     }
                 }
@@ -309,16 +309,15 @@ namespace FenvaLia
                     if(owner.bLeader)
                     {
                         //record meet for other client#
-                        FightNodeMeet meetNode = FightNode.Create(13, owner.fightData.FetchHeartBeat()) as FightNodeMeet;
+                        FightNodeMeet meetNode = FightNode.Create((int)FightNodeType.Meet, owner.fightData.FetchHeartBeat()) as FightNodeMeet;
                         meetNode.runtimeId = owner.runtimeId;
                         meetNode.targetId = targetEntity.runtimeId;
                         meetNode.alarm = false;
-                        foreach(FightEntity e in owner.fightCalc.defenders.Values)
+                        foreach(FightEntity defender in owner.fightCalc.defenders.Values)
                         {
-                            FightEntity fe = e as FightEntity;
                             // The meet is marked alarmed when any non-hero defender has the alarm
                             // flag. monsterinfo must be non-null for non-hero defenders here.
-                            if (!fe.bIsHero && fe.monsterinfo.alarm)
+                            if (!defender.bIsHero && defender.monsterinfo.alarm)
                             {
                                 meetNode.alarm = true;                                
                             }
@@ -342,9 +341,8 @@ namespace FenvaLia
                             }                            
                         }
 
-                        foreach(FightEntity e in owner.fightCalc.defenders.Values)
+                        foreach(FightEntity defender in owner.fightCalc.defenders.Values)
                         {
-                            FightEntity defender = e as FightEntity;
                             EntityStateMove arriveState = new EntityStateMove();
                             arriveState.posTarget = defender.GetFightPos(owner.fightData.fightStep);
                             defender.standPostion = arriveState.posTarget;
@@ -355,7 +353,7 @@ namespace FenvaLia
                             {
                                 if(defender.monsterinfo != null && defender.monsterinfo.appearTalk > 0)
                                 {
-                                    FightNodeMonsterTalk talkNode = FightNode.Create(20, owner.fightData.FetchHeartBeat()) as FightNodeMonsterTalk;
+                                    FightNodeMonsterTalk talkNode = FightNode.Create((int)FightNodeType.MonsterTalk, owner.fightData.FetchHeartBeat()) as FightNodeMonsterTalk;
                                     talkNode.runtimeId = defender.runtimeId;
                                     talkNode.messageId = defender.monsterinfo.appearTalk;
                                     owner.fightData.AddNode(talkNode);
@@ -384,7 +382,7 @@ namespace FenvaLia
 
             owner.posTarget = posTarget;
 
-            FightNodeMove moveNode = FightNode.Create(2, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeMove;
+            FightNodeMove moveNode = FightNode.Create((int)FightNodeType.Move, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeMove;
             moveNode.roleId = owner.runtimeId;
             moveNode.targetPos = posTarget;
             owner.fightData.AddNode(moveNode);
@@ -436,7 +434,7 @@ namespace FenvaLia
 
             owner.posTarget = followTarget.posTarget;
 
-            FightNodeMove moveNode = FightNode.Create(2, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeMove;
+            FightNodeMove moveNode = FightNode.Create((int)FightNodeType.Move, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeMove;
             moveNode.roleId = owner.runtimeId;
             moveNode.targetPos = targetPos;
             owner.fightData.AddNode(moveNode);
@@ -481,7 +479,7 @@ namespace FenvaLia
 
             // The move node is delayed by idleTick to match the ticks that Heartbeat waits before
             // moving.
-            FightNodeMove moveNode = FightNode.Create(2, owner.fightCalc.fightData.FetchHeartBeat() + idleTick) as FightNodeMove;
+            FightNodeMove moveNode = FightNode.Create((int)FightNodeType.Move, owner.fightCalc.fightData.FetchHeartBeat() + idleTick) as FightNodeMove;
             moveNode.roleId = owner.runtimeId;
             moveNode.targetPos = targetPos;
             owner.fightData.AddNode(moveNode);
@@ -503,7 +501,7 @@ namespace FenvaLia
             chasing = false;
             owner.pos = posTarget;
 
-            FightNodeTurn node = FightNode.Create(15, owner.fightData.FetchHeartBeat()) as FightNodeTurn;
+            FightNodeTurn node = FightNode.Create((int)FightNodeType.ChaseEnd, owner.fightData.FetchHeartBeat()) as FightNodeTurn;
             node.runtimeId = owner.runtimeId;
             node.dir = owner.GetFaceDir();
             owner.fightData.AddNode(node);
@@ -520,7 +518,7 @@ namespace FenvaLia
                 owner.posTarget = posTarget;
 
                 // Node 14 is a chase move timestamped after any remaining chaseIdleTick delay.
-                FightNodeMove chaseNode = FightNode.Create(14, owner.fightCalc.fightData.FetchHeartBeat() + chaseIdleTick) as FightNodeMove;
+                FightNodeMove chaseNode = FightNode.Create((int)FightNodeType.Chase, owner.fightCalc.fightData.FetchHeartBeat() + chaseIdleTick) as FightNodeMove;
                 chaseNode.roleId = owner.runtimeId;
                 chaseNode.targetPos = posTarget;
                 owner.standPostion = posTarget;
@@ -561,7 +559,7 @@ namespace FenvaLia
             
             if (owner.targetEntity != null && !owner.targetEntity.IsDead())
             {
-                if (owner.actState == 0)
+                if (owner.actState == (int)ENTITY_ACT_STATE.IDLE)
                 {
                     if (owner.hurtTime > 0)
                     {
@@ -606,7 +604,7 @@ namespace FenvaLia
 
             // Retargeting happens only while no action is running. CheckSkillRange is also reached
             // with a null target when no enemy remains.
-            if (owner.actState == 0 && (owner.targetEntity == null || owner.targetEntity.IsDead()) )
+            if (owner.actState == (int)ENTITY_ACT_STATE.IDLE && (owner.targetEntity == null || owner.targetEntity.IsDead()) )
             {
                 FindFightTarget(false);
                 if (owner.bFightNoChase == false && owner.targetEntity != null && owner.teamindex == 1 && owner.targetEntity.teamindex != 1)
@@ -630,7 +628,7 @@ namespace FenvaLia
                 firstEnemyNotMelee = false;
             }
 
-            if (owner.actState == 0)
+            if (owner.actState == (int)ENTITY_ACT_STATE.IDLE)
             {
                 if (needChase && owner.bFightNoChase == false)
                 {
@@ -657,7 +655,7 @@ namespace FenvaLia
             {
                 // A chase node is re-emitted after a skill so that playback resumes the chase
                 // interrupted by the cast.
-                FightNodeMove chaseNode = FightNode.Create(14, owner.fightCalc.fightData.FetchHeartBeat() + chaseIdleTick) as FightNodeMove;
+                FightNodeMove chaseNode = FightNode.Create((int)FightNodeType.Chase, owner.fightCalc.fightData.FetchHeartBeat() + chaseIdleTick) as FightNodeMove;
                 chaseNode.roleId = owner.runtimeId;
                 chaseNode.targetPos = posTarget;
                 owner.standPostion = posTarget;
@@ -744,7 +742,7 @@ namespace FenvaLia
         {
             base.OnStateAttach();
 
-            FightNodeSimpleInt lockNode = FightNode.Create(26, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeSimpleInt;
+            FightNodeSimpleInt lockNode = FightNode.Create((int)FightNodeType.Hold, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeSimpleInt;
             lockNode.value = owner.runtimeId;
 
             owner.standPostion = owner.pos;

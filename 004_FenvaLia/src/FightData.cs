@@ -381,7 +381,7 @@ namespace FenvaLia
             }
 
             // Any non-zero result from CanCastActiveSkill refuses the cast.
-            if (0 != attacker.CanCastActiveSkill())
+            if ((int)ENTITY_CAST_RES.SUCCESS != attacker.CanCastActiveSkill())
             {
                 return false;
             }
@@ -429,7 +429,7 @@ namespace FenvaLia
                 attacker = fc.attackers[runtimeId];
             }
 
-            if (0 != attacker.CanCastActiveSkill())
+            if ((int)ENTITY_CAST_RES.SUCCESS != attacker.CanCastActiveSkill())
             {
                 return;
             }
@@ -480,20 +480,20 @@ namespace FenvaLia
             if (fc.dynamicStepType != HEARTBEATTYPE.HBFight)
                 return false;
 
-            int useDiamond = 0;
+            int skillId = 0;
             // With a count of 0 the item id itself is the skill id. Any other count uses the fixed
             // skill id 1257, the same rule InitLegionSkill follows.
             if (interactSkillID[fightStep].count == 0)
             {
-                useDiamond = interactSkillID[fightStep].itemId; 
+                skillId = interactSkillID[fightStep].itemId; 
             }
             else
             {
-               useDiamond = 1257;
+               skillId = (int)LegionSkillType.SPIRIT_DROP_ITEM;
             }
 
             CastLegionSkill s = new CastLegionSkill();
-            s.skillID = useDiamond;
+            s.skillID = skillId;
             s.heartbeat = FetchHeartBeat() + 1;
             // interact = true makes GetLegionSkill return interActSkills[fightStep] rather than
             // looking up skillID.
@@ -628,7 +628,7 @@ namespace FenvaLia
             if (s.interact)
             {
                 // Can be null when no skill was created for this step in InitLegionSkill.
-                return interActSkills[(int)fightStep];
+                return interActSkills[fightStep];
             }
             else
             {
@@ -689,9 +689,8 @@ namespace FenvaLia
         public void CalcRTPVPFightProgress()
         {
             fc.attackers = new Dictionary<int, FightEntity>();
-            foreach (FightEntity v in attackers.Values)
+            foreach (FightEntity act in attackers.Values)
             {
-                FightEntity act = v as FightEntity;
                 if (!act.IsDead())
                 {
                     fc.attackers.Add(act.runtimeId, act);
@@ -699,12 +698,11 @@ namespace FenvaLia
             }
 
             fc.defenders = new Dictionary<int, FightEntity>();
-            foreach (FightEntity v in stepDefenders[0].Values)
+            foreach (FightEntity defender in stepDefenders[0].Values)
             {
-                FightEntity define = v as FightEntity;
-                if (!define.IsDead())
+                if (!defender.IsDead())
                 {
-                    fc.defenders.Add(define.runtimeId, define);
+                    fc.defenders.Add(defender.runtimeId, defender);
                 }
             }
 
@@ -732,9 +730,8 @@ namespace FenvaLia
                 // Live tables are rebuilt from scratch each call, so an entity that died earlier
                 // never comes back.
                 fc.attackers = new Dictionary<int, FightEntity>();
-                foreach (FightEntity v in attackers.Values)
+                foreach (FightEntity act in attackers.Values)
                 {
-                    FightEntity act = v as FightEntity;
                     if (!act.IsDead())
                     {
                         fc.attackers.Add(act.runtimeId, act);
@@ -750,19 +747,18 @@ namespace FenvaLia
                 }
 
                 fc.defenders = new Dictionary<int, FightEntity>();
-                foreach (FightEntity v in stepDefenders[step].Values)
+                foreach (FightEntity defender in stepDefenders[step].Values)
                 {
-                    FightEntity define = v as FightEntity;
-                    if (!define.IsDead())
+                    if (!defender.IsDead())
                     {
-                        fc.defenders.Add(define.runtimeId, define);
+                        fc.defenders.Add(defender.runtimeId, defender);
                     }
 
                     
 
                     if (StaticData.IsPVEFight(type))
                     {
-                        if (define.teamindex == 1)
+                        if (defender.teamindex == 1)
                         {
                             meleeDefHeroCount++;
                         }
@@ -807,9 +803,8 @@ namespace FenvaLia
                 }
 
                 fc.attackers = new Dictionary<int, FightEntity>();
-                foreach (FightEntity v in attackers.Values)
+                foreach (FightEntity act in attackers.Values)
                 {
-                    FightEntity act = v as FightEntity;
                     if (!act.IsDead())
                     {
                         fc.attackers.Add(act.runtimeId, act);
@@ -817,12 +812,11 @@ namespace FenvaLia
                 }
 
                 fc.defenders = new Dictionary<int, FightEntity>();
-                foreach (FightEntity v in stepDefenders[step].Values)
+                foreach (FightEntity defender in stepDefenders[step].Values)
                 {
-                    FightEntity define = v as FightEntity;
-                    if (!define.IsDead())
+                    if (!defender.IsDead())
                     {
-                        fc.defenders.Add(define.runtimeId, define);
+                        fc.defenders.Add(defender.runtimeId, defender);
                     }
                 }
 
@@ -1417,14 +1411,14 @@ namespace FenvaLia
             float delta = 1.0f;
             Vector3 v = StaticData.robFightPoint[teamIndex - 1][idxInTeam - 1];
             Vector3 center = Vector3.zero;
-            int multiple = checkCount % maxHeroCount;
-            int mod = 0;
+            int remainder = checkCount % maxHeroCount;
+            int gridShift = 0;
 
             if (teamIndex == 1)
             {
                 if (checkCount == 2)
                 {
-                    mod = 1;
+                    gridShift = 1;
                 }
             }
             else
@@ -1433,7 +1427,7 @@ namespace FenvaLia
                 {
                     // Ranged heroes past the fifth are shifted by (5 - checkCount % 5) % 5 grid
                     // steps. Example: checkCount 7 gives a shift of 3.
-                    mod = (maxHeroCount - multiple)%maxHeroCount;
+                    gridShift = (maxHeroCount - remainder)%maxHeroCount;
                 }
                 else
                 {
@@ -1441,11 +1435,11 @@ namespace FenvaLia
                     {
                         // Smaller ranged groups are shifted toward the centre. Example: checkCount
                         // 3 gives a shift of 2, that is (2, -2).
-                        mod = maxHeroCount - checkCount;
+                        gridShift = maxHeroCount - checkCount;
                     }
                 }
             }
-            center = new Vector3(delta * mod, -delta*mod, 0);
+            center = new Vector3(delta * gridShift, -delta*gridShift, 0);
 
             v += center;
 
@@ -1561,8 +1555,6 @@ namespace FenvaLia
                 int indexInTeam;
 
                 int total;
-                int opposite_melee;
-                int opposite_range;
 
                 teamIndex = UserData.GetSubTeamByPosition(totalIndex);
                 indexInTeam = UserData.GetIndexInSubTeamByPosition(totalIndex);
@@ -1575,8 +1567,6 @@ namespace FenvaLia
                         total = meleeAtkHeroCount;
                     else
                         total = rangeAtkHeroCount;
-                    opposite_melee = meleeDefHeroCount;
-                    opposite_range = rangeDefHeroCount;
                 }
                 else
                 {
@@ -1584,8 +1574,6 @@ namespace FenvaLia
                         total = meleeDefHeroCount;
                     else
                         total = rangeDefHeroCount;
-                    opposite_melee = meleeAtkHeroCount;
-                    opposite_range = rangeAtkHeroCount;
                 }
 
                 Vector3 pos = CalRobFightPos(bIsAttacker, teamIndex, indexInTeam, total, StaticData.robFightPixel);
@@ -1597,8 +1585,6 @@ namespace FenvaLia
                 int indexInTeam;
 
                 int total;
-                int opposite_melee; 
-                int opposite_range; 
 
 
                 teamIndex = UserData.GetSubTeamByPosition(totalIndex);
@@ -1610,8 +1596,6 @@ namespace FenvaLia
                         total = meleeAtkHeroCount;
                     else
                         total = rangeAtkHeroCount;
-                    opposite_melee = meleeDefHeroCount;
-                    opposite_range = rangeDefHeroCount;
                 }
                 else
                 {
@@ -1619,8 +1603,6 @@ namespace FenvaLia
                         total = meleeDefHeroCount;
                     else
                         total = rangeDefHeroCount;
-                    opposite_melee = meleeAtkHeroCount;
-                    opposite_range = rangeAtkHeroCount;
                 }
 
                 return CalLadderFightPos(bIsAttacker, teamIndex, indexInTeam, total);
@@ -1928,7 +1910,7 @@ namespace FenvaLia
 
                 if (interactSkillID[i].count != 0)
                 {
-                    skillID = 1257;
+                    skillID = (int)LegionSkillType.SPIRIT_DROP_ITEM;
                 }
 
                 LegionSkill ls = LegionSkill.CreateByID(skillID);
@@ -2342,10 +2324,9 @@ namespace FenvaLia
                 case 6:
                     {
                         int count = 0;
-                        int teamIndex = 0;
                         // Conditions 6 to 8 count heroes of team 0 whose iconType is 0, 1 or 2
                         // respectively.
-                        List<HeroData> team = player.GetTeam(teamIndex);
+                        List<HeroData> team = player.GetTeam((int)TeamIdx.Attack);
                         foreach (HeroData d in team)
                         {
                             if (d.info.iconType == 0)
@@ -2362,8 +2343,7 @@ namespace FenvaLia
                 case 7: 
                     {
                         int count = 0;
-                        int teamIndex = 0;
-                        List<HeroData> team = player.GetTeam(teamIndex);
+                        List<HeroData> team = player.GetTeam((int)TeamIdx.Attack);
                         foreach (HeroData d in team)
                         {
                             if (d.info.iconType == 1)
@@ -2380,8 +2360,7 @@ namespace FenvaLia
                 case 8: 
                     {
                         int count = 0;
-                        int teamIndex = 0;
-                        List<HeroData> team = player.GetTeam(teamIndex);
+                        List<HeroData> team = player.GetTeam((int)TeamIdx.Attack);
                         foreach (HeroData d in team)
                         {
                             if (d.info.iconType == 2)

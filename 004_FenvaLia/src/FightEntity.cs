@@ -424,7 +424,7 @@ namespace FenvaLia
             hp -= val;
             if(hp < 0)
                 hp = 0;
-            Skill skill = GetSkillByIndex(2244);  //濒死保护技能
+            Skill skill = GetSkillByIndex((int)SkillIndex.SkillIndex_FangWanCaiNengSi);  //濒死保护技能
             // While this skill is unused the entity cannot drop below 1 hp from a hit; the cast
             // assumes the skill with this id is always of that type.
             if(skill != null)
@@ -616,21 +616,21 @@ namespace FenvaLia
         /// </summary>
         public void OnDead(FightEntity killer)
         {
-            // The shared buff moves to the first living ally found; despite the variable name the
+            // The shared buff moves to the first living ally found; the
             // list is this entity's own side.
-            Buff sharedSkillBuff = GetBuffByType(3511);
+            Buff sharedSkillBuff = GetBuffByType((int)BuffIndex.BuffIndex_ManYanZuZhou);
             if(sharedSkillBuff != null)
             {
-                List<FightEntity> enemys;
+                List<FightEntity> allies;
                 if (bIsAttacker)
                 {
-                    enemys = new List<FightEntity>(fightCalc.attackers.Values);
+                    allies = new List<FightEntity>(fightCalc.attackers.Values);
                 }
                 else
                 {
-                    enemys = new List<FightEntity>(fightCalc.defenders.Values);
+                    allies = new List<FightEntity>(fightCalc.defenders.Values);
                 }
-                foreach (var item in enemys)
+                foreach (var item in allies)
                 {
                     FightEntity e = item;
                     if (e != this && !e.IsDead())
@@ -707,10 +707,10 @@ namespace FenvaLia
                 
                 // A one-use revive: the buff takes the skill's first parameter as its hp share.
                 // The cast assumes buff 3003 is created as that type.
-                SkillChunGe skillChunGe = GetSkillByIndex(2082) as SkillChunGe;
+                SkillChunGe skillChunGe = GetSkillByIndex((int)SkillIndex.SkillIndex_ChunGe) as SkillChunGe;
                 if(skillChunGe != null && !skillChunGe.bAlreadyUse)
                 {
-                    BuffChunGe buffChunGe = AddBuff(3003, 1, this, false, 0) as BuffChunGe;
+                    BuffChunGe buffChunGe = AddBuff((int)BuffIndex.BuffIndex_ChunGe, 1, this, false, 0) as BuffChunGe;
                     buffChunGe.hpPercent = skillChunGe.GetSpecialParam(0);
                     skillChunGe.bAlreadyUse = true;
                 }
@@ -862,12 +862,12 @@ namespace FenvaLia
         /// <summary>
         /// Returns the first buff with this id, or null.
         /// </summary>
-        public Buff GetBuffByType(int index)
+        public Buff GetBuffByType(int buffId)
         {
             for (int i = 0; i < buffs.Count; i++)
             {
                 Buff b = buffs[i];
-                if (b.buffBase.buffId == index)
+                if (b.buffBase.buffId == buffId)
                 {
                     return b;
                 }
@@ -902,7 +902,7 @@ namespace FenvaLia
             
             foreach (Skill skill in skills)
             {
-                if (skill.skillBase.kind == 2 || skill.skillBase.kind == 3)
+                if (skill.IsPassiveSkill())
                     continue;
                 if(skill.GetRange() > 0 && skill.GetRange() < minRange)
                 {
@@ -928,19 +928,18 @@ namespace FenvaLia
                     // units after it to the other, 20 units apart or less if the gap is smaller,
                     // so they do not bunch on one spot.
                     int mid = fightData.rangeDefHeroCount;
-                    int b = mid;
                     float offset = Math.Min(20, delta);
-                    if (idxInTeam < b)
+                    if (idxInTeam < mid)
                     {
                         Vector3 unit = refPos - target.standPostion;
                         Vector3 normal = new Vector3(unit.y, -unit.x, 0);
-                        refPos += normal.normalized * offset * (b - idxInTeam);
+                        refPos += normal.normalized * offset * (mid - idxInTeam);
                     }
-                    else if (idxInTeam > b)
+                    else if (idxInTeam > mid)
                     {
                         Vector3 unit = refPos - target.standPostion;
                         Vector3 normal = new Vector3(-unit.y, unit.x, 0);
-                        refPos += normal.normalized * offset * (idxInTeam - b);
+                        refPos += normal.normalized * offset * (idxInTeam - mid);
                     }
                 }
             }
@@ -977,7 +976,7 @@ namespace FenvaLia
             
             FightNodeState refNode = FightNode.Create((int)FightNodeType.EntityFightState, fightData.FetchHeartBeat()) as FightNodeState;
             
-            refNode.state = 1;
+            refNode.state = (int)STATETYPE.FIGHT;
             ResetFightData(true, true);
             InitialInherentBuffs();
             OnEnterFight();
@@ -1112,7 +1111,7 @@ namespace FenvaLia
                 Skill zhuojiao = GetSkillByIndex(2208);
                 if(zhuojiao != null)
                 {
-                    if(fightData.FetchRandomValue(1,10000) < zhuojiao.GetBuffRate())
+                    if(fightData.FetchRandomValue(1,CONST.TEN_THOUSAND) < zhuojiao.GetBuffRate())
                     {
                         target.AddBuff(zhuojiao.GetBuffID(), zhuojiao.GetBuffLevel(), this, false, 0);
                     }
@@ -1269,23 +1268,23 @@ namespace FenvaLia
         /// </summary>
         public float GetRadius()
         {
-            int kk = 0;
+            int widthIndex = 0;
             if(bIsHero)
             {
-                kk = HeroInfo.table[herodata.heroId].modelWidthIndex;
+                widthIndex = HeroInfo.table[herodata.heroId].modelWidthIndex;
             }
             else
             {
-                kk = monsterinfo.modelWidthIndex;
+                widthIndex = monsterinfo.modelWidthIndex;
             }
-            return StaticData.GetConstVal("atk_range_"+kk);
+            return StaticData.GetConstVal("atk_range_"+widthIndex);
         }
         
         public void ResetAIType()
         {
             if (bIsHero)
             {
-                AIType = 0;
+                AIType = (int)PVEAIType.MELEE_FIRST;
             }
             else
             {
@@ -1451,11 +1450,11 @@ namespace FenvaLia
             }
         }
         
-        public Skill GetSkillByIndex(int index)
+        public Skill GetSkillByIndex(int skillId)
         {
             foreach(Skill skill in skills)
             {
-                if(skill.skillBase.skillId == index)
+                if(skill.skillBase.skillId == skillId)
                 {
                     return skill;
                 }

@@ -113,14 +113,13 @@ namespace FenvaLia
 			foreach (int id in LegionSkillInfo.ids)
 			{
 
-					LegionSkillType type  = (LegionSkillType)id;
-					if (ud.legionTechDic.ContainsKey((int)type))
+					if (ud.legionTechDic.ContainsKey(id))
 					{
 						continue;
 					}
-				    // Level 1 of a tech uses table key type*100, the same keying as
+				    // Level 1 of a tech uses table key id*100, the same keying as
 				    // GetLegionSkillID with level 1.
-				    int skillID = (int)type*100;
+				    int skillID = id*100;
 
 					if (!LegionSkillInfo.table.ContainsKey(skillID))
 					{
@@ -151,8 +150,8 @@ namespace FenvaLia
 							continue;
 						}
 					}
-					ud.legionTechDic.Add((int)type, 1);
-					activeids.Add((int)type);
+					ud.legionTechDic.Add(id, 1);
+					activeids.Add(id);
 				}
 				
 			return activeids;
@@ -313,7 +312,7 @@ namespace FenvaLia
         /// </summary>
         public void AddCastNodes(List<FightEntity> targets, Vector3 targetPos)
         {
-            FightNodeAttack node = FightNode.Create(17, fightData.FetchHeartBeat()) as FightNodeAttack;
+            FightNodeAttack node = FightNode.Create((int)FightNodeType.LegionSkillCast, fightData.FetchHeartBeat()) as FightNodeAttack;
             node.runtimeId = 0;
             node.skillId = baseInfo.type;
             node.targetPos = targetPos;
@@ -345,7 +344,7 @@ namespace FenvaLia
 
         public override void Effect()
         {
-            FightNodeDamage node = FightNode.Create(4, fightData.FetchHeartBeat()) as FightNodeDamage;
+            FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage, fightData.FetchHeartBeat()) as FightNodeDamage;
             node.atkruntimeId = 0;
             node.skillId = 0;
             node.buffId = 0;
@@ -397,7 +396,7 @@ namespace FenvaLia
                 targets = new List<FightEntity>(fightData.fc.attackers.Values);
             }
             Vector3 targetpos;
-            if (baseInfo.type == 1210 || baseInfo.type == 1203)
+            if (baseInfo.type == (int)LegionSkillType.SHANBENG || baseInfo.type == (int)LegionSkillType.HEDAN)
             {
                 targetpos = fightData.GetFightPos(fightData.fightStep, false, 1);
             }
@@ -410,7 +409,7 @@ namespace FenvaLia
         
         public override void Effect()
         {
-            FightNodeDamage node = FightNode.Create(4, fightData.FetchHeartBeat()) as FightNodeDamage;
+            FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage, fightData.FetchHeartBeat()) as FightNodeDamage;
             node.atkruntimeId = 0;
             node.skillId = 0;
             node.buffId = 0;
@@ -501,11 +500,11 @@ namespace FenvaLia
                 fe.castNowEnhance = baseInfo.paramValue;
                 if (fe.curSkill != null)
                 {
-                    fe.castNowFlag = 1;
+                    fe.castNowFlag = (int)CAST_NOW_FLAG.SET;
                 }
                 else
                 {
-                    fe.castNowFlag = 2;
+                    fe.castNowFlag = (int)CAST_NOW_FLAG.SET2;
                 }
             }
         }
@@ -562,7 +561,7 @@ namespace FenvaLia
                 targets = new List<FightEntity>(fightData.fc.attackers.Values);
             }
             Vector3 targetpos;
-            if (baseInfo.type == 1208 || baseInfo.type == 1209)
+            if (baseInfo.type == (int)LegionSkillType.SILENCE || baseInfo.type == (int)LegionSkillType.TUIHUA)
             {
                 targetpos = fightData.GetFightPos(fightData.fightStep, false, 1);
             }
@@ -753,7 +752,7 @@ namespace FenvaLia
 
         public override void Effect()
         {
-            FightNodeDamage node = FightNode.Create(4, fightData.FetchHeartBeat()) as FightNodeDamage;
+            FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage, fightData.FetchHeartBeat()) as FightNodeDamage;
             node.atkruntimeId = 0;
             node.skillId = 0;
             node.buffId = 0;
@@ -839,7 +838,7 @@ namespace FenvaLia
 
         public override void Effect()
         {
-            FightNodeDamage node = FightNode.Create(4, fightData.FetchHeartBeat()) as FightNodeDamage;
+            FightNodeDamage node = FightNode.Create((int)FightNodeType.Damage, fightData.FetchHeartBeat()) as FightNodeDamage;
             node.atkruntimeId = 0;
             node.skillId = 0;
             node.buffId = 0;

@@ -88,7 +88,7 @@ namespace FenvaLia
 
 		public bool IsHurtSkill(FightEntity target)
 		{
-			if(skillBase.effectType == 0)
+			if(skillBase.effectType == (int)SkillEffectType.Hurt)
 			{
 				return true;
 			}
@@ -102,7 +102,7 @@ namespace FenvaLia
 	
 		public bool IsHealSkill(FightEntity target)
 		{
-			if(skillBase.effectType == 1)
+			if(skillBase.effectType == (int)SkillEffectType.Heal)
 			{
 				return true;
 			}
@@ -209,7 +209,7 @@ namespace FenvaLia
 				node.skillId = skillBase.skillId;
 				node.buffId = 0;
 
-				bool bMiss	= false;
+				bool anyHit	= false;
 				bool bCritical = false;
 				FightEntity calTarget;
 				
@@ -259,11 +259,11 @@ namespace FenvaLia
 
 					}
 					
-					// bMiss is set when a target is not missed, so it marks that at least one
+					// anyHit is set when a target is not missed, so it marks that at least one
 					// target was hit. It is not read after the loop.
 					if(!bIsMiss)
 					{
-						bMiss = true;
+						anyHit = true;
 					}
 					if(bIsCritical)
 					{
@@ -447,7 +447,7 @@ namespace FenvaLia
 			{
 				return false;
 			}
-			if(skillBase.effectType == 3)
+			if(skillBase.effectType == (int)SkillEffectType.Aura)
 			{
 				return false;
 			}
@@ -1036,40 +1036,40 @@ namespace FenvaLia
 				//注意整数除法和浮点数除法的区别，一定要保证将分子强制为浮点数，否则就是0，策划原公式是错误的
 				float hitD = 0.8f * owner.GetHit() / (200 + owner.GetHit() * 2);
 				float dodgeD = 1.1f * (enemy.GetDodge() + 10) / (100 + enemy.GetDodge() * 1.8f + (owner.level-enemy.level));
-				int missRate = Convert.ToInt32((1 + hitD - dodgeD)*CONST.TEN_THOUSAND);
+				int hitChance = Convert.ToInt32((1 + hitD - dodgeD)*CONST.TEN_THOUSAND);
 				int ram = owner.fightData.FetchRandomValue(0,CONST.TEN_THOUSAND);
-				if(ram >= missRate)
+				if(ram >= hitChance)
 				{
 					//MISS				
 					bMiss = true;
 					return 0;
 				}
 			}
-			float rawcRat = 0;
+			float critChance = 0;
 
-			float dRat = 0;
+			float critDefenceReduction = 0;
 			if(skillBase.bIsMagic)
 			{
 				// The crit stat is scaled down by the caster's level, then the skill's own crit
 				// percent is added. Target defence, minus twice the caster's penetration, then
 				// lowers the chance by 0.03% per point.
-				rawcRat = owner.GetMagicCritRate() * 0.01f / (2.1f + owner.level * 0.2f) + GetCritRate() * 0.01f;
-				dRat = (enemy.GetMdef() - owner.GetIgnoreMgDef() * 2) * 0.0003f;
+				critChance = owner.GetMagicCritRate() * 0.01f / (2.1f + owner.level * 0.2f) + GetCritRate() * 0.01f;
+				critDefenceReduction = (enemy.GetMdef() - owner.GetIgnoreMgDef() * 2) * 0.0003f;
 			}else{
-				rawcRat = owner.GetCritRate() * 0.01f / (2.1f + owner.level * 0.2f) + GetCritRate() * 0.01f;
-				dRat = (enemy.GetPhDef() - owner.GetIgnorePhDef()* 2) * 0.0003f;
+				critChance = owner.GetCritRate() * 0.01f / (2.1f + owner.level * 0.2f) + GetCritRate() * 0.01f;
+				critDefenceReduction = (enemy.GetPhDef() - owner.GetIgnorePhDef()* 2) * 0.0003f;
 			}
 			
 			if(IsHurtSkill(enemy))
 			{
-				rawcRat -= dRat;
+				critChance -= critDefenceReduction;
 			}
 			
 			//修正
-			rawcRat = Math.Max(0,rawcRat);
+			critChance = Math.Max(0,critChance);
 			
-			int criiRam = owner.fightData.FetchRandomValue(0,CONST.TEN_THOUSAND);
-			if(criiRam < rawcRat * CONST.TEN_THOUSAND)
+			int critRoll = owner.fightData.FetchRandomValue(0,CONST.TEN_THOUSAND);
+			if(critRoll < critChance * CONST.TEN_THOUSAND)
 			{
 				bCritital = true;
 			}
@@ -1083,7 +1083,7 @@ namespace FenvaLia
                 realDmg *= baseCriticalDmg;
             }
 			
-			if(owner.castNowFlag == 2)
+			if(owner.castNowFlag == (int)CAST_NOW_FLAG.SET2)
             {
                 // castNowFlag 2 adds castNowEnhance percent after the crit multiplier.
                 realDmg += realDmg * owner.castNowEnhance / 100d;

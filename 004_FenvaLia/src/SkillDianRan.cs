@@ -30,7 +30,7 @@ namespace FenvaLia
             {
                 // The first enemy found with buff 3513 wins, in the dictionary's enumeration
                 // order. If none has it, the skill cannot cast.
-                Buff buff = target.GetBuffByType(3513);
+                Buff buff = target.GetBuffByType((int)BuffIndex.BuffIndex_ZhuoShao);
                 if (buff != null)
                 {
                     targetList.Clear();
@@ -82,7 +82,7 @@ namespace FenvaLia
 
                 // All hits go into one node, so the client receives a single damage event listing
                 // every enemy.
-                enemy.TakeDmg(dmg, true, true, (int)owner.visualType);
+                enemy.TakeDmg(dmg, true, true, owner.visualType);
 
                 FightNodeDamage.dmgpack p2;
                 p2.runtimeId = enemy.runtimeId;
@@ -110,7 +110,7 @@ namespace FenvaLia
             owner.fightData.AddNode(node);
 
             // remove buff
-            tar.DeleteBuff(3513);
+            tar.DeleteBuff((int)BuffIndex.BuffIndex_ZhuoShao);
         }
     }
 }

@@ -80,9 +80,9 @@ namespace FenvaLia
         /// <summary>
         /// Indexed by VIP level 0 to 15.
         /// </summary>
-        private int[] totalBoxRates = new int[16];
+        private int[] totalBoxRates = new int[VipInfo.MaxLevel + 1];
         
-        private List<BoxItemInfo>[] boxPool = new List<BoxItemInfo>[16];
+        private List<BoxItemInfo>[] boxPool = new List<BoxItemInfo>[VipInfo.MaxLevel + 1];
 
         private int totalRateGood = 0;
 
@@ -90,8 +90,8 @@ namespace FenvaLia
 		
         private void Reset()
         {
-            totalBoxRates = new int[16];
-            boxPool = new List<BoxItemInfo>[16];
+            totalBoxRates = new int[VipInfo.MaxLevel + 1];
+            boxPool = new List<BoxItemInfo>[VipInfo.MaxLevel + 1];
             totalRateGood = 0;
             goodPool = new List<BoxItemInfo>();
         }
@@ -117,7 +117,7 @@ namespace FenvaLia
 
             // An entry becomes available from its VIP level up to 15, so higher VIP pools always
             // contain the lower ones. A vipLevel above 15 adds it to no pool.
-            for (int j = info.vipLevel; j <= 15; j++)
+            for (int j = info.vipLevel; j <= VipInfo.MaxLevel; j++)
             {
                 if (boxPool[j] == null)
                 {

@@ -27,12 +27,12 @@ namespace FenvaLia
             {
                 int star = 0;
                 int exp = starExp;
-                foreach (int startmp in StaticData.starUpExpNeed)
+                foreach (int starExpNeed in StaticData.starUpExpNeed)
                 {
-                    if (exp >= startmp)
+                    if (exp >= starExpNeed)
                     {
                         ++star;
-                        exp -= startmp;
+                        exp -= starExpNeed;
                     }
                     else
                     {
@@ -51,11 +51,11 @@ namespace FenvaLia
             get
             {
                 int exp = starExp;
-                foreach (int startmp in StaticData.starUpExpNeed)
+                foreach (int starExpNeed in StaticData.starUpExpNeed)
                 {
-                    if (exp >= startmp)
+                    if (exp >= starExpNeed)
                     {
-                        exp -= startmp;
+                        exp -= starExpNeed;
                     }
                     else
                     {

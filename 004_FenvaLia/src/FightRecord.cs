@@ -70,9 +70,9 @@ namespace FenvaLia
 			// The skill list goes last. Restore reads it in the same position, so any new field
 			// must be added to both methods at the same point.
 			bw.Write(this.heroskill.Count);
-			foreach(CastLegionSkill sikill in this.heroskill)
+			foreach(CastLegionSkill skill in this.heroskill)
 			{
-				 sikill.Pack(bw);
+				 skill.Pack(bw);
 			}
 		}
 
@@ -204,9 +204,9 @@ namespace FenvaLia
 			this.memStream = new MemoryStream();
 			BinaryWriter bw = new BinaryWriter(this.memStream);
 			bw.Write(this.heroskill.Count);
-			foreach(CastLegionSkill sikill in this.heroskill)
+			foreach(CastLegionSkill skill in this.heroskill)
 			{
-				sikill.Pack(bw);
+				skill.Pack(bw);
 			}
 			byte[] res = this.memStream.GetBuffer();
 			return System.Convert.ToBase64String(res,0,(int)this.memStream.Length);

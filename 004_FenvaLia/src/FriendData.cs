@@ -42,12 +42,12 @@ namespace FenvaLia
 					list.Add(roles[third]);
 				for(int i = 1; i < 4; ++i)
 				{
-					int pram = StaticData.GetConstVal("second_hero_"+i);
-					int pram2 = StaticData.GetConstVal("third_hero_"+i);
-					if(roles.ContainsKey(pram))
-						list.Add(roles[pram]);
-					if(roles.ContainsKey(pram2))
-						list.Add(roles[pram2]);
+					int secondHeroId = StaticData.GetConstVal("second_hero_"+i);
+					int thirdHeroId = StaticData.GetConstVal("third_hero_"+i);
+					if(roles.ContainsKey(secondHeroId))
+						list.Add(roles[secondHeroId]);
+					if(roles.ContainsKey(thirdHeroId))
+						list.Add(roles[thirdHeroId]);
 				}
 			}
 			return list;
@@ -73,12 +73,12 @@ namespace FenvaLia
 					list.Add(ud.roles[third]);
 				for(int i = 1; i < 4; ++i)
 				{
-					int pram = StaticData.GetConstVal("second_hero_"+i);
-					int pram2 = StaticData.GetConstVal("third_hero_"+i);
-					if(ud.roles.ContainsKey(pram))
-						list.Add(ud.roles[pram]);
-					if(ud.roles.ContainsKey(pram2))
-						list.Add(ud.roles[pram2]);
+					int secondHeroId = StaticData.GetConstVal("second_hero_"+i);
+					int thirdHeroId = StaticData.GetConstVal("third_hero_"+i);
+					if(ud.roles.ContainsKey(secondHeroId))
+						list.Add(ud.roles[secondHeroId]);
+					if(ud.roles.ContainsKey(thirdHeroId))
+						list.Add(ud.roles[thirdHeroId]);
 				}
 			}
 			foreach(HeroData h in list)

@@ -124,7 +124,7 @@ namespace FenvaLia
             int count = 0;
             foreach(GuildMember mem in members.Values)
             {
-                if (mem.guildRank == 1)
+                if (mem.guildRank == (int)GuildRank.Official)
                     count++;
             }
             return count;
@@ -136,15 +136,15 @@ namespace FenvaLia
         /// </summary>
         public int GetFirstVp()
         {
-            int guy4 = 0;
+            int firstNormalSerial = 0;
             foreach(GuildMember mem in members.Values)
             {
-                if (mem.guildRank == 1)
+                if (mem.guildRank == (int)GuildRank.Official)
                     return mem.serial;
-                if (guy4 == 0 && mem.guildRank == 0)
-                    guy4 = mem.serial;
+                if (firstNormalSerial == 0 && mem.guildRank == (int)GuildRank.Normal)
+                    firstNormalSerial = mem.serial;
             }
-            return guy4;
+            return firstNormalSerial;
         }
 
         public void OnChatMsgLoaded()
@@ -311,20 +311,19 @@ namespace FenvaLia
             if(dmgList.ContainsKey(dmgData.mapId))
             {
                 ddList = dmgList[dmgData.mapId];
-                // This flag is true when the user already has an entry, despite its name.
-                bool newEntry = false;
+                bool entryExists = false;
                 int dmgIndex = 0;
 
                 for(dmgIndex = 0; dmgIndex < ddList.Count; dmgIndex++)
                 {
                     if(ddList[dmgIndex].user_serial == dmgData.user_serial)
                     {
-                        newEntry = true;
+                        entryExists = true;
                         break;
                     }
                 }
 
-                if(newEntry == false)
+                if(entryExists == false)
                 {
                     //no this user data record#
                     int insertPos = 0;

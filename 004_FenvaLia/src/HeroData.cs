@@ -123,7 +123,7 @@ namespace FenvaLia
             return new HeroData
             {
                 heroId = heroId,
-                level = (int)level,
+                level = level,
                 quality = quality,
                 star = star,
                 leaderSkillId = HeroInfo.table[heroId].leaderSkillId
@@ -320,7 +320,7 @@ namespace FenvaLia
                 if (SkillInfo.table.ContainsKey(skillId))
                 {
                     SkillInfo skill = SkillInfo.table[skillId];
-                    if (skill.kind == 3)
+                    if (skill.kind == (int)SkillKind.Property)
                     {
                         prop.AddPropValueByID((PropertyID)skill.specailParams[0],
                             (int)(skill.dmgRate + skill.dmgRateGrow * skillLevel[i]));

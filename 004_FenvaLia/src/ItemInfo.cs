@@ -113,16 +113,16 @@ namespace FenvaLia
             return monsterId >= 10000 && monsterId < 20000;
         }
         /// <summary>
-        /// Despite the parameter name, these test item and equipment id ranges: items 50001–59999
+        /// These test item and equipment id ranges: items 50001–59999
         /// and equipment 40001–49999.
         /// </summary>
-        public static bool IsItem(int heroId)
+        public static bool IsItem(int itemId)
         {
-            return heroId >= 50001 && heroId <= 59999;
+            return itemId >= 50001 && itemId <= 59999;
         }
-        public static bool IsEquipment(int heroId)
+        public static bool IsEquipment(int equipmentId)
         {
-            return heroId >= 40001 && heroId <= 49999;
+            return equipmentId >= 40001 && equipmentId <= 49999;
         }
     }
 

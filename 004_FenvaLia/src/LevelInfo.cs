@@ -18,14 +18,14 @@ namespace FenvaLia
                 return;
 
             int idx = 0;
-            // Despite its name, this holds the row's level. Rows at or beyond the table length are
+            // This holds the row's level. Rows at or beyond the table length are
             // skipped without error.
-            int vipLevel = Convert.ToInt32(fields[idx++]);
-            if (vipLevel < table.Length)
+            int level = Convert.ToInt32(fields[idx++]);
+            if (level < table.Length)
             {
                 LevelInfo info = new LevelInfo();
                 info.exp = Convert.ToInt32(fields[idx++]);
-                table[vipLevel] = info;
+                table[level] = info;
             }
         }
 

@@ -214,19 +214,19 @@ namespace FenvaLia
 
         /// <summary>
         /// The start point is passed as the excluded list and not as the path. The result therefore
-        /// starts at the first step and ends with buildingTo. It returns null when there is no
+        /// starts at the first step and ends with ptTo. It returns null when there is no
         /// route.
         /// </summary>
-        public List<int> FindRoad(int buildingFrom, int buildingTo)
+        public List<int> FindRoad(int ptFrom, int ptTo)
         {
-            List<int> path = new List<int>();
-            path.Add(buildingFrom);
+            List<int> excluded = new List<int>();
+            excluded.Add(ptFrom);
 
 
-            List<int> result = GetPath(buildingFrom, buildingTo, path, new List<int>());
+            List<int> result = GetPath(ptFrom, ptTo, excluded, new List<int>());
             if (result == null)
             {
-                Packet.LogError("no way From {0} to {1}", buildingFrom, buildingTo);
+                Packet.LogError("no way From {0} to {1}", ptFrom, ptTo);
             }
             return result;
         }

@@ -269,7 +269,7 @@ namespace FenvaLia
         public bool NeedRefresh()
         {
             // Shop 3 never auto-refreshes.
-            if (shopId == 3) return false;
+            if (shopId == (int)ShopType.Goblin) return false;
             if (refreshTime < ShopRefreshTimeInfo.table[shopId].currentStamp)
                 return true;
             return false;
@@ -289,7 +289,7 @@ namespace FenvaLia
 
                 int seed = playerId + refreshTime;
             
-                if (shopId >= 0 && shopId < 5)
+                if (shopId >= 0 && shopId < (int)ShopType.Max)
                 {
                     List<ShopItemInfo> itemList = ShopInfo.instances[shopId].GetRandomItems(seed, ShopInfo.instances[shopId].maxSlot);
                     for (int i = 0; i < itemList.Count; ++i)

@@ -145,15 +145,13 @@ namespace FenvaLia
 
             foreach (int i in listRate)
             {
-                int v = (int)i;
-                totalRate += v;
+                totalRate += i;
             }
 
             countRateTotal = 0;
             foreach (int i in countRate)
             {
-                int v = (int)i;
-                countRateTotal += v;
+                countRateTotal += i;
             }
 
             soulstoneOfDay = new Dictionary<DateTime, List<int>>();

@@ -60,7 +60,7 @@ namespace FenvaLia
         /// </summary>
         public static ItemData GetStageEvent()
         {
-            ItemData  itoemdata = new ItemData();
+            ItemData  itemData = new ItemData();
             int type = 0;
 
             if (Timer.rand.Next100() < 50)
@@ -75,10 +75,10 @@ namespace FenvaLia
             {
                 if (rate < info.rate)
                 {
-                    itoemdata.itemId = info.itemId;
+                    itemData.itemId = info.itemId;
                     // Random.Next excludes its upper bound, so the count ranges from cntMin to
                     // cntMax - 1.
-                    itoemdata.count = Timer.rand.Next(info.cntMin, info.cntMax);
+                    itemData.count = Timer.rand.Next(info.cntMin, info.cntMax);
                     break;
                 }
                 rate -= info.rate;
@@ -86,7 +86,7 @@ namespace FenvaLia
 
             // If the chosen group has no entries, this returns an ItemData whose fields were never
             // set.
-            return itoemdata;
+            return itemData;
         }
     }
 }

@@ -240,14 +240,12 @@ namespace FenvaLia
 			if (table.ContainsKey(stageId))
 			{
 				StageInfo si = table[stageId];
-				int mon;
 				// foreach over a 2D array visits row by row, so the order matches the grid: [0,0],
 				// [0,1], and so on.
 				foreach (int m in si.monsterId)
 				{
-					mon = m;
-					if (mon > 0)
-						monsters.Add(mon);
+					if (m > 0)
+						monsters.Add(m);
 				}
 			}
 			return monsters;

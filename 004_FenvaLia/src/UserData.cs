@@ -828,8 +828,7 @@ namespace FenvaLia
         /// </summary>
         public int CountHeroByQuality(int heroId, int quality)
         {
-            List<HeroData> count = GetHeroListBy(heroId, quality);
-            return count.Count;
+            return GetHeroListBy(heroId, quality).Count;
         }
         private int CountHeroOverQuality(int q)
         {
@@ -1161,7 +1160,7 @@ namespace FenvaLia
             {
                 if (h.pos[teamIdx] > 0 && h.CanBeStronger())
                 {
-                    return (int)h.heroId;
+                    return h.heroId;
                 }
             }
             return 0;
@@ -1172,7 +1171,7 @@ namespace FenvaLia
             {
                 if (h.pos[teamIdx] > 0 && TestHeroEquipment(h))
                 {
-                    return (int)h.heroId;
+                    return h.heroId;
                 }
             }
             return 0;
@@ -1187,7 +1186,7 @@ namespace FenvaLia
                     {
                         if (lv < h.level)
                         {
-                            return (int)h.heroId;
+                            return h.heroId;
                         }
                     }
                 }
@@ -1269,7 +1268,7 @@ namespace FenvaLia
             {
                 if (stages.ContainsKey(i))
                 {
-                    curStar += (int)stages[i].stars;
+                    curStar += stages[i].stars;
                 }
             }
             return curStar;
@@ -1288,13 +1287,13 @@ namespace FenvaLia
                 openCount = MapInfo.tableInType[mapType].Count;
             if (openCount > MapInfo.tableInType[mapType].Count)
                 openCount = MapInfo.tableInType[mapType].Count;
-            if (mapType == 1)
+            if (mapType == (int)MapType.Elite)
             {
                 for (int j = openCount - 1; j >= 0; j--)
                 {
-                    MapInfo min = MapInfo.tableInType[mapType][j];
-                    if (GetStageStars(min.firstStageId) > 0)
-                        return min.mapChapter;
+                    MapInfo map = MapInfo.tableInType[mapType][j];
+                    if (GetStageStars(map.firstStageId) > 0)
+                        return map.mapChapter;
                 }
             }
             else
@@ -1571,7 +1570,7 @@ namespace FenvaLia
                     {
                         if (TestQuestFinished(QuestInfo.table[qif.nextQuestId]))
                         {
-                            questList[qif.questType][questTableIndex] = (int)qif.nextQuestId;
+                            questList[qif.questType][questTableIndex] = qif.nextQuestId;
                             questFinished.Add(qif.nextQuestId);
                         }
                         else
@@ -2029,7 +2028,7 @@ namespace FenvaLia
                     break;
                 }
             }
-            return (int)hero.level;
+            return hero.level;
         }
         #endregion
         #region ItemOpt
@@ -2041,7 +2040,7 @@ namespace FenvaLia
         {
             if (items.ContainsKey(itemId))
             {
-                return (int)items[itemId].count;
+                return items[itemId].count;
             }
             else if (itemId == 50001)
             {
@@ -2626,23 +2625,23 @@ namespace FenvaLia
         public ItemData GetRefreshShopCost(int shopId)
         {
             ItemData p = new ItemData();
-            if (shopId == 0)
+            if (shopId == (int)ShopType.Normal)
             {
                 p.itemId = 50003;
                 p.count = Times2Price.GetRefreshShopCost(today.refresh_shop0 + 1);
 
             }
-            else if (shopId == 1)
+            else if (shopId == (int)ShopType.Fame)
             {
                 p.itemId = 50012;
                 p.count = Times2Price.GetRefreshRobShopCost(today.refresh_shop1 + 1);
             }
-            else if (shopId == 2)
+            else if (shopId == (int)ShopType.Far)
             {
                 p.itemId = 50014;
                 p.count = Times2Price.GetRefreshFarShopCost(today.refresh_shop2 + 1);
             }
-            else if (shopId == 4)
+            else if (shopId == (int)ShopType.WorldBoss)
             {
                 p.itemId = 50018;
                 p.count = Times2Price.GetRefreshWorldBossShopCost(today.refresh_shop4 + 1);
@@ -2806,7 +2805,7 @@ namespace FenvaLia
                     {
                         if (minSlotLv > hdTemp.equips[i].slotLv)
                         {
-                            minSlotLv = (int)hdTemp.equips[i].slotLv;
+                            minSlotLv = hdTemp.equips[i].slotLv;
                             arraySlot = i;
                         }
                     }
@@ -2839,10 +2838,10 @@ namespace FenvaLia
             List<ItemData> retVal = new List<ItemData>();
             foreach (ItemData item in items.Values)
             {
-                if (ItemInfo.table[item.itemId].itemType == 1 && item.count > 0)
+                if (ItemInfo.table[item.itemId].itemType == (int)ItemType.Rubish && item.count > 0)
                 {
                     retVal.Add(item);
-                    totalSellPrice = totalSellPrice + (int)item.GetSellGold();
+                    totalSellPrice = totalSellPrice + item.GetSellGold();
                 }
             }
             return retVal;

@@ -244,7 +244,7 @@ namespace Tests
             // against the ladder defence (4); real-time PvP: both attack teams, cast by hand.
             UserData atk = Player(1, 1, 1, 1, 5, 2, 1, 3, 6);
             UserData def = Player(3, 2, 6, 4, 2, 6, 4, 4, 7);
-            foreach (var k in new[] { Tuple.Create(FightType.ROB, 1, StaticData.robDefTeamIndex), Tuple.Create(FightType.LADDER, (int)TeamIdx.Attack, StaticData.ladderDefTeamIndex), Tuple.Create(FightType.RTPVP, 0, 0) })
+            foreach (var k in new[] { Tuple.Create(FightType.ROB, 1, StaticData.robDefTeamIndex), Tuple.Create(FightType.LADDER, (int)TeamIdx.Attack, StaticData.ladderDefTeamIndex), Tuple.Create(FightType.RTPVP, (int)TeamIdx.Attack, (int)TeamIdx.Attack) })
             {
                 FightData fd = new FightData();
                 if (k.Item1 == FightType.ROB) fd.InitRobFight(atk, def);

@@ -150,5 +150,27 @@ namespace Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void ACompressedPacketDeclaringAHugeSizeClosesTheConnection()
+        {
+            var server = new TestPeer();
+            try
+            {
+                using (var peer = new TcpClient("127.0.0.1", server.port))
+                {
+                    byte[] body = Packet.Compress(new byte[16], 0, 16);
+                    var bytes = new List<byte>(BitConverter.GetBytes(body.Length + 8));
+                    bytes.AddRange(BitConverter.GetBytes(-(64 << 20)));    // 64 MB once uncompressed
+                    bytes.AddRange(body);
+                    peer.GetStream().Write(bytes.ToArray(), 0, bytes.Count);
+                    TestPeer.WaitUntil(() => server.closed, null, "server closes the connection");
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }

@@ -27,6 +27,8 @@ namespace mmo
         private Dictionary<int, PacketHandler> handlerMap = new Dictionary<int, PacketHandler>();
         private PacketPreprocessor packetPreprocess = null;
         private PacketPostProcessor packetPostProcess = null;
+        // The largest uncompressed size a compressed packet may declare; its buffer is allocated before it is read.
+        const int MaxOriginalPacketLength = 4 * 1024 * 1024;
         public NetConnection(SocketOwner owner)
         {
             owner_ = owner;
@@ -128,7 +130,7 @@ namespace mmo
                             if (packetId < 0)
                             {
                                 oriLen = -packetId;
-                                if (oriLen < 8)
+                                if (oriLen < 8 || oriLen > MaxOriginalPacketLength)
                                 {
                                     Packet.LogError("invalid packet length {0},{1}", oriLen, RemoteAddress());
                                     Shutdown();

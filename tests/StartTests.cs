@@ -72,6 +72,9 @@ namespace Tests
                 int mark = host.Mark();
                 host.Send("GameData.GMSendCommand prop gold 77");
                 host.WaitFor("OnMainPropertyChanged gold", mark);
+                // a player with no guild
+                host.Send("GameData.GMSendCommand prop guild_exp 5");
+                host.WaitFor("OnMainPropertyChanged guild_exp", mark);
                 host.Send("NoSuch.Method 1");
                 host.WaitFor("error ArgumentException", mark);
             }

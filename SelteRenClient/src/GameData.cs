@@ -529,9 +529,9 @@ namespace SelteRenClient
 			switch (propName)
 			{
 				case "guild_exp":
-					// Assumes the player is in a guild whenever guild_exp changes. myGuild is not
-					// null-checked.
-					ClientGuildComponent.instance.myGuild.guildExp = val;
+					// A player with no guild (e.g. after leaving one) has no guild to update.
+					if (ClientGuildComponent.instance.myGuild != null)
+						ClientGuildComponent.instance.myGuild.guildExp = val;
 					break;
 			}
 

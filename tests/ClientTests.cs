@@ -189,11 +189,15 @@ namespace Tests
                 Assert.True(socketReady);
                 Assert.Equal("Version True", server.got[0]);
 
+                // a refused version is no version ok; the ping echo comes after that answer
+                versionOk = false;
+                server.Reply(ProtocolId.Version, 1, "");
                 // the ping timer fires every 5 s of update time
                 ClientSession.curPing = -1;
                 session.Update(5000);
                 TestPeer.WaitUntil(() => ClientSession.curPing >= 0, pump, "ping");
                 Assert.Equal("Ping", server.got[1]);
+                Assert.False(versionOk);
                 connector.StopSocket();
             }
             finally

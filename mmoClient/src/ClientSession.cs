@@ -70,8 +70,8 @@ namespace mmo.Client
 		{
 			PacketResult pr = (PacketResult)pk;
 			System.Console.WriteLine("VersionResult {0},{1}", pr.resCode, pr.resMsg);
-			// Called for any version result, whatever its result code.
-			if (null != onVersionOK)
+			// Result code 0 is an accepted version.
+			if (0 == pr.resCode && null != onVersionOK)
 				onVersionOK();
 			return -1;
 		}

@@ -252,5 +252,23 @@ namespace Tests
             }
             Assert.Equal(new[] { 3, 3, 2, 2, 1 }, stars);
         }
+
+        [Fact]
+        public void LavaChecksTheImmunityOfTheEnemyItHits()
+        {
+            FightData fd = new FightData();
+            FightCalc fc = new FightCalc(fd);
+            fc.attackers = new Dictionary<int, FightEntity>();
+            fc.defenders = new Dictionary<int, FightEntity>();
+            FightEntity owner = new FightEntity(fc) { bIsAttacker = true, hp = 100 };
+            FightEntity enemy = new FightEntity(fc) { teamindex = 1, hp = 100 };
+            fc.attackers[1] = owner;
+            fc.defenders[2] = enemy;
+            enemy.buffs.Add(new BuffImmuneMagic { buffBase = new BuffInfo { buffId = 3506 } });
+            Buff lava = new BuffRongYanFuShi { buffBase = new BuffInfo { bIsMagic = true, triggerTick = 1 }, totalTick = 10, owner = owner, caster = owner };
+            lava.Update();
+            FightNodeDamage hit = fd.nodeQueue.OfType<FightNodeDamage>().Single();
+            Assert.True(hit.dmgList.Single().bImmune);
+        }
     }
 }

@@ -396,8 +396,7 @@ namespace FenvaLia
 				enemies = new List<FightEntity> (owner.fightCalc.attackers.Values);
 			
 			foreach (var en in enemies) {
-				// Only enemies with teamindex 1 are hit. Immunity here is checked on the owner
-				// rather than on the target.
+				// Only enemies with teamindex 1 are hit.
 				if (en.teamindex == 1){
 					var damageNode = FightNode.Create((int) FightNodeType.Damage, owner.fightCalc.fightData.FetchHeartBeat()) as FightNodeDamage;
 					damageNode.atkruntimeId = caster.runtimeId;
@@ -407,7 +406,7 @@ namespace FenvaLia
 						int dmg = GetFinalDamage(en);
 						bool immune = false;
 						bool bIsAbsorb = false;
-						if(buffBase.bIsMagic && owner.IsImmuneMagic() || !buffBase.bIsMagic && owner.IsImmunePhy()) {
+						if(buffBase.bIsMagic && en.IsImmuneMagic() || !buffBase.bIsMagic && en.IsImmunePhy()) {
 							dmg = 0;
 							immune =  true;
 						}

@@ -254,6 +254,20 @@ namespace Tests
         }
 
         [Fact]
+        public void BuffDamageAfterDefenceAddsTheBonusOfItsOwnKind()
+        {
+            FightCalc fc = new FightCalc(new FightData());
+            FightEntity attacker = new FightEntity(fc), enemy = new FightEntity(fc);
+            attacker.prop.mgdmgAdd = 10000;     // +100% magic damage
+            attacker.prop.phdmgAdd = 5000;      // +50% physical damage
+            Buff buff = new Buff { buffBase = new BuffInfo { bIsMagic = true } };
+            // no defence: 100 / (100 + 8 * 0) * (1 + 1) * 100
+            Assert.Equal(200, buff.CalDamageAfterDefence(100, attacker, enemy));
+            buff.buffBase.bIsMagic = false;
+            Assert.Equal(150, buff.CalDamageAfterDefence(100, attacker, enemy));
+        }
+
+        [Fact]
         public void LavaChecksTheImmunityOfTheEnemyItHits()
         {
             FightData fd = new FightData();

@@ -154,11 +154,11 @@ namespace FenvaLia
 			
 			if (buffBase.bIsMagic)
 			{
-				increase = (attacker.GetPhDmgAdd() - enemy.GetPhDmgRdc()) / 10000.0f;
+				increase = (attacker.GetMgDmgAdd() - enemy.GetMgDmgRdc()) / 10000.0f;
 			}
 			else
 			{
-				increase = (attacker.GetMgDmgAdd() - enemy.GetMgDmgRdc()) / 10000.0f;
+				increase = (attacker.GetPhDmgAdd() - enemy.GetPhDmgRdc()) / 10000.0f;
 			}
 			
 			if (buffBase.bIsMagic) 
@@ -172,7 +172,7 @@ namespace FenvaLia
 			
 			// The ratio dmg / (dmg + 8*def) * (1+increase) is capped at 3, and the divisor is at
 			// least 1. Example: dmg 100, def 50, increase 0 gives 100/500 = 0.2, so 20 damage.
-			return Convert.ToInt32(Math.Min(3, rawDmg / Math.Max(1, (rawDmg + defence * 8) * (1.0f + increase))) * rawDmg);
+			return Convert.ToInt32(Math.Min(3, rawDmg / Math.Max(1, rawDmg + defence * 8) * (1.0f + increase)) * rawDmg);
 			
 		}
 		
